@@ -1,0 +1,127 @@
+using System.Collections.Generic;
+using ZALRELIN.Common;
+using ZALRELIN.Device.Base;
+
+namespace ZALRELIN.Device.iCloudBackup.Line
+{
+    /// <summary>表示将所有Line会话加载到内存的异步任务。</summary>
+    internal class LoadLineThreadListTask : AsyncTask
+    {
+        /// <summary>Line会话列表。</summary>
+        private LineThreadList owner;
+        private MobileResLoadWay loadWay;
+        /// <summary>初始化<see cref="LoadLineThreadListTask"/>类的新实例。</summary>
+        public LoadLineThreadListTask(LineThreadList owner, MobileResLoadWay loadWay, SyncCompletedHandler completed, object userstate)
+            : base(completed, userstate)
+        {
+            this.owner = owner;
+            this.loadWay = loadWay;
+        }
+
+        protected override bool OnWork(object userstate)
+        {
+            owner.SyncState = SyncState.Loading;
+            bool result = false;
+            ZALRELIN.Device.iCloudBackup.iCloudDevice device = this.owner.Owner.Device;
+            lock (((System.Collections.ICollection)device.LineManager.Threads).SyncRoot)
+            {
+                if (owner.SyncState == SyncState.Synced)
+                {
+                    return true;
+                }
+                owner.ListClear();
+                bool success = true;
+                LoadLineDBTask syncTask = new LoadLineDBTask(owner.Owner, null, null);
+                success = ExecuteTask(syncTask, null, TaskStep.None, base.RemainWeight - 0.2);
+                if (success)
+                {
+                    result = LoadLine(base.RemainWeight - 0.1);
+                    if (MobileResLoadWayHelper.IsInclude(loadWay, MobileResLoadWay.LoadDeletedData))
+                    {
+                        LoadDeleted(syncTask.DBPath, base.RemainWeight);
+                    }
+                }
+                if (result)
+                {
+                    owner.SyncState = SyncState.Synced;
+                }
+                else
+                {
+                    owner.SyncState = SyncState.NotSynced;
+                }
+            }
+            if (result)
+            {
+                return base.OnWork(workUserState);
+            }
+            return false;
+        }
+
+        /// <summary>加载Line会话。</summary>
+        private bool LoadLine(double stepWeight)
+        {
+            bool success = false;
+            using (LineDB db = new LineDB(owner.Owner.Device.BackupDirectoryInfo, false))
+            {
+                if (db.Exists)
+                {
+                    int chatCount = db.GetChatCount();
+                    int msgCount = db.GetMsgCount();
+                    StatItem itemsstate = owner.StatItem;
+                    itemsstate.Count = msgCount;
+                    itemsstate.IsDirtied = false;
+                    base.OnStepChanged(0.05 * stepWeight);
+
+                    IEnumerable<BaseLineChatRecord> mssgRecords = db.GetThreads();
+                    base.OnStepChanged(0.05 * stepWeight);
+
+                    stepWeight -= 0.1;
+                    double msgweight = stepWeight / (msgCount + chatCount * 2);
+                    int index = 0;
+                    foreach (BaseLineChatRecord rcd in mssgRecords)
+                    {
+                        LineThread thread = new LineThread(owner.Owner, rcd);
+                        IEnumerable<BaseLineMessageRecord> imssgRecords = db.GetItems(thread);
+                        base.OnStepChanged(msgweight);
+
+                        int subindex = 0;
+                        foreach (BaseLineMessageRecord lineRecord in imssgRecords)
+                        {
+                            LineMsgItem item = new LineMsgItem(thread, lineRecord);
+                            IEnumerable<BaseLineAttachmentRecord> attachements = db.GetAttachments(item);
+                            foreach (BaseLineAttachmentRecord Webrcd in attachements)
+                            {
+                                LineAttachment lineattach = new LineAttachment(item, Webrcd);
+                                item.Attachments.ListAdd(lineattach);
+                                lineattach.AcceptChanges();
+                            }
+                            thread.Items.ListAdd(item);
+                            item.AcceptChanges();
+
+                            base.OnStepChanged(msgweight);
+                        }
+
+                        owner.ListAdd(thread);
+                        thread.AcceptChanges();
+                        thread.Items.SyncState = SyncState.Synced;
+
+                        index += subindex;
+
+                        base.OnStepChanged(msgweight);
+                    }
+                    success = true;
+                }
+            }
+
+            return success;
+        }
+
+        /// <summary>载恢复数据</summary>
+        private bool LoadDeleted(string dbPath, double weight)
+        {
+            AsyncTask task = new LineDBRecoveryTask(owner, dbPath);
+
+            return ExecuteTask(task, weight);
+        }
+    }
+}

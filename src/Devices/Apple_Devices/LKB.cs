@@ -1,0 +1,9 @@
+namespace A;
+
+internal sealed class LKB
+{
+	internal static VRB I(object value)
+	{
+		return (VRB)value;
+	}
+}

@@ -1,0 +1,6 @@
+namespace A;
+
+internal sealed class GKB
+{
+	internal static EKQ I;
+}

@@ -1,0 +1,9 @@
+namespace A;
+
+internal sealed class IFB
+{
+	internal static QTB I(object value)
+	{
+		return (QTB)value;
+	}
+}

@@ -1,0 +1,9 @@
+namespace A;
+
+internal sealed class MFB
+{
+	internal static WTB I(object value)
+	{
+		return (WTB)value;
+	}
+}

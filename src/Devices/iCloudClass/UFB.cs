@@ -1,0 +1,9 @@
+namespace A;
+
+internal sealed class UFB
+{
+	internal static DTB I(object value)
+	{
+		return (DTB)value;
+	}
+}

@@ -1,0 +1,451 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Security.Cryptography;
+using System.Xml;
+using System.Xml.Serialization;
+using System.Text.RegularExpressions;
+
+namespace A
+{
+    internal static class ZAB
+    {
+        public const int jh = 8;
+        private static Dictionary<string, string> backupPathCache = new Dictionary<string, string>();
+        private static string mobileSyncBackupFolder = "Apple Computer/MobileSync/Backup";
+        private static string dataPackagesFolder = "WCMDataPackages";
+        public static string je = ".backup";
+        public static string jf = "Manifest.plist";
+        public static string jg = "Manifest.mbdb";
+        public static string QL = "Manifest.db";
+        public static string BL = "Status.plist";
+        public static string VL = "Info.plist";
+        public static string OL = "db";
+        public static string PL = "source";
+        public static string SL = string.Empty;
+        public static string XL = "DownloadRecord.xml";
+        public static string NL = string.Empty;
+        private static Regex indexSuffixPattern = new Regex(@"_\d{1}_\d{6,}$");
+        #region 路径处理
+        public static string I(string name)
+        {
+            if (backupPathCache.ContainsKey(name))
+            {
+                return backupPathCache[name];
+            }
+            string backupPath = GetHiddenDirectory(mobileSyncBackupFolder);
+            backupPath = Path.Combine(backupPath, name);
+            backupPathCache.Add(name, backupPath);
+            return backupPath;
+        }
+
+        public static string I(QAB package)
+        {
+            string folderName = package.JL;
+            DateTime date = package.DL;
+            string folder = Path.GetDirectoryName(package.TL);
+            folder = Path.GetDirectoryName(folder);
+            folder = Path.Combine(folder, "csv");
+            if (!Directory.Exists(folder))
+            {
+                var di = Directory.CreateDirectory(folder);
+                ZAB.sd(folder);
+            }
+            folder = Path.Combine(folder, folderName);
+            folder = Path.Combine(folder, date.ToString("yyyyMM"));
+            if (!Directory.Exists(folder))
+            {
+                var di = Directory.CreateDirectory(folder);
+                ZAB.sd(folder);
+            }
+            System.Diagnostics.Trace.WriteLine("获取 CSV 路径 " + folder);
+            return folder;
+        }
+        private static string GetHiddenDirectory(string relativePath)
+        {
+            string root = ZAB.GetSystemRoot();
+            string directory = Path.Combine(root, relativePath);
+            try
+            {
+                if (!Directory.Exists(directory))
+                {
+
+                    DirectoryInfo di = Directory.CreateDirectory(directory);
+                }
+                ZAB.sd(directory);
+
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.WriteLine("获取 MobileSync Backup 位置异常 " + ex.Message);
+                directory = string.Empty;
+
+            }
+            return directory;
+        }
+        private static string GetSystemRoot()
+        {
+            string root = string.Empty;
+            if (!JEN.LL)
+            {
+                root = OZW.Z;
+            }
+            else
+            {
+                DirectoryInfo di = new DirectoryInfo(Environment.SystemDirectory);
+                root = di.Root.Name;
+            }
+            return root;
+        }
+
+        public static string Z()
+        {
+            string appData = string.Empty;
+            try
+            {
+                if (!JEN.LL)
+                {
+                    appData = OZW.Z;
+                }
+                else
+                {
+
+                    string defaultPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+
+                    appData = (string)Microsoft.Win32.Registry.GetValue("HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders", "AppData", defaultPath);
+                }
+            }
+            catch
+            {
+            }
+            return appData;
+        }
+
+        public static void sd(string path)
+        {
+            if (!Directory.Exists(path))
+            {
+                return;
+            }
+            try
+            {
+                DirectoryInfo directory = new DirectoryInfo(path);
+                if ((directory.Attributes & FileAttributes.Hidden) == 0)
+                {
+                    directory.Attributes |= FileAttributes.Hidden;
+
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        public static List<ZALRELIN.Device.iCloudBackup.DownloadRecord> sf()
+        {
+            List<ZALRELIN.Device.iCloudBackup.DownloadRecord> records = new List<ZALRELIN.Device.iCloudBackup.DownloadRecord>();
+            if (!JEN.LL)
+            {
+                string backupRoot = GetSystemRoot();
+                backupRoot = Path.Combine(backupRoot, mobileSyncBackupFolder);
+                string crypticRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Cryptic");
+                List<string> roots = new List<string>();
+                roots.Add(backupRoot);
+                roots.Add(crypticRoot);
+                foreach (string root in roots)
+                {
+                    if (Directory.Exists(root))
+                    {
+                        DirectoryInfo rootInfo = new DirectoryInfo(root);
+                        DirectoryInfo[] firstLevel = rootInfo.GetDirectories();
+                        DirectoryInfo[] firstLevelList = firstLevel;
+                        for (int firstIndex = 0; firstIndex < firstLevelList.Length; firstIndex++)
+                        {
+                            DirectoryInfo firstDir = firstLevelList[firstIndex];
+                            DirectoryInfo[] secondLevel = firstDir.GetDirectories();
+                            DirectoryInfo[] secondLevelList = secondLevel;
+                            for (int secondIndex = 0; secondIndex < secondLevelList.Length; secondIndex++)
+                            {
+                                DirectoryInfo secondDir = secondLevelList[secondIndex];
+                                if (!secondDir.Name.Equals(je))
+                                {
+                                    DirectoryInfo[] packageDirs = secondDir.GetDirectories();
+                                    DirectoryInfo[] packageList = packageDirs;
+                                    for (int packageIndex = 0; packageIndex < packageList.Length; packageIndex++)
+                                    {
+                                        DirectoryInfo packageDir = packageList[packageIndex];
+                                        ZALRELIN.Device.iCloudBackup.DownloadRecord record = se(packageDir.FullName);
+                                        if (record != null)
+                                        {
+                                            records.Add(record);
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            else
+            {
+                string systemRoot = Path.GetPathRoot(Environment.SystemDirectory);
+                DriveInfo[] drives = DriveInfo.GetDrives();
+                DriveInfo drive;
+                DriveInfo[] driveList = drives;
+                for (int driveIndex = 0; driveIndex < driveList.Length; driveIndex++)
+                {
+                    drive = driveList[driveIndex];
+                    if (drive.IsReady)
+                    {
+                        if (drive.DriveType == DriveType.Fixed)
+                        {
+                            if (drive.DriveType != DriveType.Removable)
+                            {
+                                string backupRoot = string.Empty;
+                                if (string.Equals(drive.RootDirectory.Name, systemRoot))
+                                {
+                                    backupRoot = Path.Combine(drive.Name, mobileSyncBackupFolder);
+                                }
+                                else
+                                {
+                                    backupRoot = Z();
+                                    backupRoot = Path.Combine(backupRoot, mobileSyncBackupFolder);
+                                }
+                                if (Directory.Exists(backupRoot))
+                                {
+                                    DirectoryInfo rootInfo = new DirectoryInfo(backupRoot);
+                                    DirectoryInfo[] firstLevel = rootInfo.GetDirectories();
+                                    DirectoryInfo[] firstLevelList = firstLevel;
+                                    for (int firstIndex = 0; firstIndex < firstLevelList.Length; firstIndex++)
+                                    {
+                                        DirectoryInfo firstDir = firstLevelList[firstIndex];
+                                        DirectoryInfo[] secondLevel = firstDir.GetDirectories();
+                                        DirectoryInfo[] secondLevelList = secondLevel;
+                                        for (int secondIndex = 0; secondIndex < secondLevelList.Length; secondIndex++)
+                                        {
+                                            DirectoryInfo secondDir = secondLevelList[secondIndex];
+                                            if (secondDir.Name.Equals(je))
+                                            {
+                                                continue;
+                                            }
+                                            DirectoryInfo[] packageDirs = secondDir.GetDirectories();
+                                            DirectoryInfo[] packageList = packageDirs;
+                                            for (int packageIndex = 0; packageIndex < packageList.Length; packageIndex++)
+                                            {
+                                                DirectoryInfo packageDir = packageList[packageIndex];
+                                                ZALRELIN.Device.iCloudBackup.DownloadRecord record = se(packageDir.FullName);
+                                                if (record != null)
+                                                {
+                                                    records.Add(record);
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+
+                    }
+                }
+            }
+            return records;
+        }
+        #endregion
+
+
+        public static string DL
+        {
+            get
+            {
+                return Path.Combine(OZW.I, dataPackagesFolder);
+            }
+        }
+        #region 下载记录读取
+        public static ZALRELIN.Device.iCloudBackup.DownloadRecord se(string packagePath)
+        {
+            try
+            {
+                string recordFile = Path.Combine(packagePath, XL);
+                if (File.Exists(recordFile))
+                {
+                    using (FileStream stream = new FileStream(recordFile, FileMode.Open, FileAccess.Read))
+                    {
+                        if (stream.Length == 0)
+                        {
+                            return new ZALRELIN.Device.iCloudBackup.DownloadRecord();
+                        }
+
+                        XmlSerializer serializer = new XmlSerializer(typeof(ZALRELIN.Device.iCloudBackup.DownloadRecord));
+                        XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+                        ZALRELIN.Device.iCloudBackup.DownloadRecord record;
+                        using (XmlReader reader = XmlReader.Create(stream, settings))
+                        {
+                            record = (ZALRELIN.Device.iCloudBackup.DownloadRecord)serializer.Deserialize(reader);
+                        }
+                        if (string.Equals(record.PackagePath, packagePath))
+                        {
+                            return record;
+                        }
+                        return new ZALRELIN.Device.iCloudBackup.DownloadRecord();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.WriteLine("读取下载记录异常 " + ex.Message);
+                System.Diagnostics.Trace.WriteLine(ex.StackTrace);
+            }
+            return null;
+        }
+
+        public static bool I(ZALRELIN.Device.iCloudBackup.DownloadRecord record)
+        {
+            try
+            {
+                if (record != null && !string.IsNullOrEmpty(record.PackagePath))
+                {
+                    string recordFile = Path.Combine(record.PackagePath, XL);
+                    using (FileStream stream = new FileStream(recordFile, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+                    {
+                        XmlSerializer serializer = new XmlSerializer(typeof(ZALRELIN.Device.iCloudBackup.DownloadRecord));
+                        serializer.Serialize(stream, record);
+                    }
+                    return true;
+                }
+                return false;
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.WriteLine("保存下载记录异常 " + ex.Message);
+                System.Diagnostics.Trace.WriteLine(ex.StackTrace);
+            }
+            return false;
+        }
+        #endregion
+        #region 文件处理
+
+        public static void Z(string directory, string fileName, string sourcePath)
+        {
+            string sourceFile = Path.Combine(directory, fileName);
+            if (!File.Exists(sourceFile))
+            {
+                return;
+            }
+            try
+            {
+                string targetName = Path.GetFileName(sourcePath);
+                if (targetName.Contains("~/"))
+                {
+                    int markerIndex = targetName.IndexOf("~/");
+                    targetName = targetName.Remove(0, markerIndex);
+                    int dotIndex = targetName.LastIndexOf(".");
+                    string extension = targetName.Substring(dotIndex + 1);
+                    if (indexSuffixPattern.IsMatch(extension))
+                    {
+                        targetName = targetName.Remove(dotIndex);
+                    }
+                }
+                string uniqueName = WL(directory, targetName);
+                string targetFile = Path.Combine(directory, uniqueName);
+                File.Move(sourceFile, targetFile);
+            }
+            catch
+            {
+                System.Diagnostics.Trace.WriteLine("文件移动异常 " + sourcePath);
+            }
+        }
+
+
+        public static string LL(string prefix, string name)
+        {
+            string hash = string.Empty;
+            try
+            {
+                string text = string.Format("{0}/{1}", prefix, name);
+                SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider();
+                StringBuilder builder = new StringBuilder();
+                byte[] data = Encoding.UTF8.GetBytes(text);
+                byte[] digest = sha1.ComputeHash(data);
+                for (int index = 0; index < digest.Length; index++)
+                {
+                    builder.Append(digest[index].ToString("X2"));
+                }
+                hash = builder.ToString();
+            }
+            catch
+            {
+                hash = string.Empty;
+            }
+            return hash;
+        }
+
+        public static string WL(string directory, string fileName)
+        {
+            string filePath = Path.Combine(directory, fileName);
+            if (File.Exists(filePath))
+            {
+                string baseName = Path.GetFileNameWithoutExtension(fileName);
+                string extension = Path.GetExtension(fileName);
+                int index = 0;
+                while (true)
+                {
+                    string candidate = string.Format("{0}_{1}{2}", baseName, index, extension);
+                    string candidatePath = Path.Combine(directory, candidate);
+                    if (File.Exists(candidatePath))
+                    {
+                        index++;
+                        continue;
+                    }
+                    return candidate;
+                }
+            }
+            return fileName;
+        }
+        #endregion
+
+        public static EIB I(string value, int defaultValue)
+        {
+            EIB result = EIB.I;
+            if (!string.IsNullOrEmpty(value))
+            {
+                string[] parts = value.Split(new string[1] { "_" }, StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length >= 8)
+                {
+                    result = EIB.Z;
+                }
+                else
+                {
+                    if (parts.Length == 0)
+                    {
+                        result = EIB.I;
+                    }
+                    else
+                    {
+                        result = EIB.DL;
+                    }
+                }
+            }
+            else
+            {
+                result = (EIB)defaultValue;
+            }
+            return result;
+        }
+
+        public static void LL(string directory)
+        {
+            try
+            {
+                if (Directory.Exists(directory))
+                {
+                    Directory.Delete(directory, true);
+                }
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.WriteLine("删除目录异常 " + ex.Message);
+            }
+        }
+    }
+}

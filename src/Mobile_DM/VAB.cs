@@ -1,0 +1,8 @@
+namespace A;
+
+public interface VAB
+{
+ void I();
+ void Z();
+ void DL();
+}

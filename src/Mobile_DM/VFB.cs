@@ -1,0 +1,6 @@
+namespace A;
+
+internal sealed class VFB
+{
+	internal static BTB I;
+}

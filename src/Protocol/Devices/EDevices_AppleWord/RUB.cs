@@ -1,0 +1,9 @@
+namespace A;
+
+internal sealed class RUB
+{
+	internal static VZB I(object value)
+	{
+		return (VZB)value;
+	}
+}

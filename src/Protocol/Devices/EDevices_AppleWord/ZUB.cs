@@ -1,0 +1,9 @@
+namespace A;
+
+internal sealed class ZUB
+{
+	internal static OZB I(object value)
+	{
+		return (OZB)value;
+	}
+}

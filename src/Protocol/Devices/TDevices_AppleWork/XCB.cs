@@ -1,0 +1,9 @@
+namespace A;
+
+internal sealed class XCB
+{
+	internal static YAB I(object value)
+	{
+		return (YAB)value;
+	}
+}

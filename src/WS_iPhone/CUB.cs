@@ -1,0 +1,6 @@
+namespace A;
+
+internal sealed class CUB
+{
+	internal static byte[] I;
+}

@@ -1,0 +1,6 @@
+namespace A;
+
+internal sealed class FFB
+{
+	internal static DTB I;
+}

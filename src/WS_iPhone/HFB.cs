@@ -1,0 +1,6 @@
+namespace A;
+
+internal sealed class HFB
+{
+	internal static KAB I;
+}

@@ -1,0 +1,6 @@
+namespace A;
+
+public enum NHB
+{
+	I = 4097
+}

@@ -1,0 +1,7 @@
+namespace A;
+
+internal enum RHB
+{
+	I = 0,
+	Z = 1
+}

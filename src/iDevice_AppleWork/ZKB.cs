@@ -1,0 +1,11 @@
+using System.Data.SQLite;
+
+namespace A;
+
+internal sealed class ZKB
+{
+	internal static SQLiteParameter[] I(int length)
+	{
+		return new SQLiteParameter[length];
+	}
+}

@@ -1,0 +1,33 @@
+using ZALRELIN.Device.Base;
+
+namespace ZALRELIN.Device.iCloudBackup
+{
+    class BrowserHistoryLoadDBTask : AsyncTask
+    {
+        private BrowserHistoryManager owner;
+        private SyncLoadKind loadKind;
+        private MobileResLoadWay loadWay;
+        public BrowserHistoryLoadDBTask(BrowserHistoryManager owner, SyncLoadKind loadKind, MobileResLoadWay loadWay, SyncCompletedHandler completed, object userState)
+            : base(completed, userState)
+        {
+            this.owner = owner;
+            this.loadKind = loadKind;
+            this.loadWay = loadWay;
+        }
+        protected override bool OnWork(object workUserState)
+        {
+            BrowserHistoryDownloadDBTask downTask = new BrowserHistoryDownloadDBTask(this.owner, this.loadKind, this.ParentTaskStartTime, null, null);
+            bool result = this.ExecuteTask(downTask, 0.95);
+            this.IncStep();
+            if (result)
+            {
+                result = this.ExecuteTask(new BrowserHistoryDBParseTask(this.owner, downTask.BrowserHistoryDBPath), 0.05);
+                if (loadWay.IsInclude(MobileResLoadWay.AndRecovery))
+                {
+                    this.ExecuteTask(new BrowserHistoryDBRecoveryTask(this.owner, downTask.BrowserHistoryDBPath), this.RemainWeight);
+                }
+            }
+            return result && base.OnWork(workUserState);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace A;
+
+internal sealed class AFB
+{
+	internal static FAB I;
+}

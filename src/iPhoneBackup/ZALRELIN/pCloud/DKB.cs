@@ -1,0 +1,9 @@
+namespace A;
+
+internal sealed class DKB
+{
+	internal static WRB I(object value)
+	{
+		return (WRB)value;
+	}
+}

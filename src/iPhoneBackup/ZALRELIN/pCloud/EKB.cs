@@ -1,0 +1,11 @@
+using System;
+
+namespace A;
+
+internal sealed class EKB
+{
+	internal static EventHandler I(object value)
+	{
+		return (EventHandler)value;
+	}
+}

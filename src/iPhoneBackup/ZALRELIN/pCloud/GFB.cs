@@ -1,0 +1,11 @@
+using System;
+
+namespace A;
+
+internal sealed class GFB
+{
+	internal static RuntimeTypeHandle I()
+	{
+		return typeof(STB).TypeHandle;
+	}
+}

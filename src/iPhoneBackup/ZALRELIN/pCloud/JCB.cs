@@ -1,0 +1,11 @@
+using System.IO;
+
+namespace A;
+
+internal sealed class JCB
+{
+	internal static nuint I(DirectoryInfo[] items)
+	{
+		return (nuint)items.Length;
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace A;
+
+internal sealed class JFB
+{
+	internal static RuntimeTypeHandle I()
+	{
+		return typeof(OTB).TypeHandle;
+	}
+}

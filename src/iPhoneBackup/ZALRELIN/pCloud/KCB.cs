@@ -1,0 +1,9 @@
+namespace A;
+
+internal sealed class KCB
+{
+	internal static DNP I(object value)
+	{
+		return value as DNP;
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace A;
+
+internal sealed class QCB
+{
+	internal static RuntimeTypeHandle I()
+	{
+		return typeof(XTB).TypeHandle;
+	}
+}

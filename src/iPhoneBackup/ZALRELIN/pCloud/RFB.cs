@@ -1,0 +1,6 @@
+namespace A;
+
+internal sealed class RFB
+{
+	internal static WTB I;
+}

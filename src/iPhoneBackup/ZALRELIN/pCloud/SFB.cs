@@ -1,0 +1,11 @@
+using System;
+
+namespace A;
+
+internal sealed class SFB
+{
+	internal static bool I(IntPtr left, nint right)
+	{
+		return left != right;
+	}
+}

@@ -1,0 +1,9 @@
+namespace A;
+
+internal sealed class TFB
+{
+	internal static FAB I(object value)
+	{
+		return (FAB)value;
+	}
+}

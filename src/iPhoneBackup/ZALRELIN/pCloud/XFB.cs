@@ -1,0 +1,9 @@
+namespace A;
+
+internal sealed class XFB
+{
+	internal static BTB I(object value)
+	{
+		return (BTB)value;
+	}
+}
