@@ -157,10 +157,13 @@ namespace ZALRELIN.Device.iCloudBackup {
                     }
 
                     Loger.Info("<iCloud_Ringtone> Load Ringtones count:" + list.Count.ToString());
+                    syncState = SyncState.Synchronized;
+                }
+                else {
+                    syncState = SyncState.ExecutionFailed;
                 }
             }
 
-            syncState = SyncState.Synchronized;
             return SyncState.Synchronized == syncState;
         }
         #endregion //IMobileReadSync 成员

@@ -13,7 +13,7 @@ namespace ZALRELIN.Device.iCloudBackup {
             : base(fullName, MediaCategoryType.Ringtone) {
             this.owner = owner;
             var fileInfo = new FileInfo(fullName);
-            Record.Size = fileInfo.Length;
+            Record.Size = fileInfo.Exists ? fileInfo.Length : 0;
             toneType = type;
         }
 

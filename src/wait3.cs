@@ -32,7 +32,10 @@ namespace ZALRELIN.Device.iCloudBackup {
         }
 
         public IRingtone Find(object id) {
-            throw new System.NotImplementedException();
+            foreach (Ringtone ringtone in this) {
+                if (Equals(ringtone.UID, id)) return ringtone;
+            }
+            return null;
         }
 
         #endregion

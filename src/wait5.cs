@@ -87,6 +87,8 @@ namespace ZALRELIN.Device.iCloudBackup {
         }
 
         internal SmsItemList(SMSManager smsManager) {
+            this.smsManager = smsManager;
+            this.owner = new SmsThread(smsManager);
             this.isLoadAll = true;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using ZALRELIN.Device.Base;
 
 namespace ZALRELIN.Device.iCloudBackup
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ZALRELIN.Device.Base;
 
 using WUL.Localization;
 
@@ -72,7 +73,7 @@ namespace ZALRELIN.Device.iCloudBackup
 		ContactAccount localAccount;
 		public ContactAccount LocalAccount
 		{
-			get { return this.localAccount; }
+			get { return this.Contains(this.localAccount) ? this.localAccount : null; }
 		}
 
 		#endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ZALRELIN.Device.Base;
 
 namespace ZALRELIN.Device.iCloudBackup
 {
@@ -426,7 +427,7 @@ namespace ZALRELIN.Device.iCloudBackup
 		{
 			public GroupPropertyList(Contact owner) : base(owner) { }
 
-			public override void Add(GroupProperty item)
+			public new void Add(GroupProperty item)
 			{
 				item.owner = this.owner;
 				base.Add(item);

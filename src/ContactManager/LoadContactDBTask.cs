@@ -9,6 +9,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
     using ZALRELIN.Common.Data;
     using ZALRELIN.Device.iTunesBackup.Common;
     using WUL.Localization;
+    using ZALRELIN.Device.Base;
 
     internal class LoadContactDBTask : AsyncTask
     {
@@ -60,25 +61,25 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
             return true;
         }
 
-        private string AddressDBPath
+        internal string AddressDBPath
         {
             get
             {
-                return owner.Device.BackupDiretoryInfo.ContactDBFullPath;
+                return owner.Device.BackupDirectoryInfo.ContactDBFullPath;
             }
         }
         private string AddressImageDBPath
         {
             get
             {
-                return owner.Device.BackupDiretoryInfo.ContactImageDBFullPath;
+                return owner.Device.BackupDirectoryInfo.ContactImageDBFullPath;
             }
         }
         private string AccountDBPath
         {
             get
             {
-                return owner.Device.BackupDiretoryInfo.ContactAccountDBFullPath;
+                return owner.Device.BackupDirectoryInfo.ContactAccountDBFullPath;
             }
         }
 
@@ -438,7 +439,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                         }
                         break;
                 }
-                account.CanAdd = account.Type == AccountType.Phone.ToString() ? true : false;
+                account.CanAdd = account.Type == GetAccountType(AccountType.Phone) ? true : false;
                 account.UUID = AccountIdentifier;
                 return account;
             }
@@ -519,7 +520,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
             private AccountType CutIdentifierStr5x(string identifier, out string email)
             {
                 AccountType accountType = AccountType.Other;
-                if (identifier.StartsWith("http://") || identifier.StartsWith("https://"))
+                if ((identifier.StartsWith("http://") || identifier.StartsWith("https://")) && identifier.Contains("@"))
                 {
                     int index = identifier.IndexOf("@");
                     string icloudStr = identifier.Substring(0, index);
@@ -635,7 +636,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                                     break;
                                 case PropertyKind.RelatedName:
                                     item.Record.Key = string.Format("{0}/{1}/{2}", (int)PropertyKind.RelatedName, contact.Id, identifier);
-                                    contact.RelatedContacts.Add(item);
+                                    contact.RelatedNames.Add(item);
                                     break;
                                 case PropertyKind.RingTone:
                                     if (!string.IsNullOrEmpty(item.Value))
@@ -657,7 +658,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                 string label = DataRowHelper.SafeGetStr(row, "label");
                 string value = DataRowHelper.SafeGetStr(row, "value");
                 string sLabel = SetLabel(label);
-                Contact.NormalProperty item = new Contact.NormalProperty(sLabel, value);
+                Contact.NormalProperty item = new Contact.NormalProperty(0, sLabel, value);
                 item.Id = DataRowHelper.SafeGetInt(row, "UID");
                 return item;
             }
@@ -724,6 +725,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                             switch (kind)
                             {
                                 case PropertyKind.StreetAddress:
+                                    {
                                     string sLabel = SetLabel(label);
                                     Contact.AddressProperty item = new Contact.AddressProperty(sLabel);
                                     item.Id = UID;
@@ -746,10 +748,11 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                                             else if (subLabel == SubPropertyKind.State.ToString())
                                                 item.Province = subValue;
                                             else if (subLabel == SubPropertyKind.CountryCode.ToString())
-                                                item.ExtendedData = subValue;
+                                                item.CountryCode = subValue;
                                         }
                                     contact.Addresses.Add(item);
                                     break;
+                                    }
                                 case PropertyKind.IM:
                                     {
                                         string slabel = SetLabel(label);
@@ -788,10 +791,10 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                                                     item.ServiceProvider = subValue;
                                                 else if (subLabel == SubPropertyKind.url.ToString())
                                                     item.Value = subValue;
-                                                else if (subLabel == SubPropertyKind.username.ToString())
-                                                    item.Name = subValue;
+                                                else if (subLabel == SubPropertyKind.username.ToString() && string.IsNullOrEmpty(item.Value))
+                                                    item.Value = subValue;
                                             }
-                                        contact.SocialMedias.Add(item);
+                                        contact.SocialProfiles.Add(item);
                                         break;
                                     }
                                 default:

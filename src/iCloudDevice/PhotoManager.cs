@@ -5,6 +5,7 @@ using ZALRELIN.Device.Base.Photos;
 using ZALRELIN.Device.Base.IO;
 using System.IO;
 using ZALRELIN.Common;
+using ZALRELIN.Conversion;
 using System.Security.Cryptography;
 using ML = WUL.Localization.ML;
 using System.Threading;
@@ -345,6 +346,9 @@ namespace ZALRELIN.Device.iCloudBackup
 
                                     string filename;
                                     string dest = this.Device.BackupDirectoryInfo.GetPhotoPath(photoInfo.path , out filename);
+                                    string movie = this.Device.BackupDirectoryInfo.GetPhotoPath(Path.ChangeExtension(photoInfo.path, ".MOV"), out filename);
+                                    if (photoInfo.mediaType != MediaType.Video && File.Exists(movie)) { photoInfo.LivePhotoPath = movie; photoInfo.state |= IOSPhotoStates.IsMovieFile; }
+                                    photoInfo.path = dest;
 
                                     Photo item_old = null;
                                     if (all_old_photos_folder == null || !all_old_photos_folder.TryGetValue(photoInfo.uid, out item_old) || (item_old.Attributes & MediaAttributes.ItemAdded) != MediaAttributes.ItemAdded)
@@ -353,7 +357,7 @@ namespace ZALRELIN.Device.iCloudBackup
                                         Photo photo;
                                         if (photoInfo.mediaType == MediaType.Photo) { photo = new Photo(folder, photoInfo); }
                                         else if (photoInfo.mediaType == MediaType.CamPhoto) { photo = new CamPhoto(folder, photoInfo); }
-                                        else { photo = null; }
+                                        else { photo = new Photo(folder, photoInfo); if (folder.Category == MediaFolderCategory.Camera) CameraList.Add(photoInfo); }
                                         if (photo != null)
                                         {
                                             photo.Path = dest;

@@ -7,6 +7,7 @@ using WUL.Localization;
 using ZALRELIN.Device.Base;
 using ZALRELIN.Media;
 using ZALRELIN.Serialization;
+using ZALRELIN.Conversion;
 using System.Collections.Generic;
 
 namespace ZALRELIN.Device.iCloudBackup
@@ -89,7 +90,7 @@ namespace ZALRELIN.Device.iCloudBackup
 						rr.MimeType = MimeTypes.MimeTypeByExtension(rr.Extension);
 
 						rr.Duration = recording.Duration;
-						rr.MediaType = ZALRELIN.Media.MediaType.Audio;
+						rr.MediaType = MediaType.Audio;
 						rr.Category = MediaCategoryType.Recording;
 
 						rr.Artist = device.DeviceInfo.DisplayName;
@@ -155,7 +156,7 @@ namespace ZALRELIN.Device.iCloudBackup
 							}
 						}
 
-						if (!string.IsNullOrEmpty(rr.Path) && !File.Exists(rr.Path))
+						if (!string.IsNullOrEmpty(rr.Path) && File.Exists(rr.Path))
 						{
 							RecordingMedia vm = new RecordingMedia(this, rr);
 							recordingList.ListAdd(vm);

@@ -160,7 +160,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             if (item != null)
             {
-                if (item.Deleted || owner.Events.Find(item.RowID) == null)
+                if (item.Deleted || owner.Events.Find((int)item.RowID) == null)
                 {
                     BaseCalendarEventRecord record = new BaseCalendarEventRecord();
                     item.Fill(record);

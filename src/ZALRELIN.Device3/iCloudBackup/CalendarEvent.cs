@@ -27,7 +27,6 @@ namespace ZALRELIN.Device.iCloudBackup
             this.owner = owner;
             this.reminders = new CalendarReminderList();
             this.attendees = new CalendarAtteneesList() ;
-            this.Record.Id = new Random(Guid.NewGuid().GetHashCode()).Next();
         }
 
         /// <summary>

@@ -81,11 +81,13 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 System.IO.FileInfo fi = new System.IO.FileInfo(calllogDBPath);
                 this.owner.DBSize = fi.Length;
+                bool ret = LoadExists(calllogDBPath);
 
                 if (MobileResLoadWayHelper.IsInclude(loadWay, MobileResLoadWay.Deleted))
                 {
                     LoadDeleted(calllogDBPath);
                 }
+                return ret;
             }
 
             return false;
@@ -107,7 +109,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             if (item != null)
             {
-                if (item.Deleted || Find(item.RowID) == null)
+                if (item.Deleted || Find((int)item.RowID) == null)
                 {
                     BaseCalllogRecord record = new BaseCalllogRecord();
                     item.Fill(record);

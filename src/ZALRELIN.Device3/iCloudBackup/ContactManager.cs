@@ -1,6 +1,7 @@
 using ZALRELIN.ComponentModel;
 using ZALRELIN.Device.Base;
 using ZALRELIN.Device.IOS;
+using ZALRELIN.Device.iCloudBackup.Contacts;
 
 namespace ZALRELIN.Device.iCloudBackup
 {

@@ -67,7 +67,7 @@ namespace ZALRELIN.Device.iCloudBackup
         public override string GetUniqueID() { return string.Format(Lang.Get(7899), deviceRecordID); }
     }
 
-    class ContactRecord : RecordBase
+    partial class ContactRecord : RecordBase
     {
         [XmlElement("first name")]
         public string firstname;
@@ -426,7 +426,7 @@ namespace ZALRELIN.Device.iCloudBackup
         public SyncSession() { }
     }
 
-    class iCloudDevice : DeviceInfoField, IDevice, IDeviceInfo
+    partial class iCloudDevice : DeviceInfoField, IDevice, IDeviceInfo
     {
         DeviceInfo device;
         private MDeviceBatteryStatus m_BatteryStatus;
@@ -501,7 +501,7 @@ namespace ZALRELIN.Device.iCloudBackup
         public DeviceSyncState SyncState { get { return _SyncState; } private set { _SyncState = value; } }
         public int SyncVersion { get { return m_BackupVersion; } private set { m_BackupVersion = value; } }
         public DeviceOSType OsType { get { return DeviceOSType.ICloud; } set { } }
-        public VersionType Version { get { return VersionType.Win32; } }
+        public VersionType VersionType { get { return VersionType.Win32; } }
         public event SyncCompletedHandler SyncCompleted
         {
             add
@@ -545,7 +545,7 @@ namespace ZALRELIN.Device.iCloudBackup
             }
         }
         public event DeviceStatusChangedHandler StatusChanged { add { } remove { } }
-        public Version OSVersionNumber { get { return new Version(OSVersionCode); } set { OSVersionCode = value.ToString(2); } }
+        public Version OSVersionNumber { get { return new Version(OSVersionCode.ToString()); } set { OSVersionCode = new Version(value.ToString(2)); } }
     }
 
     internal abstract class SyncDoc<T> : SerializingBase<T> where T : class, ICloneable, new()

@@ -1,6 +1,7 @@
 using System;
 using VirtualFS;
 using ZALRELIN.Device.Base;
+using ZALRELIN.Device.IOS;
 
 namespace ZALRELIN.Device.iCloudBackup {
     class StorageSpaceInfos : IStorageSpaceInfos {

@@ -1,3 +1,4 @@
+using ZALRELIN.Device.IOS;
 using ZALRELIN.Device.Base;
 
 namespace ZALRELIN.Device.iCloudBackup

@@ -24,28 +24,23 @@ namespace ZALRELIN.Device.iCloudBackup
             Add(1, "Home", WUL.Localization.ML.GetText("INF_Home", "Home"), PropertyLabelType.Emails);
             Add(2, "Work", WUL.Localization.ML.GetText("INF_Work", "Work"), PropertyLabelType.Emails);
             Add(0, "Other", WUL.Localization.ML.GetText("INF_Other", "Other"), PropertyLabelType.Emails);
-            Add(13, "AssistantPhone", WUL.Localization.ML.GetText("INF_AssistantPhone", "AssistantPhone"), PropertyLabelType.Emails, PropertyLabelKind.Special);
             //Web
             Add(1, "Home", WUL.Localization.ML.GetText("INF_Home", "Home"), PropertyLabelType.Web);
             Add(2, "Work", WUL.Localization.ML.GetText("INF_Work", "Work"), PropertyLabelType.Web);
             Add(9, "Home Page", WUL.Localization.ML.GetText("INF_HomePage", "Home Page"), PropertyLabelType.Web);
             Add(0, "Other", WUL.Localization.ML.GetText("INF_Other", "Other"), PropertyLabelType.Web);
-            Add(13, "AssistantPhone", WUL.Localization.ML.GetText("INF_AssistantPhone", "AssistantPhone"), PropertyLabelType.Web, PropertyLabelKind.Special);
             //日付
             Add(10, "Anniversary", WUL.Localization.ML.GetText("INF_Anniversary", "Anniversary"), PropertyLabelType.Dates);
             Add(11, "Birthday", WUL.Localization.ML.GetText("INF_Birthday", "Birthday"), PropertyLabelType.Dates);
             Add(0, "Other", WUL.Localization.ML.GetText("INF_Other", "Other"), PropertyLabelType.Dates);
-            Add(13, "AssistantPhone", WUL.Localization.ML.GetText("INF_AssistantPhone", "AssistantPhone"), PropertyLabelType.Dates, PropertyLabelKind.Special);
             //住所
             Add(1, "Home", WUL.Localization.ML.GetText("INF_Home", "Home"), PropertyLabelType.Addresses);
             Add(2, "Work", WUL.Localization.ML.GetText("INF_Work", "Work"), PropertyLabelType.Addresses);
             Add(0, "Other", WUL.Localization.ML.GetText("INF_Other", "Other"), PropertyLabelType.Addresses);
-            Add(13, "AssistantPhone", WUL.Localization.ML.GetText("INF_AssistantPhone", "AssistantPhone"), PropertyLabelType.Addresses, PropertyLabelKind.Special);
             //IM
             Add(1, "Home", WUL.Localization.ML.GetText("INF_Home", "Home"), PropertyLabelType.Others);
             Add(2, "Work", WUL.Localization.ML.GetText("INF_Work", "Work"), PropertyLabelType.Others);
             Add(0, "Other", WUL.Localization.ML.GetText("INF_Other", "Other"), PropertyLabelType.Others);
-            Add(13, "AssistantPhone", WUL.Localization.ML.GetText("INF_AssistantPhone", "AssistantPhone"), PropertyLabelType.Others);
             Add(25, "IM", WUL.Localization.ML.GetText("INF_IM", "IM"), PropertyLabelType.Others);
             Add(15, "AIM", WUL.Localization.ML.GetText("INF_AIM", "AIM"), PropertyLabelType.Others);
             Add(16, "MSN", WUL.Localization.ML.GetText("INF_MSN", "MSN Messenger"), PropertyLabelType.Others);

@@ -8,7 +8,7 @@ using ZALRELIN.Device.Base.SMS;
 
 namespace ZALRELIN.Device.iCloudBackup
 {
-    internal static class SMSUtils
+    internal static partial class SMSUtils
     {
         public const string UploadMediaMobileRoot = "/../";
 

@@ -80,6 +80,11 @@ namespace ZALRELIN.Device.iCloudBackup
                     isLockPreset = isHomePreset;
                 }
             }
+            if (!File.Exists(lockFile))
+            {
+                syncState = SyncState.Changed;
+                return true;
+            }
             Wallpaper lockWallpaper = new Wallpaper(this,new MutableFileInfo(lockFile), WallpaperType.Lock);
             lockWallpaper.Title = "Lock Screen";
             lockWallpaper.FileName = "LockBackground.cpbitmap";

@@ -36,7 +36,7 @@ namespace ZALRELIN.Device.iCloudBackup
             }
         }
      
-        public override ZALRELIN.Tasks.FileManager FileManager
+        public override FileManager FileManager
         {
             get { return folder.Owner.Device.FileManager; }
         }

@@ -30,7 +30,7 @@ namespace ZALRELIN.Device.iCloudBackup
             get { return owner; }
         }
 
-        protected override ZALRELIN.Tasks.FileManager FileManager
+        protected override FileManager FileManager
         {
             get { return owner.Device.FileManager; }
         }

@@ -47,7 +47,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 case DataItemAction.ItemAdded:
                 case DataItemAction.ItemRemoved:
                 case DataItemAction.ListAdd:
-                    if (folder.ItemState == Database.DataItemState.Unchanged)
+                    if (folder.ItemState == DataItemState.Unchanged)
                     {
                         folder.SetModified();
                     }

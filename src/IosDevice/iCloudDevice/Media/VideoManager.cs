@@ -1,6 +1,7 @@
 using MobileAsyncTasks;
 using System.Collections.Generic;
 using ZALRELIN.Device.Base;
+using ZALRELIN.Device.Base.Photos;
 
 namespace ZALRELIN.Device.iCloudBackup
 {
@@ -26,6 +27,13 @@ namespace ZALRELIN.Device.iCloudBackup
         protected override bool OnLoad(AsyncTask task, object userState)
         {
             folders.ListClear();
+            task.ExecuteTask(device.PhotoManager.GetLoadTask(null, null));
+            foreach (IOSPhotoRecord record in device.PhotoManager.CameraVideos)
+            {
+                Video video = new Video(folders.CameraFolder, record.id, record.path, record.filename, MediaCategoryType.CameraVideo);
+                video.Title = record.title;
+                folders.CameraFolder.Items.ListAdd(video);
+            }
           
           
             return true;
@@ -84,7 +92,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             get
             {
-                return Conversion.EPEncodeParams.Build(device.DeviceInfo.ScreenSize, MediaType.Video, Database.MobilePlatformID.All);
+                return Conversion.EPEncodeParams.Build(device.DeviceInfo.ScreenSize, MediaType.Video, MobilePlatformID.All);
             }
         }
 

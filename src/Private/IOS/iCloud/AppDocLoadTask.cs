@@ -49,7 +49,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             owner.Apps.SyncState = SyncState.Synchronising;
             bool result = false;
-            result = ParseBackup();
+            try { result = ParseBackup(); } catch (Exception) { owner.Apps.SyncState = SyncState.SyncFailed; throw; }
             if (result)
             {
                 owner.Apps.SyncState = SyncState.IsSynced;

@@ -14,7 +14,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public IAppDocumentFile AddFile(string fileName)
         {
-            var file = new AppDocumentFile(owner, fileName);
+            var file = new AppDocumentFile(owner, fileName, fileName);
             Add(file);
             return file;
         }

@@ -1,3 +1,5 @@
+using ZALRELIN.Conversion;
+
 namespace ZALRELIN.Device.iCloudBackup
 {
     class AppDocumentManager : IAppDocumentManager

@@ -122,6 +122,7 @@ namespace ZALRELIN.Device.iCloudBackup
             else
             {
                 Loger.Error("<iCloud_AppList> plist not find:" + owner.Device.BackupDirectoryInfo.ApplistPlistFullPath);
+                syncState = SyncState.SyncFailed;
             }
 
             return syncState == SyncState.IsSynced;

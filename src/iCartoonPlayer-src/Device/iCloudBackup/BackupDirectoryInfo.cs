@@ -4,14 +4,13 @@ using DORLAVIO;
 using ZALRELIN.PhoneDevice.IOS.Backup;
 using ZALRELIN.Device.IOS.Protocols;
 using UnixPath = System.IO.UnixPath;
-using EncodingType = DORLAVIO.DeviceFileExtend.EncodingType;
 using ZALRELIN.Serialization;
 using ZALRELIN.Picture;
 using ZALRELIN.Common;
 
 namespace ZALRELIN.Device.iCloudBackup
 {
-    internal abstract class BackupDirectoryInfo : MutableDirectoryInfo, IBackupFileInfo
+    internal abstract class BackupDirectoryInfo : IOS.BackupFileInfo, IBackupFileInfo
     {
 		private object syncRoot = new object();
 
@@ -344,7 +343,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             get
             {
-                return -1;
+                return base.Length;
             }
         }
 

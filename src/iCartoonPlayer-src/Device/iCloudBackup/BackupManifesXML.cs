@@ -282,6 +282,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public bool UpdateItems(IEnumerable<MBFileRecord> records)
         {
+            Load();
             modified = true;
             foreach (var record in records)
             {

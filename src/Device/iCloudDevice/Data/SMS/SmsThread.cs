@@ -382,10 +382,9 @@ namespace ZALRELIN.Device.iCloudBackup
 
         #region IRWIntIdKeyDataItem 成员
 
-        [System.Runtime.CompilerServices.SpecialName]
-        void IRWIntIdKeyDataItem.set_Id(int value)
+        int IRWIntIdKeyDataItem.Id
         {
-            base.Id = value;
+            set { base.Id = value; }
         }
 
         #endregion

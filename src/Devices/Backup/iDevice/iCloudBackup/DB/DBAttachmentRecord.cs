@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace ZALRELIN.Device.iCloudBackup
 {
-    class DBAttachmentRecord
+    partial class DBAttachmentRecord
     {
         [Obfuscation]
         public int id;

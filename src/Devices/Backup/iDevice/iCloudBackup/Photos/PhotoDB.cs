@@ -10,10 +10,13 @@ using ZALRELIN.Common;
 using ZALRELIN.Common.IO;
 using ZALRELIN.Common.Data;
 using WUL;
+using ZALRELIN.Device.iCloudBackup;
 
-namespace ZALRELIN.Device.iCloudBackup.Photos
+namespace ZALRELIN.Device.Base.Photos
 {
-    class PhotoDB : IPhotoDB, IDisposable
+    using Localization = WUL.Localization;
+
+    class PhotoDB5 : IPhotoDB, IDisposable
     {
         #region PrimaryKey record
         private class PrimaryKey
@@ -49,7 +52,7 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
             [Obfuscation]
             public object keyphotouid;
 
-            public void Fill(PhotoFolder.FolderRecord record)
+            public void Fill(IOSPhotoFolderRecord record)
             {
                 record.id = this.id;
                 record.uid = ValueToGuid(this.uid);
@@ -83,7 +86,7 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
                 }
             }
 
-            public void Fill(FavoriteFolder.FolderRecord record)
+            public void Fill(IOSFavoriteFolderRecord record)
             {
                 record.id = this.id;
                 record.uid = ValueToGuid(this.uid);
@@ -157,7 +160,7 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
             [Obfuscation]
             public double duration;
 
-            public void Fill(Photo.PhotoRecord record)
+            public void Fill(IOSPhotoRecord record)
             {
                 record.id = this.id;
                 record.uid = ValueToGuid(this.uid);
@@ -200,9 +203,9 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
                 record.StoreMedium = StoreMedium.iOS;
             }
 
-            public void Fill(FavoriteItem.ItemRecord record)
+            public void Fill(IOSFavoriteItemRecord record)
             {
-                record.id = Guid.NewGuid();
+                record.id = Guid.NewGuid().ToString();
                 record.mediaId = ValueToGuid(this.uid);
                 switch (this.assetype)
                 {
@@ -241,14 +244,14 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
         #endregion
 
         #region private method
-        public PhotoDB(Version version, string dbPath)
+        public PhotoDB5(string dbPath, Version version)
         {
             this.version = version;
             this.dbPath = dbPath;
             connection = new SqliteHelper(dbPath, SQLiteDateFormats.Ticks, DateTimeKind.Unspecified);
         }
 
-        ~PhotoDB()
+        ~PhotoDB5()
         {
             Dispose(false);
         }
@@ -321,18 +324,18 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
             return connection.ExecuteIntScalar(selectPhotoCountSql);
         }
 
-        public IList<PhotoFolder.FolderRecord> GetAlbums()
+        public IList<IOSPhotoFolderRecord> GetAlbums()
         {
-            List<PhotoFolder.FolderRecord> albums = new List<PhotoFolder.FolderRecord>();
+            List<IOSPhotoFolderRecord> albums = new List<IOSPhotoFolderRecord>();
             // get camera roll.
-            PhotoFolder.FolderRecord camera = null;
+            IOSPhotoFolderRecord camera = null;
             // get photo lib
-            PhotoFolder.FolderRecord lib = null;
+            IOSPhotoFolderRecord lib = null;
 
             IList<AlbumInfo> items = QueryAlbums();
             foreach (AlbumInfo info in items)
             {
-                PhotoFolder.FolderRecord record = new PhotoFolder.FolderRecord();
+                IOSPhotoFolderRecord record = new IOSPhotoFolderRecord();
                 info.Fill(record);
                 if (record.albumType == AlbumType.Real)
                 {
@@ -356,7 +359,7 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
 
             if (lib == null)
             {
-                lib = new PhotoFolder.FolderRecord(PHOTOLIB_ID, this.LIBALBUM_GUID, Localization.ML.GetText("INF_PhotoLibrary", "Photo Library"), MediaFolderCategory.User, AlbumType.Real);
+                lib = new IOSPhotoFolderRecord(PHOTOLIB_ID, this.LIBALBUM_GUID.ToString(), Localization.ML.GetText("INF_PhotoLibrary", "Photo Library"), MediaFolderCategory.User, AlbumType.Real);
                 //insert in first
                 albums.Insert(0, lib);
             }
@@ -364,13 +367,13 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
             return albums;
         }
 
-        public IList<FavoriteFolder.FolderRecord> GetFavoriteAlbums()
+        public IList<IOSFavoriteFolderRecord> GetFavoriteAlbums()
         {
-            List<FavoriteFolder.FolderRecord> albums = new List<FavoriteFolder.FolderRecord>();
+            List<IOSFavoriteFolderRecord> albums = new List<IOSFavoriteFolderRecord>();
             IList<AlbumInfo> items = QueryAlbums();
             foreach (AlbumInfo info in items)
             {
-                FavoriteFolder.FolderRecord record = new FavoriteFolder.FolderRecord();
+                IOSFavoriteFolderRecord record = new IOSFavoriteFolderRecord();
                 info.Fill(record);
                 if (record.albumType == AlbumType.Virtual)
                 {
@@ -380,33 +383,33 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
             return albums;
         }
 
-        public IList<Photo.PhotoRecord> GetPhotos(PhotoFolder folder)
+        public IList<IOSPhotoRecord> GetPhotos(PhotoFolder folder)
         {
-            List<Photo.PhotoRecord> photos = new List<Photo.PhotoRecord>();
+            List<IOSPhotoRecord> photos = new List<IOSPhotoRecord>();
             IList<PhotoInfo> items = QueryPhotos(folder);
             foreach (PhotoInfo info in items)
             {
-                Photo.PhotoRecord record = new Photo.PhotoRecord();
+                IOSPhotoRecord record = new IOSPhotoRecord();
                 info.Fill(record);
                 photos.Add(record);
             }
             return photos;
         }
 
-        public IList<FavoriteItem.ItemRecord> GetPhotos(FavoriteFolder folder)
+        public IList<IOSFavoriteItemRecord> GetPhotos(FavoriteFolder folder)
         {
-            List<FavoriteItem.ItemRecord> photos = new List<FavoriteItem.ItemRecord>();
+            List<IOSFavoriteItemRecord> photos = new List<IOSFavoriteItemRecord>();
             IList<PhotoInfo> items = QueryPhotos(folder);
             foreach (PhotoInfo info in items)
             {
-                FavoriteItem.ItemRecord record = new FavoriteItem.ItemRecord();
+                IOSFavoriteItemRecord record = new IOSFavoriteItemRecord();
                 info.Fill(record);
                 photos.Add(record);
             }
             return photos;
         }
 
-        public Photo.PhotoRecord GetPhoto(Guid uid)
+        public IOSPhotoRecord GetPhoto(Guid uid)
         {
             object id;
             if (version.Major >= 8)
@@ -421,7 +424,7 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
                              new SQLiteParameter("@id", id));
             if (items != null && items.Count > 0)
             {
-                Photo.PhotoRecord record = new Photo.PhotoRecord();
+                IOSPhotoRecord record = new IOSPhotoRecord();
                 items[0].Fill(record);
                 return record;
             }
@@ -450,7 +453,7 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
 
                 case MediaFolderCategory.Virtual:
                     return connection.ExecuteDataList<PhotoInfo>(selectAlbumPhotosSql,
-                        new SQLiteParameter("@savedassettype", DbType.AnsiString));
+                        new SQLiteParameter("@savedassettype", (int)AssetType.None));
             }
             return QueryPhotos(folder.IntId);
         }
@@ -474,23 +477,23 @@ namespace ZALRELIN.Device.iCloudBackup.Photos
             return connection.ExecuteDataList<PrimaryKey>(selectPrimaryKeySql);
         }
 
-        private static Guid ValueToGuid(object value)
+        private static string ValueToGuid(object value)
         {
             if (value is byte[])
             {
-                return GuidHelper.Parse((byte[])value);
+                return GuidHelper.Parse((byte[])value).ToString();
             }
             else if (value is string)
             {
-                return new Guid((string)value);
+                return new Guid((string)value).ToString();
             }
             else if (value is Guid)
             {
-                return (Guid)value;
+                return ((Guid)value).ToString();
             }
             else
             {
-                return Guid.Empty;
+                return Guid.Empty.ToString();
             }
         }
         #endregion

@@ -12,6 +12,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             this.owner = owner;
             Record.id = new Random(Guid.NewGuid().GetHashCode()).Next();
+            attachments = new NoteAttachmentList(this);
         }
 
         internal NoteItem(NoteFolder owner, NoteEntityRecord record)

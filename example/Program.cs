@@ -1,0 +1,173 @@
+using System;
+using System.IO;
+using ZALRELIN.Device;
+using ZALRELIN.Device.Base;
+using ZALRELIN.Device.iCloudBackup;
+
+namespace Example
+{
+    /// <summary>
+    /// example &lt;packageFolder&gt; [domain path]: opens a downloaded backup package and prints what it holds.
+    /// </summary>
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            if (args.Length != 1 && args.Length != 3)
+            {
+                Console.Error.WriteLine("usage: example <packageFolder> [domain path]");
+                return 2;
+            }
+            var manager = new iCloudDataManager();
+            DownloadRecord package = manager.Add(args[0]);
+            if (package == null)
+            {
+                Console.Error.WriteLine("No backup package (DownloadRecord.xml) in " + args[0]);
+                return 1;
+            }
+            iCloudDevice device = manager.Open(package);
+
+            Run(device.DeviceInfo.GetLoadTask(null, null));
+            DeviceInfo info = device.DeviceInfo;
+            Console.WriteLine("Device: {0} ({1}), iOS {2}, serial {3}", info.DisplayName, info.Model, info.OSVersion, info.SerialNumber);
+
+            Run(device.StorageInfos.Load(null, null));
+            IStorageSpaceInfo memory = device.StorageInfos.Memory;
+            Console.WriteLine("Storage: {0} at {1}: used {2} of {3} bytes", memory.Name, memory.RootPath, memory.Used, memory.Total);
+
+            if (args.Length == 3)
+            {
+                string path = device.BackupDirectoryInfo.GetBackupFilePath(args[1], args[2]);
+                Console.WriteLine(File.Exists(path)
+                    ? string.Format("File {0} {1}: {2} ({3} bytes)", args[1], args[2], path, new FileInfo(path).Length)
+                    : string.Format("File {0} {1}: not in the backup", args[1], args[2]));
+            }
+
+            // Each family prints its data below, a few lines each:
+
+            if (Run(device.ContactManager.Load(null, null)))
+            {
+                foreach (Contact contact in device.ContactManager.Contacts)
+                {
+                    Console.WriteLine("Contact {0} (account {1})", contact.FullName, contact.AccountName);
+                    foreach (Contact.NormalProperty number in contact.PhoneNumbers)
+                    {
+                        Console.WriteLine("  phone {0}", number.Value);
+                    }
+                    foreach (Contact.NormalProperty email in contact.Emails)
+                    {
+                        Console.WriteLine("  e-mail {0}", email.Value);
+                    }
+                    foreach (Contact.GroupProperty group in contact.Groups)
+                    {
+                        Console.WriteLine("  group {0}", group.Name);
+                    }
+                }
+            }
+
+            if (Run(device.CalendarManager.Load(null, null)))
+            {
+                foreach (Calendar calendar in device.CalendarManager.Calendars)
+                {
+                    Console.WriteLine("Calendar {0}", calendar.Title);
+                }
+                foreach (CalendarEvent calendarEvent in device.CalendarManager.Events)
+                {
+                    Console.Write("Event {0} - {1}: {2}", calendarEvent.StartTime, calendarEvent.EndTime, calendarEvent.Title);
+                    foreach (CalendarReminderItem alarm in (CalendarReminderList)calendarEvent.Reminders)
+                    {
+                        Console.Write(", alarm {0} min before", alarm.Minutes);
+                    }
+                    Console.WriteLine();
+                }
+            }
+
+            AlarmClockList alarms = (AlarmClockList)device.AlarmClockManager.Alarms;
+            if (Run(alarms.Load(null, null)))
+            {
+                foreach (AlarmClock alarm in alarms)
+                {
+                    Console.WriteLine("Alarm {0:00}:{1:00} {2} (repeats: {3}, snooze: {4})", alarm.Hour, alarm.Minutes, alarm.Label, alarm.Repeat, alarm.Snooze);
+                }
+            }
+
+            if (Run(device.CallLogManager.CallLog.Load(null, null)))
+            {
+                foreach (ICallItem call in device.CallLogManager.CallLog)
+                {
+                    Console.WriteLine("Call {0} {1} {2} {3} ({4}), {5}", call.Time, call.CallType, call.ExtCallType, call.Number, call.Name, call.Duration);
+                }
+            }
+
+            VoicemailList voicemails = device.VoicemailManager.Voicemails;
+            if (Run(voicemails.Load(null, null)))
+            {
+                foreach (Voicemail voicemail in voicemails)
+                {
+                    Console.WriteLine("Voicemail {0} {1} {2} s, {3}", voicemail.AddedTime, voicemail.Number, voicemail.Duration, voicemail.State);
+                }
+                string file = Path.Combine(Path.GetTempPath(), "voicemail.amr");
+                if (voicemails.Count > 0 && Run(voicemails[0].Get(new FileProvider(file), null, null)))
+                {
+                    Console.WriteLine("  exported to " + file);
+                }
+            }
+
+            if (Run(device.RecordingManager.Load(null, null)))
+            {
+                foreach (RecordingMedia memo in device.RecordingManager.Voicememos)
+                {
+                    Console.WriteLine("Voice memo {0} {1} s: {2}", memo.AddedTime, memo.Duration, memo.Title);
+                }
+                string file = Path.Combine(Path.GetTempPath(), "voicememo.m4a");
+                if (device.RecordingManager.Voicememos.Count > 0 && Run(device.RecordingManager.Voicememos[0].Get(new FileProvider(file), null, null)))
+                {
+                    Console.WriteLine("  exported to " + file);
+                }
+            }
+
+            AppListItemList apps = (AppListItemList)device.AppListManager.AppList;
+            if (Run(apps.Load(null, null)))
+            {
+                foreach (AppListItem app in apps)
+                {
+                    Console.WriteLine("App {0}", app.Id);
+                }
+            }
+
+            var wallpapers = new WallpaperSettingManager(device);
+            if (Run(wallpapers.Load(null, null)))
+            {
+                foreach (Wallpaper wallpaper in (WallpaperList)wallpapers.Items)
+                {
+                    Console.WriteLine("Wallpaper {0} ({1}): {2}", wallpaper.Title, wallpaper.Kind, wallpaper.Path);
+                }
+                string file = Path.Combine(Path.GetTempPath(), "wallpaper.cpbitmap");
+                if (((WallpaperList)wallpapers.Items).Count > 0 && Run(((WallpaperList)wallpapers.Items)[0].Get(new FileProvider(file), null, null)))
+                {
+                    Console.WriteLine("  exported to " + file);
+                }
+            }
+
+            return 0;
+        }
+
+        /// <summary>
+        /// Runs a task in this thread (or waits for it) and prints its error.
+        /// </summary>
+        static bool Run(IAsyncTask task)
+        {
+            var asyncTask = task as AsyncTask;
+            if (asyncTask != null)
+            {
+                asyncTask.Start(ExpectTaskState.Synchronize);
+            }
+            bool ok = task.WaitTaskDone();
+            if (!ok)
+            {
+                Console.Error.WriteLine("Failed: " + task.ErrorText);
+            }
+            return ok;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace WUL.Localization
+{
+    /// <summary>
+    /// The localised texts; this library carries no translations, so every key gives its default text.
+    /// </summary>
+    public static class ML
+    {
+        public static string GetText(string key, string defaultText)
+        {
+            return defaultText;
+        }
+    }
+}

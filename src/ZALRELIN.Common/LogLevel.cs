@@ -1,0 +1,9 @@
+namespace ZALRELIN.Common
+{
+    public enum LogLevel
+    {
+        Debug,
+        Error,
+        ERROR = Error
+    }
+}

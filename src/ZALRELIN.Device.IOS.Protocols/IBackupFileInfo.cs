@@ -1,0 +1,9 @@
+namespace ZALRELIN.Device.IOS.Protocols
+{
+    public interface IBackupFileInfo
+    {
+        string FilePath { get; }
+        bool IsEncryption { get; }
+        IMobileDevice Device { get; }
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+
+namespace ZALRELIN.Device.iCloudBackup
+{
+    /// <summary>
+    /// DownloadRecord.xml of a downloaded backup package: what was downloaded, of which device.
+    /// </summary>
+    public class DownloadRecord
+    {
+        public const string FileName = "DownloadRecord.xml";
+
+        public DownloadRecord()
+        {
+        }
+
+        public string AppleID { get; set; }
+        public string UDID { get; set; }
+        public string DeviceName { get; set; }
+        public string DeviceType { get; set; }
+        public string OsVersion { get; set; }
+        public string PackagePath { get; set; }
+        public long PackageSize { get; set; }
+        public int DownloadState { get; set; }
+        public string DownloadTypeList { get; set; }
+        public bool Composited { get; set; }
+        public string BackupTime { get; set; }
+
+        [XmlIgnore]
+        public string BackupedTime
+        {
+            get { return BackupTime; }
+            set { BackupTime = value; }
+        }
+
+        /// <summary>
+        /// The record of a package folder; null when the folder holds none. A record written for another folder
+        /// gives an empty record.
+        /// </summary>
+        public static DownloadRecord Load(string packagePath)
+        {
+            string recordFile = Path.Combine(packagePath, FileName);
+            if (!File.Exists(recordFile))
+            {
+                return null;
+            }
+            using (FileStream stream = new FileStream(recordFile, FileMode.Open, FileAccess.Read))
+            {
+                if (stream.Length == 0)
+                {
+                    return new DownloadRecord();
+                }
+                XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+                using (XmlReader reader = XmlReader.Create(stream, settings))
+                {
+                    var record = (DownloadRecord)new XmlSerializer(typeof(DownloadRecord)).Deserialize(reader);
+                    return string.Equals(record.PackagePath, packagePath) ? record : new DownloadRecord();
+                }
+            }
+        }
+
+        public void Save()
+        {
+            using (FileStream stream = new FileStream(Path.Combine(PackagePath, FileName), FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+            {
+                new XmlSerializer(typeof(DownloadRecord)).Serialize(stream, this);
+            }
+        }
+    }
+}

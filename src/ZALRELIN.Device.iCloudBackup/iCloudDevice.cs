@@ -1,0 +1,78 @@
+using System;
+using ZALRELIN.Device.IOS.Protocols;
+
+namespace ZALRELIN.Device.iCloudBackup
+{
+    /// <summary>
+    /// One downloaded backup package opened as a device. The managers reach each other through it.
+    /// </summary>
+    partial class iCloudDevice : IMobileDevice
+    {
+        private BackupDirectoryInfo backupDirectoryInfo;
+        private Version version;
+        private FileManager fileManager;
+        private StorageSpaceInfos storageInfos;
+
+        public iCloudDevice(string packagePath, Version version)
+        {
+            this.version = version;
+            this.backupDirectoryInfo = new PackageDirectoryInfo(this, packagePath);
+            this.device = new DeviceInfo(this, version);
+            Model = string.Empty;
+            Manufacturer = Lang.Get(8331);
+            OSVersion = version.ToString();
+        }
+
+        public BackupDirectoryInfo BackupDirectoryInfo { get { return backupDirectoryInfo; } }
+
+        /// <summary>
+        /// The iOS version of the backup.
+        /// </summary>
+        public Version Version { get { return version; } }
+
+        public DeviceInfo DeviceInfo { get { return device; } }
+
+        public FileManager FileManager { get { return fileManager ?? (fileManager = new FileManager(this)); } }
+
+        public StorageSpaceInfos StorageInfos { get { return storageInfos ?? (storageInfos = new StorageSpaceInfos(this)); } }
+
+        // Managers of the families, created on first use:
+
+        private ContactManager contactManager;
+        public ContactManager ContactManager { get { return contactManager ?? (contactManager = new ContactManager(this)); } }
+
+        private SMSManager smsManager;
+        public SMSManager SMSManager { get { return smsManager ?? (smsManager = new SMSManager(this)); } }
+
+        private CallLogManager callLogManager;
+        public CallLogManager CallLogManager { get { return callLogManager ?? (callLogManager = new CallLogManager(this)); } }
+
+        private VoicemailManager voicemailManager;
+        public VoicemailManager VoicemailManager { get { return voicemailManager ?? (voicemailManager = new VoicemailManager(this)); } }
+
+        private RecordingManager recordingManager;
+        public RecordingManager RecordingManager { get { return recordingManager ?? (recordingManager = new RecordingManager(this)); } }
+
+        private CalendarManager calendarManager;
+        public CalendarManager CalendarManager { get { return calendarManager ?? (calendarManager = new CalendarManager(this)); } }
+
+        private AlarmClockManager alarmClockManager;
+        public AlarmClockManager AlarmClockManager { get { return alarmClockManager ?? (alarmClockManager = new AlarmClockManager(this)); } }
+
+        private AppListManager appListManager;
+        public AppListManager AppListManager { get { return appListManager ?? (appListManager = new AppListManager(this)); } }
+
+        private class PackageDirectoryInfo : BackupDirectoryInfo
+        {
+            private iCloudDevice device;
+
+            public PackageDirectoryInfo(iCloudDevice device, string packagePath)
+                : base(packagePath)
+            {
+                this.device = device;
+            }
+
+            public override IMobileDevice Device { get { return device; } }
+        }
+    }
+}

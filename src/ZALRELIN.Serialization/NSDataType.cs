@@ -1,0 +1,10 @@
+namespace ZALRELIN.Serialization
+{
+    public enum NSDataType
+    {
+        Unknown,
+        NSArrayType,
+        NSDictionaryType,
+        Dictionary = NSDictionaryType
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZALRELIN.Serialization
+{
+    public enum NSPropertyListFormat
+    {
+        Binary
+    }
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Xunit;
+using ZALRELIN.Device.Base;
+
+namespace ZALRELIN.Device.iCloudBackup.Tests
+{
+    public class AppTests
+    {
+        private static bool Run(IAsyncTask task)
+        {
+            ((AsyncTask)task).Start(ExpectTaskState.Synchronize);
+            return task.WaitTaskDone();
+        }
+
+        private static string Plist(string body)
+        {
+            return "<plist version=\"1.0\"><dict>" + body + "</dict></plist>";
+        }
+
+        [Fact]
+        public void ListsThirdPartyAppsOfDockPagesAndFolders()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddPlist("HomeDomain", "Library/SpringBoard/IconState.plist", Plist(
+                    "<key>buttonBar</key><array><string>com.apple.mobilephone</string><string>com.example.dock</string></array>" +
+                    "<key>iconLists</key><array><array><string>com.example.page</string><string>com.apple.camera</string>" +
+                    "<dict><key>displayName</key><string>Games</string><key>iconLists</key><array><array><string>com.example.folder</string>" +
+                    "<string>com.example.page</string></array></array></dict></array></array>"));
+                var apps = (AppListItemList)fx.Open().AppListManager.AppList;
+
+                Assert.True(Run(apps.Load(null, null)));
+                Assert.Equal(new[] { "com.example.dock", "com.example.page", "com.example.folder" }, apps.Select(a => a.Id).ToArray());
+                Assert.Equal(SyncState.IsSynced, apps.SyncState);
+            }
+        }
+
+        [Fact]
+        public void ShowsHomeAndLockWallpapersWithPresetsFlagged()
+        {
+            using (var fx = new BackupFixture())
+            {
+                byte[] preset = Encoding.ASCII.GetBytes("preset picture");
+                fx.AddFile("HomeDomain", "Library/SpringBoard/LockBackground.cpbitmap", preset);
+                fx.AddFile("HomeDomain", "Library/SpringBoard/HomeBackground.cpbitmap", Encoding.ASCII.GetBytes("own picture"));
+                WallpaperBlacklist.PresetMD5s.Add(string.Concat(MD5.Create().ComputeHash(preset).Select(b => b.ToString("x2"))));
+                var manager = new WallpaperSettingManager(fx.Open());
+
+                Assert.True(Run(manager.Load(null, null)));
+                Assert.Equal(new[] { "Lock LockBackground.cpbitmap System 14", "Home HomeBackground.cpbitmap User 11" },
+                    ((WallpaperList)manager.Items).Select(w => w.Type + " " + w.FileName + " " + w.Kind + " " + new System.IO.FileInfo(w.Path).Length).ToArray());
+            }
+        }
+
+        [Fact]
+        public void HomeScreenSharesTheLockWallpaperWhenItHasNoneOfItsOwn()
+        {
+            using (var fx = new BackupFixture())
+            {
+                string lockFile = fx.AddFile("HomeDomain", "Library/SpringBoard/LockBackground.cpbitmap", new byte[4]);
+                var manager = new WallpaperSettingManager(fx.Open());
+
+                Assert.True(Run(manager.Load(null, null)));
+                Assert.Equal(new[] { lockFile, lockFile }, ((WallpaperList)manager.Items).Select(w => w.Path).ToArray());
+            }
+        }
+
+        [Fact]
+        public void BackupWithoutThemHasNoAppsAndNoWallpapers()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddFile("HomeDomain", "Library/a.txt", new byte[1]);
+                var device = fx.Open();
+                var apps = (AppListItemList)device.AppListManager.AppList;
+                var wallpapers = new WallpaperSettingManager(device);
+
+                Assert.False(Run(apps.Load(null, null)));
+                Assert.Equal(SyncState.SyncFailed, apps.SyncState);
+                Assert.True(Run(wallpapers.Load(null, null)));
+                Assert.Empty((WallpaperList)wallpapers.Items);
+            }
+        }
+    }
+}

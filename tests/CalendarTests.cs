@@ -1,0 +1,68 @@
+using System.Linq;
+using Xunit;
+using ZALRELIN.Device.Base;
+
+namespace ZALRELIN.Device.iCloudBackup.Tests
+{
+    public class CalendarTests
+    {
+        private const string Schema =
+            "CREATE TABLE Store (ROWID INTEGER PRIMARY KEY, name TEXT);" +
+            "CREATE TABLE Calendar (ROWID INTEGER PRIMARY KEY, title TEXT, external_id TEXT, store_id INTEGER);" +
+            "CREATE TABLE CalendarItem (ROWID INTEGER PRIMARY KEY, summary TEXT, description TEXT, start_date REAL, end_date REAL, calendar_id INTEGER," +
+            " entity_type INTEGER, priority INTEGER, due_date REAL, completion_date REAL, creation_date REAL, last_modified REAL);" +
+            "CREATE TABLE Alarm (ROWID INTEGER PRIMARY KEY, trigger_interval INTEGER, calendaritem_owner_id INTEGER);" +
+            "INSERT INTO Store VALUES (1, 'Default'), (2, 'Subscribed Calendars');" +
+            "INSERT INTO Calendar VALUES (1, 'Home', 'h', 1), (2, 'Holidays', '__HolidayCalendar__', 1), (3, 'Sports', 's', 2), (4, NULL, 'n', 1), (5, 'Errands', 'e', 1);";
+
+        [Fact]
+        public void ListsCalendarsAndEventsWithTheirAlarms()
+        {
+            using (var fixture = new BackupFixture())
+            {
+                fixture.AddDb("HomeDomain", "Library/Calendar/Calendar.sqlitedb", Schema +
+                    "INSERT INTO CalendarItem (ROWID, summary, start_date, end_date, calendar_id, entity_type) VALUES" +
+                    " (7, 'Dentist', 600000000, 600003600, 1, 2), (8, 'Lunch', 600100000, 600103600, 1, 2)," +
+                    " (9, 'New Year', 600200000, 600286400, 2, 2), (10, 'Match', 1, 2, 3, 2), (11, 'Buy milk', NULL, NULL, 5, 3);" +
+                    "INSERT INTO Alarm VALUES (1, -900, 7), (2, -3600, 7);");
+                CalendarManager manager = fixture.Open().CalendarManager;
+
+                Assert.True(manager.Load(null, null).WaitTaskDone());
+
+                Assert.Equal(new[] { "Home", "Errands" }, manager.Calendars.Select(c => c.Title));
+                Assert.Equal(new[] { "Dentist", "Lunch" }, manager.Events.Select(e => e.Title));
+                Assert.Equal(new long[] { 15, 60 }, ((CalendarReminderList)manager.Events.Find(7).Reminders).Select(r => r.Minutes));
+                Assert.Empty((CalendarReminderList)manager.Events.Find(8).Reminders);
+            }
+        }
+
+        [Fact]
+        public void RecoversDeletedEventsWhenAsked()
+        {
+            using (var fixture = new BackupFixture())
+            {
+                fixture.AddDb("HomeDomain", "Library/Calendar/Calendar.sqlitedb", "PRAGMA secure_delete = OFF;" + Schema +
+                    "INSERT INTO CalendarItem (ROWID, summary, description, start_date, end_date, calendar_id, entity_type) VALUES" +
+                    " (7, 'Dentist', 'teeth', 600000000, 600003600, 1, 2), (8, 'Old party', 'cake and music for everyone', 500000000, 500003600, 1, 2);" +
+                    "DELETE FROM CalendarItem WHERE ROWID = 8;");
+                CalendarManager manager = fixture.Open().CalendarManager;
+
+                Assert.True(manager.Load(MobileResLoadWay.AndRecovery, null, null).WaitTaskDone());
+
+                Assert.Equal(new[] { "Dentist", "Old party" }, manager.Events.Select(e => e.Title));
+            }
+        }
+
+        [Fact]
+        public void BackupWithoutCalendarOrRemindersLoadsNothing()
+        {
+            using (var fixture = new BackupFixture())
+            {
+                iCloudDevice device = fixture.Open();
+
+                Assert.False(device.CalendarManager.Load(null, null).WaitTaskDone());
+                Assert.Empty(device.CalendarManager.Calendars);
+            }
+        }
+    }
+}
