@@ -19,7 +19,7 @@ namespace Example
                 return 2;
             }
             var manager = new iCloudDataManager();
-            DownloadRecord package = manager.Add(args[0]);
+            IOSData.iCloudData package = manager.Add(args[0]);
             if (package == null)
             {
                 Console.Error.WriteLine("No backup package (DownloadRecord.xml) in " + args[0]);
@@ -146,6 +146,47 @@ namespace Example
                 if (((WallpaperList)wallpapers.Items).Count > 0 && Run(((WallpaperList)wallpapers.Items)[0].Get(new FileProvider(file), null, null)))
                 {
                     Console.WriteLine("  exported to " + file);
+                }
+            }
+
+            if (Run(device.SMSManager.Threads.Load(null, null)))
+            {
+                foreach (SmsThread thread in device.SMSManager.Threads)
+                {
+                    Console.WriteLine("Conversation {0} ({1} messages)", thread.Name, thread.Items.Count);
+                    foreach (SmsItem sms in thread.Items)
+                    {
+                        Console.WriteLine("  {0} {1} {2}: {3}", sms.Time, sms.SendState, sms.Number, sms.Body);
+                        foreach (Attachment attachment in sms.Attachments)
+                        {
+                            Console.WriteLine("    attachment {0} ({1})", attachment.FileName ?? attachment.Title, attachment.LocalPath);
+                        }
+                    }
+                }
+            }
+
+            if (Run(device.CalendarManager.Load(null, null)))
+            {
+                foreach (Calendar calendar in device.CalendarManager.Calendars)
+                {
+                    Console.WriteLine("Calendar {0}", calendar.Title);
+                }
+                foreach (CalendarEvent calendarEvent in device.CalendarManager.Events)
+                {
+                    Console.Write("Event {0} - {1}: {2}", calendarEvent.StartTime, calendarEvent.EndTime, calendarEvent.Title);
+                    foreach (CalendarReminderItem alarm in (CalendarReminderList)calendarEvent.Reminders)
+                    {
+                        Console.Write(", alarm {0} min before", alarm.Minutes);
+                    }
+                    Console.WriteLine();
+                }
+            }
+
+            if (Run(device.CallLogManager.CallLog.Load(null, null)))
+            {
+                foreach (ICallItem call in device.CallLogManager.CallLog)
+                {
+                    Console.WriteLine("Call {0} {1} {2} {3} ({4}), {5}", call.Time, call.CallType, call.ExtCallType, call.Number, call.Name, call.Duration);
                 }
             }
 

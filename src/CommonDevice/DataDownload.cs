@@ -5,6 +5,7 @@ using System.ComponentModel;
 using IOSData;
 using ZALRELIN.Device;
 using ZALRELIN.Device.iCloudBackup;
+using TaskCompletionStatus = ZALRELIN.Device.Base.SyncResult;
 
 namespace DeviceChannel
 {

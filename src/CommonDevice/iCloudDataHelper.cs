@@ -6,6 +6,7 @@ using System.Threading;
 using IOSData;
 using ZALRELIN.Device;
 using ZALRELIN.Device.iCloudBackup;
+using TaskCompletionStatus = ZALRELIN.Device.Base.SyncResult;
 
 namespace DeviceChannel
 {
@@ -626,16 +627,12 @@ namespace DeviceChannel
                 {
                     return false;
                 }
-                if (file.Length <= 4096L)
-                {
-                    return true;
-                }
                 if (file.Extension.ToLower() == ".jpg")
                 {
-                    string fileName = file.Name.ToLower();
+                    string fileName = Path.GetFileNameWithoutExtension(file.Name).ToLower();
                     for (int index = 1; index < 5; index++)
                     {
-                        if (fileName.Contains(string.Format("_{0}", index)))
+                        if (fileName.EndsWith(string.Format("_{0}", index)))
                         {
                             return true;
                         }

@@ -56,6 +56,19 @@ namespace ZALRELIN.Device.Base
             return new DummyAsyncTask(true, completed, userState);
         }
 
+        public AsyncTask GetLoadTask(SyncCompletedHandler completed, object userState)
+        {
+            return GetLoadTask(MobileResLoadWay.Normal, completed, userState);
+        }
+
+        /// <summary>
+        /// 统计数需重新计算（提交修改后）
+        /// </summary>
+        public void MarkStatDirtied()
+        {
+            statItem.IsDirtied = true;
+        }
+
         /// <summary>
         /// 按号码查找会话（号码相同，不计顺序）
         /// </summary>

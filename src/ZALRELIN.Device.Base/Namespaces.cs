@@ -37,3 +37,5 @@ namespace ZALRELIN.AMDevice { }
 namespace VirtualFS { }
 namespace ZALRELIN.Device.iTunesBackup.Common { }
 namespace ZALRELIN.Database { }
+namespace ZALRELIN.Device.Media { }
+namespace ZALRELIN.Device.iCloudBackup.Tasks { }

@@ -248,6 +248,12 @@ namespace ZALRELIN.Device.Recovery
                 int p = region.Key;
                 while (p + 4 < region.Value)
                 {
+                    // four zero bytes start neither a cell nor a free block (never written space)
+                    if (data[p] == 0 && data[p + 1] == 0 && data[p + 2] == 0 && data[p + 3] == 0)
+                    {
+                        p++;
+                        continue;
+                    }
                     int end;
                     object[] values = DecodeDamagedCell(p, region.Value, columns, out end);
                     if (values != null)

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.iCloudBackup
     /// <summary>
     /// DownloadRecord.xml of a downloaded backup package: what was downloaded, of which device.
     /// </summary>
-    public class DownloadRecord
+    public partial class DownloadRecord
     {
         public const string FileName = "DownloadRecord.xml";
 
@@ -29,10 +29,9 @@ namespace ZALRELIN.Device.iCloudBackup
         public string BackupTime { get; set; }
 
         [XmlIgnore]
-        public string BackupedTime
+        public DateTime BackupedTime
         {
-            get { return BackupTime; }
-            set { BackupTime = value; }
+            get { DateTime time; DateTime.TryParse(BackupTime, out time); return time; }
         }
 
         /// <summary>
@@ -61,12 +60,13 @@ namespace ZALRELIN.Device.iCloudBackup
             }
         }
 
-        public void Save()
+        public bool Save()
         {
             using (FileStream stream = new FileStream(Path.Combine(PackagePath, FileName), FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
             {
                 new XmlSerializer(typeof(DownloadRecord)).Serialize(stream, this);
             }
+            return true;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using IOSData;
 
 namespace ZALRELIN.Device.iCloudBackup
 {
@@ -8,9 +9,9 @@ namespace ZALRELIN.Device.iCloudBackup
     /// </summary>
     public class iCloudDataManager
     {
-        private List<DownloadRecord> packages = new List<DownloadRecord>();
+        private List<iCloudData> packages = new List<iCloudData>();
 
-        public IList<DownloadRecord> Packages
+        public IList<iCloudData> Packages
         {
             get { return packages; }
         }
@@ -18,28 +19,30 @@ namespace ZALRELIN.Device.iCloudBackup
         /// <summary>
         /// Adds the package of a folder; null when the folder holds no backup package.
         /// </summary>
-        public DownloadRecord Add(string packagePath)
+        public iCloudData Add(string packagePath)
         {
             DownloadRecord record = DownloadRecord.Load(packagePath);
             if (record == null || string.IsNullOrEmpty(record.PackagePath))
             {
                 return null;
             }
-            packages.Add(record);
-            return record;
+            var data = new iCloudData(packages, record);
+            packages.Add(data);
+            return data;
         }
 
-        internal iCloudDevice Open(DownloadRecord package)
+        internal iCloudDevice Open(iCloudData data)
         {
-            return new iCloudDevice(package.PackagePath, new Version(package.OsVersion));
+            return new iCloudDevice(data.PackagePath, new Version(data.OSVersion));
         }
 
         /// <summary>
         /// Reads the record of a package again, after a download changed it.
         /// </summary>
-        public void ReloadData(DownloadRecord package)
+        public void ReloadData(iCloudData data)
         {
-            packages[packages.IndexOf(package)] = DownloadRecord.Load(package.PackagePath);
+            packages.RemoveAll(delegate(iCloudData package) { return package.PackagePath == data.PackagePath; });
+            Add(data.PackagePath);
         }
     }
 }

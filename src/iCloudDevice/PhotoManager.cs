@@ -75,11 +75,11 @@ namespace ZALRELIN.Device.iCloudBackup
                 folderList.AcceptChanges();
                 favorites.AcceptChanges();
                 folderList.InitDefaultFolders();
-                syncState = SyncState.Success;
+                SyncState = SyncState.Success;
             }
             else
             {
-                syncState = SyncState.Failed;
+                SyncState = SyncState.Failed;
             }
         }
         #endregion
@@ -390,7 +390,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     task.IncStep();
                     task.ExecuteTask( favorites.Load( false ) );
                     task.IncStep();
-                    syncState = SyncState.Success;
+                    SyncState = SyncState.Success;
 
                     ((DataItemListInternal)folderList).IncVersion();
                     return true;
@@ -413,7 +413,7 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 Loger.Error("<iCloud_Photo> db Path not Exists:" + device.BackupDirectoryInfo.PhotoDBFullPath);
             }
-            syncState = SyncState.Failed;
+            SyncState = SyncState.Failed;
             ((DataItemListInternal)folderList).IncVersion();
             return false;
         }

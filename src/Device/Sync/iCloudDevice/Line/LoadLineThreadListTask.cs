@@ -35,7 +35,7 @@ namespace ZALRELIN.Device.iCloudBackup.Line
                 success = ExecuteTask(syncTask, null, TaskStep.None, base.RemainWeight - 0.2);
                 if (success)
                 {
-                    result = LoadLine(base.RemainWeight - 0.1);
+                    result = LoadLine(syncTask.DBPath, base.RemainWeight - 0.1);
                     if (MobileResLoadWayHelper.IsInclude(loadWay, MobileResLoadWay.LoadDeletedData))
                     {
                         LoadDeleted(syncTask.DBPath, base.RemainWeight);
@@ -52,16 +52,16 @@ namespace ZALRELIN.Device.iCloudBackup.Line
             }
             if (result)
             {
-                return base.OnWork(workUserState);
+                return base.OnWork(userstate);
             }
             return false;
         }
 
         /// <summary>加载Line会话。</summary>
-        private bool LoadLine(double stepWeight)
+        private bool LoadLine(string dbPath, double stepWeight)
         {
             bool success = false;
-            using (LineDB db = new LineDB(owner.Owner.Device.BackupDirectoryInfo, false))
+            using (LineDB db = new LineDB(owner.Owner.Device.BackupDirectoryInfo, dbPath, false))
             {
                 if (db.Exists)
                 {

@@ -49,7 +49,7 @@ namespace ZALRELIN.Device.iCloudBackup.Viber
                     owner.SyncState = SyncState.NotSynced;
                 }
             }
-            return result && base.OnWork(workUserState);
+            return result && base.OnWork(userstate);
         }
 
         /// <summary>加载viber通话记录。</summary>

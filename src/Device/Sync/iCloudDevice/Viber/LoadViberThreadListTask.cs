@@ -7,6 +7,7 @@ using ZALRELIN.Device.Recovery;
 using ZALRELIN.Device.Recovery.DataEntityReercovery;
 using ZALRELIN.Localization;
 using ZALRELIN.Device.IOS.Protocols;
+using ZALRELIN.Device.IOS;
 
 namespace ZALRELIN.Device.iCloudBackup.Viber
 {
@@ -83,7 +84,6 @@ namespace ZALRELIN.Device.iCloudBackup.Viber
                                     ViberAttachment skypeattach = new ViberAttachment(item, Webrcd);
                                     item.Attachments.ListAdd(skypeattach);
                                     skypeattach.AcceptChanges();
-                                    break;
                                 }
                                 thread.Items.ListAdd(item);
                                 item.AcceptChanges();

@@ -439,7 +439,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 composite.Add(item.GetSaveTask(itemCallback, userState));
             }
 
-            this.owner.Owner.AddTaskDelayCommit(composite);
+            this.smsManager.AddTaskDelayCommit(composite);
 
             return composite;
         }
@@ -450,7 +450,7 @@ namespace ZALRELIN.Device.iCloudBackup
             LineMsgItem item = new LineMsgItem(this.owner, sender, msg);
             item.Record.time = modifytime;
             item.autoid = ++this.autoId;
-            item.Id = ++this.owner.Owner.maxMsgId;
+            item.Id = ++this.smsManager.maxMsgId;
             this.Add(item);
 
             return item;
@@ -472,7 +472,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             LineMsgItem newItem = new LineMsgItem(owner, number, body);
             newItem.autoid = ++autoId;
-            newItem.Id = ++owner.Owner.maxMsgId;
+            newItem.Id = ++smsManager.maxMsgId;
             this.Add(newItem);
 
             return newItem;
@@ -603,7 +603,7 @@ namespace ZALRELIN.Device.iCloudBackup
         #endregion
     }
 
-    internal class LineAttachmentList : BaseAttachmentList<LineAttachment, ILineAttachment>
+    internal class LineAttachmentList : BaseAttachmentList<LineAttachment, ILineAttachment>, IAttachmentList
     {
         private LineMsgItem owner;
 
@@ -648,9 +648,9 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             if (!String.IsNullOrEmpty(fullName))
             {
-                this.Record.Title = Path.GetFileNameWithoutExtension(fullName);
-                this.Record.FileName = Path.GetFileName(fullName);
-                this.Record.Extension = Path.GetExtension(fullName).TrimStart(new char[] { '.' });
+                this.Record.Title = System.IO.Path.GetFileNameWithoutExtension(fullName);
+                this.Record.FileName = System.IO.Path.GetFileName(fullName);
+                this.Record.Extension = System.IO.Path.GetExtension(fullName).TrimStart(new char[] { '.' });
 
                 this.Record.Path = fullName;
             }
