@@ -13,9 +13,12 @@ namespace Example
     {
         static int Main(string[] args)
         {
+            // --deleted (anywhere): the families also recover deleted rows; they are printed marked "[deleted]".
+            MobileResLoadWay loadWay = Array.IndexOf(args, "--deleted") >= 0 ? MobileResLoadWay.Deleted : MobileResLoadWay.Normal;
+            args = Array.FindAll(args, a => a != "--deleted");
             if (args.Length != 1 && args.Length != 3)
             {
-                Console.Error.WriteLine("usage: example <packageFolder> [domain path]");
+                Console.Error.WriteLine("usage: example [--deleted] <packageFolder> [domain path]");
                 return 2;
             }
             var manager = new iCloudDataManager();
@@ -45,11 +48,11 @@ namespace Example
 
             // Each family prints its data below, a few lines each:
 
-            if (Run(device.ContactManager.Load(null, null)))
+            if (Run(device.ContactManager.Load(loadWay, null, null)))
             {
                 foreach (Contact contact in device.ContactManager.Contacts)
                 {
-                    Console.WriteLine("Contact {0} (account {1})", contact.FullName, contact.AccountName);
+                    Console.WriteLine(Mark(contact) + "Contact {0} (account {1})", contact.FullName, contact.AccountName);
                     foreach (Contact.NormalProperty number in contact.PhoneNumbers)
                     {
                         Console.WriteLine("  phone {0}", number.Value);
@@ -65,7 +68,7 @@ namespace Example
                 }
             }
 
-            if (Run(device.CalendarManager.Load(null, null)))
+            if (Run(device.CalendarManager.Load(loadWay, null, null)))
             {
                 foreach (Calendar calendar in device.CalendarManager.Calendars)
                 {
@@ -73,7 +76,7 @@ namespace Example
                 }
                 foreach (CalendarEvent calendarEvent in device.CalendarManager.Events)
                 {
-                    Console.Write("Event {0} - {1}: {2}", calendarEvent.StartTime, calendarEvent.EndTime, calendarEvent.Title);
+                    Console.Write(Mark(calendarEvent) + "Event {0} - {1}: {2}", calendarEvent.StartTime, calendarEvent.EndTime, calendarEvent.Title);
                     foreach (CalendarReminderItem alarm in (CalendarReminderList)calendarEvent.Reminders)
                     {
                         Console.Write(", alarm {0} min before", alarm.Minutes);
@@ -91,20 +94,20 @@ namespace Example
                 }
             }
 
-            if (Run(device.CallLogManager.CallLog.Load(null, null)))
+            if (Run(device.CallLogManager.CallLog.Load(loadWay, null, null)))
             {
                 foreach (ICallItem call in device.CallLogManager.CallLog)
                 {
-                    Console.WriteLine("Call {0} {1} {2} {3} ({4}), {5}", call.Time, call.CallType, call.ExtCallType, call.Number, call.Name, call.Duration);
+                    Console.WriteLine(Mark(call) + "Call {0} {1} {2} {3} ({4}), {5}", call.Time, call.CallType, call.ExtCallType, call.Number, call.Name, call.Duration);
                 }
             }
 
             VoicemailList voicemails = device.VoicemailManager.Voicemails;
-            if (Run(voicemails.Load(null, null)))
+            if (Run(voicemails.Load(loadWay, null, null)))
             {
                 foreach (Voicemail voicemail in voicemails)
                 {
-                    Console.WriteLine("Voicemail {0} {1} {2} s, {3}", voicemail.AddedTime, voicemail.Number, voicemail.Duration, voicemail.State);
+                    Console.WriteLine(Mark(voicemail) + "Voicemail {0} {1} {2} s, {3}", voicemail.AddedTime, voicemail.Number, voicemail.Duration, voicemail.State);
                 }
                 string file = Path.Combine(Path.GetTempPath(), "voicemail.amr");
                 if (voicemails.Count > 0 && Run(voicemails[0].Get(new FileProvider(file), null, null)))
@@ -149,14 +152,14 @@ namespace Example
                 }
             }
 
-            if (Run(device.SMSManager.Threads.Load(null, null)))
+            if (Run(device.SMSManager.Threads.Load(loadWay, null, null)))
             {
                 foreach (SmsThread thread in device.SMSManager.Threads)
                 {
                     Console.WriteLine("Conversation {0} ({1} messages)", thread.Name, thread.Items.Count);
                     foreach (SmsItem sms in thread.Items)
                     {
-                        Console.WriteLine("  {0} {1} {2}: {3}", sms.Time, sms.SendState, sms.Number, sms.Body);
+                        Console.WriteLine(Mark(sms) + "  {0} {1} {2}: {3}", sms.Time, sms.SendState, sms.Number, sms.Body);
                         foreach (Attachment attachment in sms.Attachments)
                         {
                             Console.WriteLine("    attachment {0} ({1})", attachment.FileName ?? attachment.Title, attachment.LocalPath);
@@ -165,32 +168,39 @@ namespace Example
                 }
             }
 
-            if (Run(device.CalendarManager.Load(null, null)))
+            if (Run(device.NotesManager.Load(loadWay, null, null)))
             {
-                foreach (Calendar calendar in device.CalendarManager.Calendars)
+                foreach (NoteFolder folder in device.NotesManager.Folders)
                 {
-                    Console.WriteLine("Calendar {0}", calendar.Title);
-                }
-                foreach (CalendarEvent calendarEvent in device.CalendarManager.Events)
-                {
-                    Console.Write("Event {0} - {1}: {2}", calendarEvent.StartTime, calendarEvent.EndTime, calendarEvent.Title);
-                    foreach (CalendarReminderItem alarm in (CalendarReminderList)calendarEvent.Reminders)
+                    Console.WriteLine("Notes folder {0}", folder.Title);
+                    foreach (NoteItem note in folder.Items)
                     {
-                        Console.Write(", alarm {0} min before", alarm.Minutes);
+                        Console.WriteLine(Mark(note) + "  note {0} ({1})", note.Title, note.ModifiedTime);
+                        foreach (NoteAttachment attachment in note.Attachments)
+                        {
+                            Console.WriteLine("    attachment {0}", attachment.FileName);
+                        }
                     }
-                    Console.WriteLine();
                 }
             }
 
-            if (Run(device.CallLogManager.CallLog.Load(null, null)))
+            if (Run(device.BookmarkManager.Bookmarks.Load(loadWay, null, null)))
             {
-                foreach (ICallItem call in device.CallLogManager.CallLog)
+                foreach (Bookmark bookmark in device.BookmarkManager.Bookmarks)
                 {
-                    Console.WriteLine("Call {0} {1} {2} {3} ({4}), {5}", call.Time, call.CallType, call.ExtCallType, call.Number, call.Name, call.Duration);
+                    Console.WriteLine(Mark(bookmark) + (bookmark.Type == BookmarkType.Folder ? "Bookmark folder {0} (in {2})" : "Bookmark {0}: {1} (in {2})"), bookmark.Title, bookmark.Url, bookmark.ParentId);
                 }
             }
 
             return 0;
+        }
+
+        /// <summary>
+        /// "[deleted] " for a deleted row brought back by the recovery.
+        /// </summary>
+        static string Mark(object item)
+        {
+            return ZALRELIN.Device.Recovery.IRecoveryDataItemHelper.IsRecovered(item) ? "[deleted] " : "";
         }
 
         /// <summary>

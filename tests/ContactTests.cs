@@ -9,7 +9,7 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
     {
         static readonly byte[] Photo = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3 };
 
-        static BackupFixture AddressBookBackup()
+        internal static BackupFixture AddressBookBackup()
         {
             var fx = new BackupFixture();
             fx.AddDb("HomeDomain", "Library/AddressBook/AddressBook.sqlitedb", @"

@@ -44,7 +44,6 @@ namespace ZALRELIN.Device.Base
         public int id;
         public string title;
         public MediaFolderCategory category;
-        public bool IsRecovered;
     }
 
     public class BaseNoteRecord : DataRecord

@@ -40,8 +40,11 @@ namespace ZALRELIN.Device.Base
     /// <summary>
     /// A record read from or written to a device database.
     /// </summary>
-    public class DataRecord
+    public class DataRecord : ZALRELIN.Device.Recovery.IRecoveryDataItem
     {
+        /// <summary>A deleted row brought back by a recovery scan.</summary>
+        public bool IsRecovered { get; set; }
+
         public virtual object Clone()
         {
             return MemberwiseClone();
@@ -120,8 +123,13 @@ namespace ZALRELIN.Device.Base
         DataItemListInternal OwnerList { set; }
     }
 
-    public class DataItem<TRecord> : IDataItem, ICloneable, IListMember where TRecord : new()
+    public class DataItem<TRecord> : IDataItem, ICloneable, IListMember, ZALRELIN.Device.Recovery.IRecoveryDataItem where TRecord : new()
     {
+        bool ZALRELIN.Device.Recovery.IRecoveryDataItem.IsRecovered
+        {
+            get { return ZALRELIN.Device.Recovery.IRecoveryDataItemHelper.IsRecovered(record); }
+        }
+
         private TRecord record;
         private DataItemState itemState = DataItemState.Add;
         private DataItemListInternal ownerList;

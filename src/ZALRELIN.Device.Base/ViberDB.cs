@@ -22,7 +22,6 @@ namespace ZALRELIN.Device.Base
 
     public class BaseViberAttachmentRecord : BaseAttachmentRecord
     {
-        public bool IsRecovered;
     }
 
     public class BaseViberCallLog : BaseCalllogRecord

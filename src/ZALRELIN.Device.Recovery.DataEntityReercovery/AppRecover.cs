@@ -150,6 +150,7 @@ namespace ZALRELIN.Device.Recovery.DataEntityReercovery
             db.path = GetString("ZPATH");
             db.date = GetDouble("ZDATE");
             db.Fill(record);
+            record.IsRecovered = Deleted;
         }
     }
 
@@ -195,6 +196,7 @@ namespace ZALRELIN.Device.Recovery.DataEntityReercovery
             db.state = GetString("ZSTATE");
             db.attachmentid = (int)AttachmentId;
             db.Fill(record);
+            record.IsRecovered = Deleted;
         }
     }
 
@@ -216,6 +218,7 @@ namespace ZALRELIN.Device.Recovery.DataEntityReercovery
         public void Fill(BaseViberChatRecord record)
         {
             record.id = (int)RowID;
+            record.IsRecovered = Deleted;
             record.time = GetValue("ZDATE") != null ? DateTimeUtils.DateTimeFrom2001(GetDouble("ZDATE")) : DateTime.MinValue;
             foreach (DRViberMessage msg in messages)
             {
@@ -257,6 +260,7 @@ namespace ZALRELIN.Device.Recovery.DataEntityReercovery
             db.duration = Duration;
             db.calltype = GetString("ZCALLTYPE");
             db.Fill(record);
+            record.IsRecovered = Deleted;
         }
     }
 
@@ -306,6 +310,7 @@ namespace ZALRELIN.Device.Recovery.DataEntityReercovery
             record.number = Sender;
             record.text = Body;
             record.time = Time;
+            record.IsRecovered = Deleted;
         }
     }
 }

@@ -9,6 +9,7 @@ namespace ZALRELIN.Device.Recovery
         /// </summary>
         public void Fill(BaseCalendarEventRecord record)
         {
+            record.IsRecovered = Deleted;
             record.Id = (int)RowID;
             record.CalendarId = (int)GetInt64("calendar_id");
             record.Title = GetString("summary");

@@ -9,6 +9,7 @@ namespace ZALRELIN.Device.Recovery
         /// </summary>
         public void Fill(BaseCalllogRecord record)
         {
+            record.IsRecovered = Deleted;
             bool iOS8 = GetValue("ZDATE") != null;
             CallLogDB.DBCallRecord db = new CallLogDB.DBCallRecord();
             db.id = (int)RowID;

@@ -45,6 +45,7 @@ namespace ZALRELIN.Device.Recovery
 
         public void Fill(IOSSmsRecord record)
         {
+            record.IsRecovered = Deleted;
             record.id = (int)RowID;
             record.guid = GetString("guid");
             record.chat_id = GroupId;

@@ -9,6 +9,7 @@ namespace ZALRELIN.Device.Recovery
         /// </summary>
         public void Fill(IOSVoicemailRecord record)
         {
+            record.IsRecovered = Deleted;
             VoicemailDB.DBVoicemailRecord db = new VoicemailDB.DBVoicemailRecord();
             db.id = RowID;
             db.uid = GetInt64("remote_uid");

@@ -3,6 +3,14 @@ using ZALRELIN.Device.Base;
 
 namespace ZALRELIN.Device.Recovery
 {
+    /// <summary>
+    /// A record, or an item over a record, that a recovery scan may have brought back from the deleted rows.
+    /// </summary>
+    public interface IRecoveryDataItem
+    {
+        bool IsRecovered { get; }
+    }
+
     static class IRecoveryDataItemHelper
     {
         /// <summary>
@@ -10,8 +18,8 @@ namespace ZALRELIN.Device.Recovery
         /// </summary>
         public static bool IsRecovered(object item)
         {
-            IDataItem dataItem = item as IDataItem;
-            return dataItem != null && dataItem.ItemState == DataItemState.Deleted;
+            IRecoveryDataItem recoveryItem = item as IRecoveryDataItem;
+            return recoveryItem != null && recoveryItem.IsRecovered;
         }
     }
 }

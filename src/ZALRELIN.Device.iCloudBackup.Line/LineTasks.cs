@@ -116,6 +116,7 @@ namespace ZALRELIN.Device.iCloudBackup.Line
                 record.mid = msg.ChatMid;
                 record.numbers = msg.ChatMid == null ? new string[0] : new string[] { msg.ChatMid };
                 record.time = msg.Time;
+                record.IsRecovered = true;
                 thread = new LineThread(owner.Owner, record);
                 owner.ListAdd(thread);
                 thread.AcceptChanges();

@@ -4,8 +4,9 @@ using ZALRELIN.Device.Base;
 
 namespace ZALRELIN.Device.iCloudBackup
 {
-    partial class ContactRecord
+    partial class ContactRecord : ZALRELIN.Device.Recovery.IRecoveryDataItem
     {
+        public bool IsRecovered { get; set; }
         public int Id;
         public string Key;
         public string accountname;

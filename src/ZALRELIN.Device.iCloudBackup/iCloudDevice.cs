@@ -38,6 +38,12 @@ namespace ZALRELIN.Device.iCloudBackup
 
         // Managers of the families, created on first use:
 
+        private NotesManager notesManager;
+        public NotesManager NotesManager { get { return notesManager ?? (notesManager = new NotesManager(this)); } }
+
+        private BookmarkManager bookmarkManager;
+        public BookmarkManager BookmarkManager { get { return bookmarkManager ?? (bookmarkManager = new BookmarkManager(this)); } }
+
         private ContactManager contactManager;
         public ContactManager ContactManager { get { return contactManager ?? (contactManager = new ContactManager(this)); } }
 

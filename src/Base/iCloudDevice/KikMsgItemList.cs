@@ -55,7 +55,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 mtask.Add(item.GetSaveTask(itemCallback, userState));
             }
 
-            owner.Owner.AddTaskDelayCommit(mtask);
+            smsManager.AddTaskDelayCommit(mtask);
 
             return mtask;
         }
@@ -64,7 +64,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             KikMsgItem xxmitem = new KikMsgItem(owner, number, body);
             xxmitem.autoid = ++autoId;
-            xxmitem.Id = ++owner.Owner.maxMsgId;
+            xxmitem.Id = ++smsManager.maxMsgId;
 
             // Add item.
             this.Add(xxmitem);

@@ -21,6 +21,7 @@ namespace ZALRELIN.Device.iCloudBackup
         public WeChatAttachment(WeChatMsgItem msgItem, string title, string fileName, string mimeType, MediaType mediaType)
             : this(msgItem)
         {
+            this.Record.From(title, fileName, mimeType, mediaType);
         }
 
         public WeChatAttachment(WeChatMsgItem msgItem, BaseWeChatAttachmentRecord record)

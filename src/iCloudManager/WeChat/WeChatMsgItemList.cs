@@ -70,7 +70,7 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 task.Add(item.GetSaveTask(itemCallback, userState));
             }
-            this.owner.Owner.AddTaskDelayCommit(task);
+            this.smsManager.AddTaskDelayCommit(task);
             return task;
         }
 

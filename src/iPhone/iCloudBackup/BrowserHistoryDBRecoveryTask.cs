@@ -24,7 +24,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             if (item != null)
             {
-                if ((item.Deleted == true) || (this.owner.Histories.Find(item.RowID) == null))
+                if ((item.Deleted == true) || (this.owner.Histories.Find((int)item.RowID) == null))
                 {
                     BaseBrowserHistoryRecord record = new BaseBrowserHistoryRecord();
                     item.Fill(record);

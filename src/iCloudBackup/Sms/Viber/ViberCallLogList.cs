@@ -29,7 +29,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             foreach (ICallItem item in this)
             {
-                if (((IRWIntIdKeyDataItem)item).Id == id)
+                if (((IIntIdKeyDataItem)item).Id == id)
                 {
                     return item;
                 }

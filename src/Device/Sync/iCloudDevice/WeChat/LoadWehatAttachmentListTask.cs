@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ZALRELIN.Device.Base;
+using ZALRELIN.Device.IOS;
 
 namespace ZALRELIN.Device.iCloudBackup.WeChat
 {

@@ -42,7 +42,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
 		void OnScanItem(DRNoteItem item, int percent)
 		{
-			if (item != null && (item.Deleted ||  owner.Folders.FindNoteById(item.RowID) == null))
+			if (item != null && (item.Deleted ||  owner.Folders.FindNoteById((int)item.RowID) == null))
 			{
 				if (item.Deleted)
 				{
