@@ -3,6 +3,7 @@ using System.IO;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Base;
 using ZALRELIN.Device.iCloudBackup;
+using ZALRELIN.Device.iCloudBackup.iCloudMac;
 
 namespace Example
 {
@@ -13,6 +14,15 @@ namespace Example
     {
         static int Main(string[] args)
         {
+            if (args.Length >= 3 && args[0] == "--icloud")
+            {
+                string downloaded = DownloadFromICloud(args);
+                if (downloaded == null)
+                {
+                    return 1;
+                }
+                args = new[] { downloaded };
+            }
             // --deleted (anywhere): the families also recover deleted rows; they are printed marked "[deleted]".
             MobileResLoadWay loadWay = Array.IndexOf(args, "--deleted") >= 0 ? MobileResLoadWay.Deleted : MobileResLoadWay.Normal;
             args = Array.FindAll(args, a => a != "--deleted");
@@ -82,6 +92,14 @@ namespace Example
                         Console.Write(", alarm {0} min before", alarm.Minutes);
                     }
                     Console.WriteLine();
+                }
+            }
+
+            if (Run(device.ReminderManager.Reminders.Load(loadWay, null, null)))
+            {
+                foreach (Reminder reminder in device.ReminderManager.Reminders)
+                {
+                    Console.WriteLine(Mark(reminder) + "Reminder [{0}] {1} (list {2}, due {3})", reminder.Completed ? "x" : " ", reminder.Title, reminder.List, reminder.DueTime);
                 }
             }
 
@@ -192,6 +210,14 @@ namespace Example
                 }
             }
 
+            if (Run(device.BrowserHistoryManager.Histories.Load(loadWay, null, null)))
+            {
+                foreach (BrowserHistory history in device.BrowserHistoryManager.Histories)
+                {
+                    Console.WriteLine(Mark(history) + "History {0} {1}: {2}", history.VisitTime, history.Title, history.Url);
+                }
+            }
+
             return 0;
         }
 
@@ -206,6 +232,45 @@ namespace Example
         /// <summary>
         /// Runs a task in this thread (or waits for it) and prints its error.
         /// </summary>
+        /// <summary>
+        /// example --icloud &lt;AppleID&gt; &lt;password&gt; [code [backup number]]: signs in through the ibx back end (the stand-in
+        /// serves the account folder named by ICLOUD_ACCOUNT_FOLDER), lists the backups, downloads the chosen one (default: the latest).
+        /// </summary>
+        static string DownloadFromICloud(string[] args)
+        {
+            var login = new MacLoginTask(args[1], args[2], null, null, null);
+            int asked = 0;
+            login.StepChanged += (s, e) => { e.Handled = args.Length > 3 && asked++ == 0; e.UserValue = e.Handled ? args[3] : null; };
+            if (!Run(login))
+            {
+                return null;
+            }
+            IiCloudGetBackupInfoTask list = login.GetBackupList(null, null);
+            if (!Run(list))
+            {
+                return null;
+            }
+            var backups = new System.Collections.Generic.List<BackupFileInfo>();
+            foreach (BackupFileInfo backup in list.BackupInfos)
+            {
+                backups.Add(backup);
+                Console.WriteLine("Backup {0}: {1} ({2}), iOS {3}, {4}, {5} bytes", backups.Count, backup.DeviceName, backup.UDID, backup.OSVersion, backup.CreationTime, backup.Size);
+            }
+            BackupFileInfo chosen = args.Length > 4 ? backups[int.Parse(args[4]) - 1] : null;
+            foreach (BackupFileInfo latest in list.LatestBackupInfos)
+            {
+                chosen = chosen ?? latest;
+            }
+            var download = new MaciCloudDownloadTask(chosen, iCloudBackupContentTypes.All, null, null);
+            download.ProgressChanged += (s, e) => Console.Write("\rDownloading {0}%", e.Percent);
+            if (!Run(download))
+            {
+                return null;
+            }
+            Console.WriteLine("\rDownloaded to " + chosen.PackagePath);
+            return chosen.PackagePath;
+        }
+
         static bool Run(IAsyncTask task)
         {
             var asyncTask = task as AsyncTask;

@@ -54,6 +54,44 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         [Fact]
+        public void ListsDoneAndOpenRemindersOfCalendarDB()
+        {
+            using (var fixture = new BackupFixture("12.1"))
+            {
+                fixture.AddDb("HomeDomain", "Library/Calendar/Calendar.sqlitedb", Schema +
+                    "INSERT INTO CalendarItem (ROWID, summary, calendar_id, entity_type, priority, completion_date) VALUES" +
+                    " (3, 'Buy milk', 5, 3, 1, 600000000), (4, 'Call mum', 5, 3, 0, NULL), (5, 'Dentist', 1, 2, 0, NULL);");
+                ReminderList reminders = fixture.Open().ReminderManager.Reminders;
+
+                Assert.True(reminders.Load(null, null).WaitTaskDone());
+
+                Assert.Equal(new[] { "Buy milk:True:Errands", "Call mum:False:Errands" }, reminders.Select(r => r.Title + ":" + r.Completed + ":" + r.List));
+            }
+        }
+
+        [Fact]
+        public void ListsRemindersOfTheLargestRemindersStoreFromIOS14()
+        {
+            using (var fixture = new BackupFixture("14.2"))
+            {
+                const string store = "Library/Reminders/Container_v1/Stores/Data-";
+                const string schema = "CREATE TABLE ZREMCDBASELIST (Z_PK INTEGER PRIMARY KEY, ZNAME TEXT);" +
+                    "CREATE TABLE ZREMCDREMINDER (Z_PK INTEGER PRIMARY KEY, ZTITLE TEXT, ZNOTES TEXT, ZCREATIONDATE TIMESTAMP, ZLASTMODIFIEDDATE TIMESTAMP," +
+                    " ZDUEDATE TIMESTAMP, ZPRIORITY INTEGER, ZLIST INTEGER, ZCOMPLETED INTEGER, ZMARKEDFORDELETION INTEGER);";
+                fixture.AddDb("HomeDomain", store + "local.sqlite", schema);
+                fixture.AddDb("HomeDomain", store + "A1B2.sqlite", schema + "INSERT INTO ZREMCDBASELIST VALUES (1, 'Shopping');" +
+                    "INSERT INTO ZREMCDREMINDER (Z_PK, ZTITLE, ZDUEDATE, ZLIST, ZCOMPLETED, ZMARKEDFORDELETION) VALUES" +
+                    " (1, 'Eggs', 600000000.5, 1, 1, 0), (2, 'Bread', NULL, 1, 0, 0), (3, 'Gone', NULL, 1, 0, 1);" +
+                    "CREATE TABLE ZPAD (x BLOB); INSERT INTO ZPAD VALUES (zeroblob(50000));");
+                ReminderList reminders = fixture.Open().ReminderManager.Reminders;
+
+                Assert.True(reminders.Load(null, null).WaitTaskDone());
+
+                Assert.Equal(new[] { "Eggs:True:Shopping", "Bread:False:Shopping" }, reminders.Select(r => r.Title + ":" + r.Completed + ":" + r.List));
+            }
+        }
+
+        [Fact]
         public void BackupWithoutCalendarOrRemindersLoadsNothing()
         {
             using (var fixture = new BackupFixture())
@@ -61,7 +99,9 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
                 iCloudDevice device = fixture.Open();
 
                 Assert.False(device.CalendarManager.Load(null, null).WaitTaskDone());
+                Assert.False(device.ReminderManager.Reminders.Load(null, null).WaitTaskDone());
                 Assert.Empty(device.CalendarManager.Calendars);
+                Assert.Empty(device.ReminderManager.Reminders);
             }
         }
     }

@@ -48,6 +48,11 @@ namespace ZALRELIN.Device.Base
         private double doneWeight;
         private int stepCount = 1;
         private int step;
+        private volatile bool cancelled;
+        private readonly ManualResetEvent fired = new ManualResetEvent(false);
+        private bool firedSuccess;
+        private DateTime startTime = DateTime.Now;
+        private DateTime parentTaskStartTime = DateTime.Now;
 
         public AsyncTask()
         {
@@ -88,6 +93,47 @@ namespace ZALRELIN.Device.Base
         }
 
         public event ProgressEventHandler ProgressChanged;
+
+        public event EventHandler<AsyncTaskStepEventArgs> StepChanged;
+
+        /// <summary>
+        /// When the task (or the task that runs it) started.
+        /// </summary>
+        public DateTime ParentTaskStartTime
+        {
+            get { return parentTaskStartTime; }
+        }
+
+        public bool IsCancelled
+        {
+            get { return cancelled; }
+        }
+
+        public virtual void Cancel()
+        {
+            cancelled = true;
+        }
+
+        protected void Sleep(int milliseconds)
+        {
+            Thread.Sleep(milliseconds);
+        }
+
+        /// <summary>
+        /// Waits until FireCompleted was called and returns its result.
+        /// </summary>
+        protected bool WaitDone()
+        {
+            fired.WaitOne();
+            return firedSuccess;
+        }
+
+        public void OnStepChanged(AsyncTaskStepEventArgs e)
+        {
+            EventHandler<AsyncTaskStepEventArgs> handler = StepChanged;
+            if (handler != null)
+                handler(this, e);
+        }
 
         public object UserState
         {
@@ -142,6 +188,7 @@ namespace ZALRELIN.Device.Base
         {
             if (Interlocked.Exchange(ref started, 1) == 1)
                 return this;
+            startTime = DateTime.Now;
             if (state == ExpectTaskState.Synchronize)
                 Run();
             else
@@ -190,6 +237,8 @@ namespace ZALRELIN.Device.Base
         /// </summary>
         protected void FireCompleted(bool success)
         {
+            firedSuccess = success;
+            fired.Set();
             SyncCompletedHandler handler = completed;
             completed = null;
             if (handler != null)
@@ -214,6 +263,8 @@ namespace ZALRELIN.Device.Base
         {
             if (task == null)
                 return false;
+            task.parentTaskStartTime = startTime;
+            task.StepChanged += delegate(object sender, AsyncTaskStepEventArgs e) { OnStepChanged(e); };
             task.Start(ExpectTaskState.Synchronize);
             if (!task.IsSuccess && task.ErrorCode != 0)
             {
@@ -274,6 +325,44 @@ namespace ZALRELIN.Device.Base
         }
     }
 
+    public enum TaskCompletedStatus
+    {
+        None,
+        Success,
+        Failed,
+        Cancelled
+    }
+
+    /// <summary>
+    /// A step of a task that its owner may answer (Handled, UserValue).
+    /// </summary>
+    public class AsyncTaskStepEventArgs : EventArgs
+    {
+        public AsyncTaskStepEventArgs(object sender, AsyncTask task, string stepState, object stepValue, string stepText)
+            : this(sender, task, stepState, stepValue, stepText, TaskCompletedStatus.None)
+        {
+        }
+
+        public AsyncTaskStepEventArgs(object sender, AsyncTask task, string stepState, object stepValue, string stepText, TaskCompletedStatus status)
+        {
+            Sender = sender;
+            Task = task;
+            StepState = stepState;
+            StepValue = stepValue;
+            StepText = stepText;
+            Status = status;
+        }
+
+        public object Sender { get; private set; }
+        public AsyncTask Task { get; private set; }
+        public string StepState { get; private set; }
+        public object StepValue { get; private set; }
+        public string StepText { get; private set; }
+        public TaskCompletedStatus Status { get; private set; }
+        public bool Handled { get; set; }
+        public object UserValue { get; set; }
+    }
+
     public delegate void ProgressEventHandler(object sender, ProgressEventArgs e);
 
     public class ProgressEventArgs : EventArgs
@@ -301,10 +390,11 @@ namespace ZALRELIN.Device.Base
         {
         }
 
-        public void Add(AsyncTask task)
+        public void Add(IAsyncTask task)
         {
-            if (task != null)
-                tasks.Add(task);
+            AsyncTask asyncTask = task as AsyncTask;
+            if (asyncTask != null)
+                tasks.Add(asyncTask);
         }
 
         public int Count

@@ -18,10 +18,34 @@ namespace ZALRELIN.Device.Base
     public class CalendarDB : ICalendarDB
     {
         private SQLiteConnection connection;
+        private string dbPath;
 
         public CalendarDB(Version version, string dbPath)
         {
+            this.dbPath = dbPath;
             this.connection = Open(dbPath);
+        }
+
+        public CalendarDB(IIOSBackupStorage backupInfo)
+        {
+            this.dbPath = backupInfo.GetBackupFile("2041457d5fe04d39d0ab481178355df6781e6858").FullName;
+            if (Exists)
+            {
+                this.connection = Open(dbPath);
+            }
+        }
+
+        public bool Exists
+        {
+            get { return System.IO.File.Exists(dbPath); }
+        }
+
+        public int GetEventCount()
+        {
+            using (SQLiteCommand command = new SQLiteCommand("SELECT count(*) FROM CalendarItem WHERE entity_type = 2", this.connection))
+            {
+                return Convert.ToInt32(command.ExecuteScalar());
+            }
         }
 
         internal static SQLiteConnection Open(string dbPath)
@@ -111,7 +135,10 @@ namespace ZALRELIN.Device.Base
 
         public void Dispose()
         {
-            this.connection.Dispose();
+            if (this.connection != null)
+            {
+                this.connection.Dispose();
+            }
         }
     }
 }

@@ -55,6 +55,7 @@ namespace ZALRELIN.Device.Base
     {
         DataItemState ItemState { get; }
         void AcceptChanges();
+        void Delete();
     }
 
     public interface IObjectIdKeyDataItem
@@ -173,6 +174,15 @@ namespace ZALRELIN.Device.Base
             OnItemChanged(DataItemAction.Modify);
         }
 
+        /// <summary>
+        /// Marks the item deleted; the list drops it on AcceptChanges.
+        /// </summary>
+        public virtual void Delete()
+        {
+            itemState = DataItemState.Deleted;
+            OnItemChanged(DataItemAction.Delete);
+        }
+
         protected virtual void OnItemChanged(DataItemAction action)
         {
             if (ownerList != null)
@@ -199,7 +209,7 @@ namespace ZALRELIN.Device.Base
     /// <summary>
     /// A list of data items; TI is the interface the items are offered as.
     /// </summary>
-    public class DataItemList<T, TI> : IEnumerable<T>, DataItemListInternal
+    public class DataItemList<T, TI> : IEnumerable<T>, ICollection, DataItemListInternal
         where T : class, TI
         where TI : class
     {
@@ -217,6 +227,17 @@ namespace ZALRELIN.Device.Base
         public T this[int index]
         {
             get { return items[index]; }
+            set { items[index] = value; }
+        }
+
+        bool ICollection.IsSynchronized
+        {
+            get { return false; }
+        }
+
+        void ICollection.CopyTo(Array array, int index)
+        {
+            ((ICollection)items).CopyTo(array, index);
         }
 
         public object SyncRoot
@@ -332,9 +353,21 @@ namespace ZALRELIN.Device.Base
             foreach (T item in items.ToArray())
             {
                 IDataItem dataItem = item as IDataItem;
-                if (dataItem != null)
-                    dataItem.AcceptChanges();
+                if (dataItem == null)
+                    continue;
+                if (dataItem.ItemState == DataItemState.Deleted)
+                {
+                    lock (syncRoot)
+                        items.Remove(item);
+                    continue;
+                }
+                dataItem.AcceptChanges();
+                OnItemCommited(new DataItemCommitEventArgs(dataItem, true));
             }
+        }
+
+        protected virtual void OnItemCommited(DataItemCommitEventArgs e)
+        {
         }
 
         protected virtual void OnAddItem(T item)

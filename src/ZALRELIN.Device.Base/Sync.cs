@@ -206,6 +206,25 @@ namespace ZALRELIN.Device.Base
         string Name { get; }
     }
 
+    public interface IStatItems : IEnumerable<IStatItem2>
+    {
+        bool Contains(MobileDataType type);
+        IStatItem2 Get(MobileDataType type);
+    }
+
+    public interface IDataStatistics
+    {
+        IStatItem Contacts { get; }
+        IStatItem Sms { get; }
+        IStatItem Calllog { get; }
+        IStatItem Photos { get; }
+    }
+
+    public interface IDataStatistics2
+    {
+        IStatItems Stats { get; }
+    }
+
     /// <summary>
     /// The count and size of one kind of data.
     /// </summary>

@@ -52,6 +52,7 @@ namespace ZALRELIN.Device.Base
         None,
         Add,
         Insert = Add,
+        Copy,
         Modify,
         Delete
     }

@@ -44,6 +44,9 @@ namespace ZALRELIN.Device.iCloudBackup
         private BookmarkManager bookmarkManager;
         public BookmarkManager BookmarkManager { get { return bookmarkManager ?? (bookmarkManager = new BookmarkManager(this)); } }
 
+        private BrowserHistoryManager browserHistoryManager;
+        public BrowserHistoryManager BrowserHistoryManager { get { return browserHistoryManager ?? (browserHistoryManager = new BrowserHistoryManager(this)); } }
+
         private ContactManager contactManager;
         public ContactManager ContactManager { get { return contactManager ?? (contactManager = new ContactManager(this)); } }
 
@@ -61,6 +64,9 @@ namespace ZALRELIN.Device.iCloudBackup
 
         private CalendarManager calendarManager;
         public CalendarManager CalendarManager { get { return calendarManager ?? (calendarManager = new CalendarManager(this)); } }
+
+        private ReminderManager reminderManager;
+        public ReminderManager ReminderManager { get { return reminderManager ?? (reminderManager = new ReminderManager(this)); } }
 
         private AlarmClockManager alarmClockManager;
         public AlarmClockManager AlarmClockManager { get { return alarmClockManager ?? (alarmClockManager = new AlarmClockManager(this)); } }

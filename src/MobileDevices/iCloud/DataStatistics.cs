@@ -7,6 +7,7 @@ using ZALRELIN.Device.Base;
 
 using ZALRELIN.Device.Base.Photos;
 using ZALRELIN.Device.Base.SMS;
+using ZALRELIN.Device.IOS;
 
 namespace ZALRELIN.Device.iCloudBackup
 {
@@ -108,6 +109,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
                 LoadContacts(contacts, backupInfo);
                 LoadSms(msg, backupInfo);
+                LoadSms(sms, backupInfo);
                 LoadCalllog(calllog, backupInfo);
                 LoadEvents(events, backupInfo);
                 LoadBookmarks(bookmarks, backupInfo);
@@ -622,6 +624,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public void Load(string path)
         {
+            Size = 0;
             MutableFileInfo file = new MutableFileInfo(path);
             Load(file);
         }
