@@ -147,12 +147,65 @@ namespace Example
                 }
             }
 
+            if (Run(device.PhotoManager.Load(null, null)))
+            {
+                foreach (PhotoFolder album in device.PhotoManager.Folders)
+                {
+                    Console.WriteLine("Album {0}: {1} items", album.Title, album.Items.Count);
+                    foreach (Photo photo in album.Items)
+                    {
+                        Console.WriteLine("  {0} {1}, {2} bytes{3}", photo.MediaType, photo.FileName, photo.Size, photo.IsLivePhoto ? ", live photo " + photo.LivePhotoName : "");
+                    }
+                }
+                foreach (FavoriteFolder album in device.PhotoManager.Favorites)
+                {
+                    Console.WriteLine("Favourite album {0}: {1} items", album.Title, album.Items.Count);
+                }
+                PhotoFolder camera = device.PhotoManager.Folders.CameraFolder;
+                string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "photos")).FullName;
+                if (camera != null && camera.Items.Count > 0 && camera.Items[0].MediaType == MediaType.Photo
+                    && Run(camera.Items[0].Get(new FileProvider(Path.Combine(dir, camera.Items[0].FileName)), null, null))
+                    && Run(camera.Items[0].GetThumbnail(new FileProvider(Path.Combine(dir, "thumbnail.jpg")), new System.Drawing.Size(160, 120), null, null)))
+                {
+                    Console.WriteLine("  exported {0} and its thumbnail to {1}", camera.Items[0].FileName, dir);
+                }
+            }
+
+            if (Run(device.VideoManager.Load(null, null)))
+            {
+                foreach (VideoFolder folder in (VideoFolderList)device.VideoManager.Folders)
+                {
+                    foreach (Video video in folder.Items)
+                    {
+                        Console.WriteLine("Video {0} ({1}), {2} bytes", video.Title, video.FileName, video.Size);
+                    }
+                }
+            }
+
             AppListItemList apps = (AppListItemList)device.AppListManager.AppList;
             if (Run(apps.Load(null, null)))
             {
                 foreach (AppListItem app in apps)
                 {
                     Console.WriteLine("App {0}", app.Id);
+                }
+            }
+
+            AppDocumentList appDocs = device.AppDocumentManager.Apps;
+            if (Run(appDocs.Load(null, null)))
+            {
+                foreach (AppDocumentItem app in appDocs)
+                {
+                    Console.WriteLine("App documents of {0} ({1}): {2}", app.AppId, app.AppName, app.Documents.Count);
+                    foreach (AppDocumentFile doc in app.Documents)
+                    {
+                        Console.WriteLine("  {0} {1} bytes", doc.Path, doc.Size);
+                    }
+                }
+                string file = Path.Combine(Path.GetTempPath(), "appdocument");
+                if (appDocs.Count > 0 && Run(appDocs[0].Documents[0].Get(new FileProvider(file), null, null)))
+                {
+                    Console.WriteLine("  exported to " + file);
                 }
             }
 
@@ -215,6 +268,66 @@ namespace Example
                 foreach (BrowserHistory history in device.BrowserHistoryManager.Histories)
                 {
                     Console.WriteLine(Mark(history) + "History {0} {1}: {2}", history.VisitTime, history.Title, history.Url);
+                }
+            }
+
+            WeChatManager weChat = device.WeChatManager;
+            if (Run(weChat.Threads.Load(null, null)))
+            {
+                Console.WriteLine("WeChat account {0} ({1}, {2}): {3} messages", weChat.Account.Id, weChat.Account.Name, weChat.Account.PhoneNumber, weChat.MsgCount);
+                foreach (WeChatThread thread in weChat.Threads)
+                {
+                    Console.WriteLine("WeChat chat {0} ({1} messages)", thread.Name, thread.Items.Count);
+                    foreach (WeChatMsgItem item in thread.Items)
+                    {
+                        Console.WriteLine("  {0} {1}: {2}{3}", item.Time, item.Number, item.Body, item.Attachments.Count > 0 ? " [" + item.Attachments[0].LocalPath + "]" : "");
+                    }
+                }
+            }
+
+            KikManager kik = device.KikManager;
+            if (Run(kik.Threads.Load(null, null)))
+            {
+                Console.WriteLine("Kik account {0} ({1}): {2} messages", kik.Account.UserName, kik.Account.Email, kik.MsgCount);
+                foreach (KikThread thread in kik.Threads)
+                {
+                    Console.WriteLine("Kik chat {0} ({1} messages)", thread.Name, thread.Items.Count);
+                    foreach (KikMsgItem item in thread.Items)
+                    {
+                        Console.WriteLine("  {0} {1}: {2}{3}", item.Time, item.Number, item.Body, item.Attachments.Count > 0 ? " [" + item.Attachments[0].LocalPath + "]" : "");
+                    }
+                }
+            }
+
+            if (Run(device.ViberManager.Threads.Load(loadWay, null, null)))
+            {
+                foreach (ViberThread thread in device.ViberManager.Threads)
+                {
+                    Console.WriteLine(Mark(thread) + "Viber chat {0} ({1} messages)", thread.Name, thread.Items.Count);
+                    foreach (ViberMsgItem message in thread.Items)
+                    {
+                        Console.WriteLine(Mark(message) + "  {0} {1} {2}: {3} ({4} attachments)", message.Time, message.Record.state, message.Number, message.Body, message.Attachments.Count);
+                    }
+                }
+            }
+
+            if (Run(device.ViberManager.CallLogs.Load(loadWay, null, null)))
+            {
+                foreach (ViberCallItem call in device.ViberManager.CallLogs)
+                {
+                    Console.WriteLine(Mark(call) + "Viber call {0} {1} {2}, {3}", call.Time, call.CallType, call.Number, call.Duration);
+                }
+            }
+
+            if (Run(device.LineManager.Threads.Load(loadWay, null, null)))
+            {
+                foreach (LineThread thread in device.LineManager.Threads)
+                {
+                    Console.WriteLine(Mark(thread) + "Line chat {0} ({1} messages)", thread.UID, thread.Items.Count);
+                    foreach (LineMsgItem message in thread.Items)
+                    {
+                        Console.WriteLine(Mark(message) + "  {0} {1}: {2} ({3} attachments)", message.Time, message.Number, message.Body, message.Attachments.Count);
+                    }
                 }
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -39,6 +40,27 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         [Fact]
+        public void ListsAndExportsTheDocumentsOfAppsGroupedByApp()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddFile("AppDomain-com.example.reader", "Documents/report.pdf", Encoding.ASCII.GetBytes("%PDF"));
+                fx.AddFile("AppDomain-com.example.reader", "Library/cache.db", new byte[8]);
+                fx.AddFile("AppDomain-com.example.reader", "Documents/empty.txt", new byte[0]);
+                fx.AddFile("AppDomainGroup-group.net.whatsapp.WhatsApp.shared", "Message/Media/a.jpg", new byte[3]);
+                fx.AddFile("AppDomain-net.whatsapp.WhatsApp", "Documents/b.mp4", new byte[5]);
+                AppDocumentList apps = fx.Open().AppDocumentManager.Apps;
+
+                Assert.True(Run(apps.Load(null, null)));
+                Assert.Equal(new[] { "com.example.reader : Documents/report.pdf Text 4", "net.whatsapp.WhatsApp WhatsApp: Documents/b.mp4 Video 5, Message/Media/a.jpg Photo 3" },
+                    apps.Select(a => a.AppId + " " + a.AppName + ": " + string.Join(", ", a.Documents.Select(d => d.Path + " " + d.MediaType + " " + d.Size).OrderBy(d => d))).OrderBy(a => a).ToArray());
+                string file = Path.Combine(fx.PackagePath, "export.pdf");
+                Assert.True(Run(apps.First(a => a.AppId == "com.example.reader").Documents[0].Get(new FileProvider(file), null, null)));
+                Assert.Equal("%PDF", File.ReadAllText(file));
+            }
+        }
+
+        [Fact]
         public void ShowsHomeAndLockWallpapersWithPresetsFlagged()
         {
             using (var fx = new BackupFixture())
@@ -69,7 +91,7 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         [Fact]
-        public void BackupWithoutThemHasNoAppsAndNoWallpapers()
+        public void BackupWithoutThemHasNoAppsDocumentsOrWallpapers()
         {
             using (var fx = new BackupFixture())
             {
@@ -82,6 +104,8 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
                 Assert.Equal(SyncState.SyncFailed, apps.SyncState);
                 Assert.True(Run(wallpapers.Load(null, null)));
                 Assert.Empty((WallpaperList)wallpapers.Items);
+                Assert.True(Run(device.AppDocumentManager.Apps.Load(null, null)));
+                Assert.Empty(device.AppDocumentManager.Apps);
             }
         }
     }

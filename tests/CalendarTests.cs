@@ -6,7 +6,7 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
 {
     public class CalendarTests
     {
-        private const string Schema =
+        internal const string Schema =
             "CREATE TABLE Store (ROWID INTEGER PRIMARY KEY, name TEXT);" +
             "CREATE TABLE Calendar (ROWID INTEGER PRIMARY KEY, title TEXT, external_id TEXT, store_id INTEGER);" +
             "CREATE TABLE CalendarItem (ROWID INTEGER PRIMARY KEY, summary TEXT, description TEXT, start_date REAL, end_date REAL, calendar_id INTEGER," +

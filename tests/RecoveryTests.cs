@@ -79,5 +79,42 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
                 Assert.Equal("A secret trip to Rome", notes.Cast<NoteItem>().Last().Summary);
             }
         }
+
+        [Fact]
+        public void History_DeletedItemComesBackMarked()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddDb("AppDomain-com.apple.mobilesafari", "Library/Safari/History.db", "PRAGMA secure_delete = OFF;" +
+                    "CREATE TABLE history_items (id INTEGER PRIMARY KEY, url TEXT, domain_expansion TEXT, visit_count INTEGER);" +
+                    "CREATE TABLE history_visits (id INTEGER PRIMARY KEY, history_item INTEGER, visit_time REAL, title TEXT, load_successful BOOLEAN DEFAULT 1);" +
+                    "INSERT INTO history_items VALUES (1, 'https://www.apple.com/', 'apple', 2), (2, 'https://private.example.com/secret', 'private', 7);" +
+                    "INSERT INTO history_visits (history_item, visit_time, title) VALUES (1, 600000000, 'Apple'); DELETE FROM history_items WHERE id = 2;");
+                BrowserHistoryList list = fx.Open().BrowserHistoryManager.Histories;
+
+                Assert.True(list.Load(MobileResLoadWay.AndRecovery, null, null).WaitTaskDone());
+                Assert.Equal(new[] { "https://www.apple.com/" }, Titles(list, h => ((BrowserHistory)h).Url, false));
+                Assert.Equal(new[] { "https://private.example.com/secret" }, Titles(list, h => ((BrowserHistory)h).Url, true));
+                Assert.Equal(7, list.Cast<BrowserHistory>().Last().VisitCount);
+            }
+        }
+
+        [Fact]
+        public void Reminders_DeletedReminderComesBackMarkedNotTheDeletedEvent()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddDb("HomeDomain", "Library/Calendar/Calendar.sqlitedb", "PRAGMA secure_delete = OFF;" + CalendarTests.Schema +
+                    "INSERT INTO CalendarItem (ROWID, summary, calendar_id, entity_type, priority) VALUES" +
+                    " (1, 'Buy milk', 5, 3, 1), (2, 'Call the plumber about the leak', 5, 3, 5), (3, 'Dentist appointment', 1, 2, 0);" +
+                    "DELETE FROM CalendarItem WHERE ROWID IN (2, 3);");
+                ReminderList list = fx.Open().ReminderManager.Reminders;
+
+                Assert.True(list.Load(MobileResLoadWay.Repair, null, null).WaitTaskDone());
+                Assert.Equal(new[] { "Buy milk" }, Titles(list, r => ((Reminder)r).Title, false));
+                Assert.Equal(new[] { "Call the plumber about the leak" }, Titles(list, r => ((Reminder)r).Title, true));
+                Assert.Equal(5, list.Cast<Reminder>().Last().Priority);
+            }
+        }
     }
 }

@@ -13,6 +13,7 @@ namespace ZALRELIN.Device.Base
 
     public enum TaskStep
     {
+        None,
         DataLoad,
         DataLoadEx,
         DataSave
@@ -249,6 +250,14 @@ namespace ZALRELIN.Device.Base
         {
             done.WaitOne();
             return isSuccess;
+        }
+
+        /// <summary>
+        /// Waits in this task for another task to end and returns its result.
+        /// </summary>
+        public bool WaitTaskDone(IAsyncTask task)
+        {
+            return task != null && task.WaitTaskDone();
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace ZALRELIN.Device.Base
     /// <summary>
     /// A record read from or written to a device database.
     /// </summary>
-    public class DataRecord : ZALRELIN.Device.Recovery.IRecoveryDataItem
+    public class DataRecord : ZALRELIN.Device.Recovery.IRecoveryDataItem, ICloneable
     {
         /// <summary>A deleted row brought back by a recovery scan.</summary>
         public bool IsRecovered { get; set; }

@@ -68,11 +68,32 @@ namespace ZALRELIN.Device.iCloudBackup
         private ReminderManager reminderManager;
         public ReminderManager ReminderManager { get { return reminderManager ?? (reminderManager = new ReminderManager(this)); } }
 
+        private PhotoManager photoManager;
+        public PhotoManager PhotoManager { get { return photoManager ?? (photoManager = new PhotoManager(this)); } }
+
+        private VideoManager videoManager;
+        public VideoManager VideoManager { get { return videoManager ?? (videoManager = new VideoManager(this)); } }
+
         private AlarmClockManager alarmClockManager;
         public AlarmClockManager AlarmClockManager { get { return alarmClockManager ?? (alarmClockManager = new AlarmClockManager(this)); } }
 
+        private AppDocumentManager appDocumentManager;
+        public AppDocumentManager AppDocumentManager { get { return appDocumentManager ?? (appDocumentManager = new AppDocumentManager(this)); } }
+
         private AppListManager appListManager;
         public AppListManager AppListManager { get { return appListManager ?? (appListManager = new AppListManager(this)); } }
+
+        private WeChatManager weChatManager;
+        public WeChatManager WeChatManager { get { return weChatManager ?? (weChatManager = new WeChatManager(this)); } }
+
+        private KikManager kikManager;
+        public KikManager KikManager { get { return kikManager ?? (kikManager = new KikManager(this)); } }
+
+        private ViberManager viberManager;
+        public ViberManager ViberManager { get { return viberManager ?? (viberManager = new ViberManager(this)); } }
+
+        private LineManager lineManager;
+        public LineManager LineManager { get { return lineManager ?? (lineManager = new LineManager(this)); } }
 
         private class PackageDirectoryInfo : BackupDirectoryInfo
         {

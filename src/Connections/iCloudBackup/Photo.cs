@@ -183,11 +183,11 @@ namespace ZALRELIN.Device.iCloudBackup
 		public IAsyncTask Get(IMutableDirectoryInfo storage, SyncCompletedHandler completed, object userState)
 		{
 			MultiAsyncTask task = new MultiAsyncTask(completed, userState);
-			task.Add((AsyncTask)GetFile(Path, storage.GetFile(FileName), null, null));
+			task.Add(GetFile(Path, storage.GetFile(FileName), null, null));
 
 			if (IsLivePhoto)
 			{
-				task.Add((AsyncTask)GetFile(LivePhotoPath, storage.GetFile(LivePhotoName), null, null));
+				task.Add(GetFile(LivePhotoPath, storage.GetFile(LivePhotoName), null, null));
 			}
 
 			task.Start();

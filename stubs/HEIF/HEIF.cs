@@ -1,6 +1,9 @@
-// STAND-IN for the HEIF converter (HEIC -> JPEG) that Photo.Open calls. The original took it from a native
-// image library; no NuGet package served here decodes HEIC (HEVC) in managed code under Mono, so ConvertTo
-// converts nothing and returns false, and Photo.Open then gives the original HEIC data. IsHEICFile is real.
+// STAND-IN for the HEIF converter (HEIC -> JPEG) that Photo.Open calls; the original took it from a native image library.
+// No NuGet package served here decodes HEIC in managed code. Magick.NET-Q8-AnyCPU 15.1.0 was tried: under Mono it reads
+// a HEIC and writes a JPEG only when its Linux native library is copied beside it as libMagick.Native-Q8-x64.dll.so, and
+// it aborts the process (GLib "cannot register existing type 'gchar'") once System.Drawing's libgdiplus is loaded first,
+// which this library does for thumbnails (and the tests do). So ConvertTo converts nothing and returns false, and
+// Photo.Open then gives the original HEIC data. IsHEICFile is real.
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
