@@ -331,6 +331,14 @@ namespace Example
                 }
             }
 
+            if (Run(device.DataStatistics.Load(null, null)))
+            {
+                foreach (IStatItem2 item in device.DataStatistics.Stats)
+                {
+                    Console.WriteLine("Statistics {0,-12} {1,6} items {2,12} bytes", item.Name, item.Count, item.Size);
+                }
+            }
+
             return 0;
         }
 

@@ -44,9 +44,9 @@ namespace ZALRELIN.Device.Base
         where T : class, TI
         where TI : class
     {
-        private StatItem statItem = new StatItem();
+        private ZALRELIN.Device.iCloudBackup.StatItem statItem = new ZALRELIN.Device.iCloudBackup.StatItem(0, 0);
 
-        public StatItem StatItem
+        internal ZALRELIN.Device.iCloudBackup.StatItem StatItem
         {
             get { return statItem; }
         }

@@ -95,6 +95,9 @@ namespace ZALRELIN.Device.iCloudBackup
         private LineManager lineManager;
         public LineManager LineManager { get { return lineManager ?? (lineManager = new LineManager(this)); } }
 
+        private DataStatistics dataStatistics;
+        public DataStatistics DataStatistics { get { return dataStatistics ?? (dataStatistics = new DataStatistics(this)); } }
+
         private class PackageDirectoryInfo : BackupDirectoryInfo
         {
             private iCloudDevice device;

@@ -251,6 +251,11 @@ namespace ZALRELIN.Device.Base.Photos
             connection = new SqliteHelper(dbPath, SQLiteDateFormats.Ticks, DateTimeKind.Unspecified);
         }
 
+        public PhotoDB5(IIOSBackupStorage backupInfo)
+            : this(backupInfo.GetBackupFile("12b144c0bd44f2b3dffd9186d3f9c05b917cee25").FullName, null)
+        {
+        }
+
         ~PhotoDB5()
         {
             Dispose(false);
@@ -322,6 +327,11 @@ namespace ZALRELIN.Device.Base.Photos
         public int GetPhotoCount()
         {
             return connection.ExecuteIntScalar(selectPhotoCountSql);
+        }
+
+        public long GetAllPhotoSize()
+        {
+            return Convert.ToInt64(connection.ExecuteScalar("select ifnull(sum(ZORIGINALFILESIZE), 0) from ZADDITIONALASSETATTRIBUTES"));
         }
 
         public IList<IOSPhotoFolderRecord> GetAlbums()
