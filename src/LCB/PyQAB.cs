@@ -6,19 +6,26 @@ using System.Security.Cryptography;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Text.RegularExpressions;
+using A;
 
-namespace A
+namespace ZALRELIN.Device.iCloudBackup
 {
-    internal static class ZAB
+    internal static class iCloudDataHelper
     {
         public const int jh = 8;
+        public const string ConfigFolderName = "config";
+        public const string DownloadFolderName = "download";
+        public const string ExtractFolderName = "extract";
+        public const string PhotoFolderName = "Photo";
+        public const string VideoFolderName = "Video";
+        public const string MessageFolderName = "Message";
         private static Dictionary<string, string> backupPathCache = new Dictionary<string, string>();
         private static string mobileSyncBackupFolder = "Apple Computer/MobileSync/Backup";
         private static string dataPackagesFolder = "WCMDataPackages";
         public static string je = ".backup";
         public static string jf = "Manifest.plist";
         public static string jg = "Manifest.mbdb";
-        public static string QL = "Manifest.db";
+        public static string ManifestFileName = "Manifest.db";
         public static string BL = "Status.plist";
         public static string VL = "Info.plist";
         public static string OL = "db";
@@ -50,21 +57,26 @@ namespace A
             if (!Directory.Exists(folder))
             {
                 var di = Directory.CreateDirectory(folder);
-                ZAB.sd(folder);
+                iCloudDataHelper.sd(folder);
             }
             folder = Path.Combine(folder, folderName);
             folder = Path.Combine(folder, date.ToString("yyyyMM"));
             if (!Directory.Exists(folder))
             {
                 var di = Directory.CreateDirectory(folder);
-                ZAB.sd(folder);
+                iCloudDataHelper.sd(folder);
             }
             System.Diagnostics.Trace.WriteLine("获取 CSV 路径 " + folder);
             return folder;
         }
+
+        public static string GetTempFolder(IOSData.iCloudData data)
+        {
+            return Path.Combine(Path.GetTempPath(), data.UDID, Path.GetFileName(data.PackagePath));
+        }
         private static string GetHiddenDirectory(string relativePath)
         {
-            string root = ZAB.GetSystemRoot();
+            string root = iCloudDataHelper.GetSystemRoot();
             string directory = Path.Combine(root, relativePath);
             try
             {
@@ -73,7 +85,7 @@ namespace A
 
                     DirectoryInfo di = Directory.CreateDirectory(directory);
                 }
-                ZAB.sd(directory);
+                iCloudDataHelper.sd(directory);
 
             }
             catch (Exception ex)
@@ -299,7 +311,7 @@ namespace A
             return null;
         }
 
-        public static bool I(ZALRELIN.Device.iCloudBackup.DownloadRecord record)
+        public static bool AddUpdateDownloadRecord(ZALRELIN.Device.iCloudBackup.DownloadRecord record)
         {
             try
             {
@@ -325,7 +337,7 @@ namespace A
         #endregion
         #region 文件处理
 
-        public static void Z(string directory, string fileName, string sourcePath)
+        public static void RenameManifestFile(string directory, string fileName, string sourcePath)
         {
             string sourceFile = Path.Combine(directory, fileName);
             if (!File.Exists(sourceFile))
@@ -346,7 +358,7 @@ namespace A
                         targetName = targetName.Remove(dotIndex);
                     }
                 }
-                string uniqueName = WL(directory, targetName);
+                string uniqueName = GetUniqueFileName(directory, targetName);
                 string targetFile = Path.Combine(directory, uniqueName);
                 File.Move(sourceFile, targetFile);
             }
@@ -380,7 +392,7 @@ namespace A
             return hash;
         }
 
-        public static string WL(string directory, string fileName)
+        public static string GetUniqueFileName(string directory, string fileName)
         {
             string filePath = Path.Combine(directory, fileName);
             if (File.Exists(filePath))
@@ -404,7 +416,7 @@ namespace A
         }
         #endregion
 
-        public static EIB I(string value, int defaultValue)
+        public static DeviceChannel.DownloadStatus GetDownloadState(string value, int defaultValue)
         {
             EIB result = EIB.I;
             if (!string.IsNullOrEmpty(value))
@@ -430,10 +442,10 @@ namespace A
             {
                 result = (EIB)defaultValue;
             }
-            return result;
+            return (DeviceChannel.DownloadStatus)result;
         }
 
-        public static void LL(string directory)
+        public static void DeleteFolder(string directory)
         {
             try
             {
