@@ -209,7 +209,7 @@ namespace Example
                 }
             }
 
-            var wallpapers = new WallpaperSettingManager(device);
+            IWallpaperSetting wallpapers = device.Settings.WallpapaperSetting;
             if (Run(wallpapers.Load(null, null)))
             {
                 foreach (Wallpaper wallpaper in (WallpaperList)wallpapers.Items)
@@ -220,6 +220,17 @@ namespace Example
                 if (((WallpaperList)wallpapers.Items).Count > 0 && Run(((WallpaperList)wallpapers.Items)[0].Get(new FileProvider(file), null, null)))
                 {
                     Console.WriteLine("  exported to " + file);
+                }
+            }
+
+            if (Run(device.RingtoneManager.Load(null, null)))
+            {
+                SoundSettingManager sound = device.Settings.SoundSetting;
+                Console.WriteLine("Tones: call {0}, text {1}, new mail {2}, voicemail {3}; vibrate on ring {4}, on silent {5}",
+                    sound.CallRingtone, sound.SmsRingtone, sound.NewmailRingtone, sound.VoicemailRingtone, sound.RingVibrate, sound.SilentVibrate);
+                foreach (Ringtone ringtone in (RingtoneList)device.RingtoneManager.Ringtones)
+                {
+                    Console.WriteLine("Ringtone {0} ({1}): {2}", ringtone.Title, ringtone.FileName, ringtone.Type);
                 }
             }
 

@@ -61,6 +61,29 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         [Fact]
+        public void ListsRingtonesWithNamesAndTheEventsTheirSoundSettingsGiveThem()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddPlist("HomeDomain", "Library/Preferences/com.apple.springboard.plist", Plist("<key>ringtone</key><string>itunes:5E9B0F06B7A1B5C3</string>" +
+                    "<key>sms-sound-identifier</key><string>itunes:5E9B0F06B7A1B5C3</string><key>new-mail-sound-identifier</key><string>system:Ding</string>" +
+                    "<key>silent-vibrate</key><false/>"));
+                fx.AddFile("TonesDomain", "Ringtones/ABCD.m4r", new byte[6]);
+                fx.AddFile("TonesDomain", "Ringtones/Other.m4r", new byte[2]);
+                File.WriteAllText(Path.Combine(fx.PackagePath, "0", "5e95bc577c6bbd26b76d23faac9233507f12fc27"), Plist("<key>Ringtones</key><dict>" +
+                    "<key>ABCD.m4r</key><dict><key>Name</key><string>My Song</string><key>GUID</key><string>5E9B0F06B7A1B5C3</string></dict></dict>"));
+                var device = fx.Open();
+
+                Assert.True(Run(device.RingtoneManager.Load(null, null)));
+                Assert.Equal(new[] { "My Song ABCD.m4r 3 6", "Other Other.m4r 0 2" },
+                    ((RingtoneList)device.RingtoneManager.Ringtones).Select(r => r.Title + " " + r.FileName + " " + (int)r.Type + " " + r.Size).OrderBy(r => r).ToArray());
+                SoundSettingManager sound = device.Settings.SoundSetting;
+                Assert.Equal(new object[] { "itunes:5E9B0F06B7A1B5C3", "system:Ding", "", false, true },
+                    new object[] { sound.CallRingtone, sound.NewmailRingtone, sound.VoicemailRingtone, sound.SilentVibrate, sound.RingVibrate });
+            }
+        }
+
+        [Fact]
         public void ShowsHomeAndLockWallpapersWithPresetsFlagged()
         {
             using (var fx = new BackupFixture())
@@ -69,7 +92,7 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
                 fx.AddFile("HomeDomain", "Library/SpringBoard/LockBackground.cpbitmap", preset);
                 fx.AddFile("HomeDomain", "Library/SpringBoard/HomeBackground.cpbitmap", Encoding.ASCII.GetBytes("own picture"));
                 WallpaperBlacklist.PresetMD5s.Add(string.Concat(MD5.Create().ComputeHash(preset).Select(b => b.ToString("x2"))));
-                var manager = new WallpaperSettingManager(fx.Open());
+                var manager = (WallpaperSettingManager)fx.Open().Settings.WallpapaperSetting;
 
                 Assert.True(Run(manager.Load(null, null)));
                 Assert.Equal(new[] { "Lock LockBackground.cpbitmap System 14", "Home HomeBackground.cpbitmap User 11" },
@@ -83,7 +106,7 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
             using (var fx = new BackupFixture())
             {
                 string lockFile = fx.AddFile("HomeDomain", "Library/SpringBoard/LockBackground.cpbitmap", new byte[4]);
-                var manager = new WallpaperSettingManager(fx.Open());
+                var manager = (WallpaperSettingManager)fx.Open().Settings.WallpapaperSetting;
 
                 Assert.True(Run(manager.Load(null, null)));
                 Assert.Equal(new[] { lockFile, lockFile }, ((WallpaperList)manager.Items).Select(w => w.Path).ToArray());
@@ -91,14 +114,15 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         [Fact]
-        public void BackupWithoutThemHasNoAppsDocumentsOrWallpapers()
+        public void BackupWithoutThemHasNoAppsDocumentsWallpapersOrRingtones()
         {
             using (var fx = new BackupFixture())
             {
                 fx.AddFile("HomeDomain", "Library/a.txt", new byte[1]);
                 var device = fx.Open();
                 var apps = (AppListItemList)device.AppListManager.AppList;
-                var wallpapers = new WallpaperSettingManager(device);
+                var wallpapers = (WallpaperSettingManager)device.Settings.WallpapaperSetting;
+                SoundSettingManager sound = device.Settings.SoundSetting;
 
                 Assert.False(Run(apps.Load(null, null)));
                 Assert.Equal(SyncState.SyncFailed, apps.SyncState);
@@ -106,6 +130,10 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
                 Assert.Empty((WallpaperList)wallpapers.Items);
                 Assert.True(Run(device.AppDocumentManager.Apps.Load(null, null)));
                 Assert.Empty(device.AppDocumentManager.Apps);
+                Assert.True(Run(device.RingtoneManager.Load(null, null)));
+                Assert.Empty((RingtoneList)device.RingtoneManager.Ringtones);
+                Assert.False(Run(sound.Load(null, null)));
+                Assert.Equal(new object[] { "", SyncState.Miss, true }, new object[] { sound.CallRingtone, sound.SyncState, sound.KeyboardSound });
             }
         }
     }

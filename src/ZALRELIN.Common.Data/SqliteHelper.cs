@@ -129,6 +129,7 @@ namespace ZALRELIN.Common.Data
             if (connection.State != ConnectionState.Open)
             {
                 connection.Open();
+                SQLiteFunctionHelper.BindFunctions(connection);
             }
             SQLiteCommand command = new SQLiteCommand(sql, connection);
             command.Parameters.AddRange(parameters);

@@ -80,6 +80,12 @@ namespace ZALRELIN.Device.iCloudBackup
         private AppDocumentManager appDocumentManager;
         public AppDocumentManager AppDocumentManager { get { return appDocumentManager ?? (appDocumentManager = new AppDocumentManager(this)); } }
 
+        private DeviceSettingManager settings;
+        public DeviceSettingManager Settings { get { return settings ?? (settings = new DeviceSettingManager(this)); } }
+
+        private RingtoneManager ringtoneManager;
+        public RingtoneManager RingtoneManager { get { return ringtoneManager ?? (ringtoneManager = new RingtoneManager(this)); } }
+
         private AppListManager appListManager;
         public AppListManager AppListManager { get { return appListManager ?? (appListManager = new AppListManager(this)); } }
 
