@@ -20,6 +20,7 @@ namespace ZALRELIN.Device.iCloudBackup
         internal KikMsgItemList(KikManager smsManager)
         {
             this.smsManager = smsManager;
+            owner = new KikThread(smsManager);
             isLoadAll = true;
         }
 

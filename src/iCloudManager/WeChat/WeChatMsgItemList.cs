@@ -31,6 +31,7 @@ namespace ZALRELIN.Device.iCloudBackup
         internal WeChatMsgItemList(WeChatManager smsManager)
         {
             this.smsManager = smsManager;
+            this.owner = new WeChatThread(smsManager);
             this.isLoadAll = true;
         }
 

@@ -403,6 +403,7 @@ namespace ZALRELIN.Device.iCloudBackup
         internal LineMsgItemList(LineManager smsManager)
         {
             this.smsManager = smsManager;
+            this.owner = new LineThread(smsManager);
             this.isLoadAll = true;
         }
 
