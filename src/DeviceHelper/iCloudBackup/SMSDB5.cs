@@ -211,7 +211,7 @@ namespace ZALRELIN.Device.iCloudBackup
             [Obfuscation]
             public long date_read;
             [Obfuscation]
-            public long date_delevered;
+            public long date_delivered;
             [Obfuscation]
             public bool is_read;
             [Obfuscation]
@@ -238,13 +238,13 @@ namespace ZALRELIN.Device.iCloudBackup
                 {
                     record.time = DateTimeUtils.DateTimeFrom2001(this.date);
                     record.readTime = DateTimeUtils.DateTimeFrom2001(this.date_read);
-                    record.deliveredTime = DateTimeUtils.DateTimeFrom2001(this.date_delevered);
+                    record.deliveredTime = DateTimeUtils.DateTimeFrom2001(this.date_delivered);
                 }
                 else
                 {
                     record.time = DateTimeUtils.DateTimeFrom1970(this.date);
                     record.readTime = DateTimeUtils.DateTimeFrom1970(this.date_read);
-                    record.deliveredTime = DateTimeUtils.DateTimeFrom1970(this.date_delevered);
+                    record.deliveredTime = DateTimeUtils.DateTimeFrom1970(this.date_delivered);
                 }
                 if (this.is_madrid)
                 {
@@ -965,7 +965,7 @@ namespace ZALRELIN.Device.iCloudBackup
             "union " +
             "select chat.ROWID as id,ifnull(chat.room_name,chat.chat_identifier) as room_name" +
             ",chat.properties as properties,chat.participants as participants" +
-            ",chat.account_id as account_id,chat.account_login as account_login,chat.service_name as service_name" +
+            ",chat.service_name as service_name,chat.account_id as account_id,chat.account_login as account_login" +
             ",chat_msg_stat.msgcount as msgcount,chat_msg_stat.unread_count as unread_count" +
             ",chat_msg_stat.lastmsgid as lastmsgid,chat_msg_stat.text as text,chat_msg_stat.subject as subject,chat_msg_stat.date as date,null as number,1 is_madrid" +
             " from madrid_chat as chat left" +
