@@ -5,6 +5,10 @@ using System.Security.Cryptography;
 using System.Text;
 using Claunia.PropertyList;
 
+// One test at a time: under Mono, System.Drawing (libgdiplus) and the native SQLite are not safe to drive from
+// several test classes at once.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ZALRELIN.Device.iCloudBackup.Tests
 {
     /// <summary>
