@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ZALRELIN.Common;
+using ZALRELIN.Device.IOS;
+using ZALRELIN.Device.IOS.Protocols;
 
 namespace ZALRELIN.Device.Recovery
 {
@@ -71,29 +73,18 @@ namespace ZALRELIN.Device.Recovery
         }
 
         /// <summary>
-        /// The file of a backup folder (numbered snapshot folders holding files named by id), newest snapshot first.
+        /// The file of a backup folder (numbered snapshot folders holding files named by id), newest snapshot first;
+        /// else the file of that id in the folder itself (a snapshot folder).
         /// </summary>
         internal static string FindBackupFile(string backupFolder, string domain, string relativePath)
         {
-            string id = HashHelper.ComputeSHA1(domain + "-" + relativePath, System.Text.Encoding.UTF8, false);
-            List<string> folders = new List<string>();
-            if (Directory.Exists(backupFolder))
-                folders.AddRange(Directory.GetDirectories(backupFolder));
-            folders.Sort(delegate(string a, string b) { return SnapshotNumber(b).CompareTo(SnapshotNumber(a)); });
-            folders.Add(backupFolder);
-            foreach (string folder in folders)
-            {
-                string path = Path.Combine(folder, id);
-                if (File.Exists(path))
-                    return path;
-            }
-            return null;
-        }
-
-        private static int SnapshotNumber(string folder)
-        {
-            int n;
-            return int.TryParse(Path.GetFileName(folder), out n) ? n : -1;
+            if (!Directory.Exists(backupFolder))
+                return null;
+            string id = BackupService.GetBackupFileId(domain, relativePath);
+            IFileInfo file = new BackupFileInfo(backupFolder).GetBackupFile(id);
+            if (!file.Exists)
+                file = new MutableFileInfo(Path.Combine(backupFolder, id));
+            return file.Exists ? file.FullName : null;
         }
 
         internal static void ScanFile<T>(string path, string table, ScanItemCallBack<T> callback, ScanType scanType) where T : DREntity, new()
