@@ -10,16 +10,18 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         const string ViberDomain = "AppDomainGroup-group.viber.share.container", ViberDb = "com.viber/database/Contacts.data";
         const string LineDomain = "AppDomainGroup-group.com.linecorp.line";
 
-        // Two chats (Ann; Bob), Ann's picture message with two attachments; a call from Ann, one to Bob, a missed one. Dates 2001-based.
+        // Two chats (Ann; Bob; numbers in ZPHONENUMBER by member), Ann's picture message with two attachments; a call from Ann, one to Bob, a missed one. Dates 2001-based.
         const string Viber = @"
 CREATE TABLE ZCONVERSATION (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZDATE TIMESTAMP, ZNAME VARCHAR);
-CREATE TABLE ZMEMBER (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZPHONENUMBER VARCHAR, ZDISPLAYFULLNAME VARCHAR);
+CREATE TABLE ZMEMBER (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZDISPLAYFULLNAME VARCHAR);
+CREATE TABLE ZPHONENUMBER (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZMEMBER INTEGER, ZPHONE VARCHAR, ZCANONIZEDPHONENUM VARCHAR);
 CREATE TABLE ZVIBERMESSAGE (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZATTACHMENT INTEGER, ZCONVERSATION INTEGER, ZPHONENUMINDEX INTEGER, ZDATE TIMESTAMP, ZSTATE VARCHAR, ZTEXT VARCHAR);
 CREATE TABLE ZATTACHMENT (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZMESSAGE INTEGER, ZDATE TIMESTAMP, ZNAME VARCHAR, ZPATH VARCHAR, ZTYPE VARCHAR);
 CREATE TABLE ZRECENTSLINE (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZPHONENUMBER VARCHAR);
 CREATE TABLE ZRECENT (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZRECENTSLINE INTEGER, ZDATE TIMESTAMP, ZDURATION FLOAT, ZCALLTYPE VARCHAR);
 INSERT INTO ZCONVERSATION VALUES (1, 5, 1, 600000100, NULL), (2, 5, 1, 600000300, NULL);
-INSERT INTO ZMEMBER VALUES (1, 9, 1, '+15550000001', 'Ann'), (2, 9, 1, '+15550000002', 'Bob');
+INSERT INTO ZMEMBER VALUES (1, 9, 1, 'Ann'), (2, 9, 1, 'Bob');
+INSERT INTO ZPHONENUMBER VALUES (7, 10, 1, 2, '+15550000002', '15550000002'), (8, 10, 1, 1, '+15550000001', '15550000001');
 INSERT INTO ZVIBERMESSAGE VALUES (1, 12, 1, NULL, 1, 1, 600000000, 'received', 'Hi there'), (2, 12, 1, 1, 1, 1, 600000100, 'read', 'Photos'),
  (3, 12, 1, NULL, 2, 2, 600000200, 'delivered', 'Bob text'), (4, 12, 1, NULL, 2, 2, 600000300, 'received', 'Bob reply');
 INSERT INTO ZATTACHMENT VALUES (1, 3, 1, 2, 600000100, 'a.jpg', 'p/a.jpg', 'picture'), (2, 3, 1, 2, 600000100, 'b.mp4', 'p/b.mp4', 'video');
@@ -57,14 +59,17 @@ INSERT INTO ZMESSAGE VALUES (1, 4, 1, 1, 1, 0, 1546300800000, '9001', 'Hello'), 
             using (var fx = new BackupFixture())
             {
                 fx.AddDb(ViberDomain, ViberDb, Viber);
+                string picture = fx.AddFile("AppDomain-com.viber", "Documents/Attachments/a.jpg", new byte[] { 0xFF, 0xD8 });
                 ViberThread[] threads = LoadViber(fx);
 
                 Assert.Equal(new[] { "+15550000002" }, threads[0].Numbers);
                 Assert.Equal("Bob reply", threads[0].Snippet);
                 ViberThread ann = threads[1];
                 Assert.Equal(new[] { "Hi there", "Photos" }, ann.Items.Cast<ViberMsgItem>().Select(m => m.Body));
+                Assert.Equal("+15550000001", ann.Items[0].Number);
                 ViberAttachment[] files = ann.Items[1].Attachments.Cast<ViberAttachment>().ToArray();
                 Assert.Equal(new[] { "a.jpg", "b.mp4" }, files.Select(a => a.FileName));
+                Assert.Equal(new[] { picture, null }, files.Select(a => a.LocalPath));
                 Assert.Equal(new[] { MediaType.Image, MediaType.Video }, files.Select(a => a.MediaType).ToArray());
                 Assert.Equal(new DateTime(2020, 1, 6, 10, 40, 0, DateTimeKind.Utc), ann.Items[0].Time.ToUniversalTime());
                 Assert.Equal(4, ann.Owner.MsgCount);

@@ -4,6 +4,7 @@ using System.Data.SQLite;
 using System.IO;
 using ZALRELIN.Common;
 using ZALRELIN.Common.Data;
+using ZALRELIN.Device.IOS.Protocols;
 
 namespace ZALRELIN.Device.Base
 {
@@ -68,7 +69,7 @@ namespace ZALRELIN.Device.Base
     }
 
     /// <summary>
-    /// Viber's Contacts.data (Core Data): ZCONVERSATION, ZVIBERMESSAGE, ZMEMBER, ZATTACHMENT, ZRECENT, ZRECENTSLINE.
+    /// Viber's Contacts.data (Core Data): ZCONVERSATION, ZVIBERMESSAGE, ZPHONENUMBER, ZATTACHMENT, ZRECENT, ZRECENTSLINE.
     /// </summary>
     public sealed class ViberDB : IViberDB, IDisposable
     {
@@ -147,6 +148,7 @@ namespace ZALRELIN.Device.Base
 
         private string dbPath;
         private SqliteHelper helper;
+        private IIOSBackupStorage storage;
 
         public ViberDB(IIOSBackupStorage storage, bool needCreate)
             : this(storage, storage.GetBackupFile(FileId).FullName, string.Empty, needCreate)
@@ -156,6 +158,7 @@ namespace ZALRELIN.Device.Base
         public ViberDB(IIOSBackupStorage storage, string dbPath, string password, bool needCreate)
         {
             this.dbPath = dbPath;
+            this.storage = storage;
             helper = new SqliteHelper(dbPath, SQLiteConnectionFlags.LogCallbackException);
         }
 
@@ -198,7 +201,7 @@ namespace ZALRELIN.Device.Base
                 record.id = db.id;
                 record.time = DateTimeUtils.DateTimeFrom2001(db.date);
                 record.snippet = db.snippet;
-                foreach (DBMessage number in helper.ExecuteDataList<DBMessage>("select distinct m.ZPHONENUMBER as number from ZVIBERMESSAGE v join ZMEMBER m on v.ZPHONENUMINDEX = m.Z_PK where v.ZCONVERSATION = @id and m.ZPHONENUMBER is not null", new SQLiteParameter("@id", db.id)))
+                foreach (DBMessage number in helper.ExecuteDataList<DBMessage>("select distinct p.ZPHONE as number from ZVIBERMESSAGE v join ZPHONENUMBER p on v.ZPHONENUMINDEX = p.ZMEMBER where v.ZCONVERSATION = @id and p.ZPHONE is not null", new SQLiteParameter("@id", db.id)))
                 {
                     record.numberInfos.CheckAdd(number.number);
                 }
@@ -210,7 +213,7 @@ namespace ZALRELIN.Device.Base
         public IEnumerable<BaseViberMessageRecord> GetItems(IViberThread thread)
         {
             List<BaseViberMessageRecord> items = new List<BaseViberMessageRecord>();
-            foreach (DBMessage db in helper.ExecuteDataList<DBMessage>("select v.Z_PK as id, m.ZPHONENUMBER as number, v.ZTEXT as text, cast(v.ZDATE as real) as date, v.ZSTATE as state, v.ZATTACHMENT as attachmentid from ZVIBERMESSAGE v left join ZMEMBER m on v.ZPHONENUMINDEX = m.Z_PK where v.ZCONVERSATION = @id order by v.ZDATE", new SQLiteParameter("@id", thread.Id)))
+            foreach (DBMessage db in helper.ExecuteDataList<DBMessage>("select v.Z_PK as id, (select ZPHONE from ZPHONENUMBER where ZMEMBER = v.ZPHONENUMINDEX order by Z_PK limit 1) as number, v.ZTEXT as text, cast(v.ZDATE as real) as date, v.ZSTATE as state, v.ZATTACHMENT as attachmentid from ZVIBERMESSAGE v where v.ZCONVERSATION = @id order by v.ZDATE", new SQLiteParameter("@id", thread.Id)))
             {
                 BaseViberMessageRecord record = new BaseViberMessageRecord();
                 db.Fill(record);
@@ -226,6 +229,8 @@ namespace ZALRELIN.Device.Base
             {
                 BaseViberAttachmentRecord record = new BaseViberAttachmentRecord();
                 db.Fill(record);
+                IFileInfo file = storage.GetBackupFile(BackupService.GetBackupFileId("AppDomain-com.viber", "Documents/Attachments/" + db.name));
+                record.localPath = file.Exists ? file.FullName : null;
                 attachments.Add(record);
             }
             return attachments;

@@ -49,7 +49,7 @@ namespace ZALRELIN.Device.Recovery.DataEntityReercovery
                 }, type);
                 return;
             }
-            Dictionary<long, DRViberMsgNumber> members = ByRowId(Rows<DRViberMsgNumber>(path, "ZMEMBER", All));
+            Dictionary<long, DRViberMsgNumber> members = ByRowId(Rows<DRViberMsgNumber>(path, "ZPHONENUMBER", All), n => n.MemberId);
             Dictionary<long, DRMessageLocalAttachment> attachments = ByRowId(Rows<DRMessageLocalAttachment>(path, "ZATTACHMENT", All));
             Dictionary<long, DRViberChat> chats = ByRowId(Rows<DRViberChat>(path, "ZCONVERSATION", All));
             List<DRViberChat> found = new List<DRViberChat>();
@@ -108,15 +108,16 @@ namespace ZALRELIN.Device.Recovery.DataEntityReercovery
             return rows;
         }
 
-        /// <summary>The rows by rowid; a live row wins over a deleted one of the same rowid.</summary>
-        private static Dictionary<long, T> ByRowId<T>(List<T> rows) where T : DREntity
+        /// <summary>The rows by rowid (or by the given key); a live row wins over a deleted one of the same key.</summary>
+        private static Dictionary<long, T> ByRowId<T>(List<T> rows, Func<T, long> key = null) where T : DREntity
         {
             Dictionary<long, T> result = new Dictionary<long, T>();
             foreach (T row in rows)
             {
-                if (row.RowID != 0 && !result.ContainsKey(row.RowID))
+                long id = key == null ? row.RowID : key(row);
+                if (id != 0 && !result.ContainsKey(id))
                 {
-                    result[row.RowID] = row;
+                    result[id] = row;
                 }
             }
             return result;
@@ -129,12 +130,17 @@ namespace ZALRELIN.Device.Recovery.DataEntityReercovery
         }
     }
 
-    /// <summary>A member (ZMEMBER) or call line (ZRECENTSLINE) of Viber: the phone number.</summary>
+    /// <summary>A member's phone number (ZPHONENUMBER: ZMEMBER, ZPHONE) or call line (ZRECENTSLINE) of Viber: the phone number.</summary>
     public class DRViberMsgNumber : DREntity
     {
         public string Number
         {
-            get { return GetString("ZPHONENUMBER"); }
+            get { return GetString("ZPHONENUMBER") ?? GetString("ZPHONE"); }
+        }
+
+        internal long MemberId
+        {
+            get { return GetInt64("ZMEMBER"); }
         }
     }
 
