@@ -17,7 +17,7 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
 CREATE TABLE Z_PRIMARYKEY (Z_ENT INTEGER PRIMARY KEY, Z_NAME VARCHAR, Z_SUPER INTEGER, Z_MAX INTEGER);
 INSERT INTO Z_PRIMARYKEY VALUES (5, 'ICAttachment', 0, 8), (7, 'ICAttachmentPreviewImage', 0, 10), (12, 'ICFolder', 0, 2), (13, 'ICMedia', 0, 5), (14, 'ICNote', 0, 7);
 CREATE TABLE ZICCLOUDSYNCINGOBJECT (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, ZIDENTIFIER VARCHAR, ZTITLE1 VARCHAR, ZTITLE2 VARCHAR, ZSNIPPET VARCHAR, ZFOLDER INTEGER,
- ZCREATIONDATE1 TIMESTAMP, ZMODIFICATIONDATE1 TIMESTAMP, ZNOTE INTEGER, ZMEDIA INTEGER, ZPARENTATTACHMENT INTEGER, ZATTACHMENT INTEGER, ZFILENAME VARCHAR);
+ ZCREATIONDATE1 TIMESTAMP, ZMODIFICATIONDATE1 TIMESTAMP, ZISPASSWORDPROTECTED INTEGER, ZNOTE INTEGER, ZMEDIA INTEGER, ZPARENTATTACHMENT INTEGER, ZATTACHMENT INTEGER, ZFILENAME VARCHAR);
 CREATE TABLE ZICNOTEDATA (Z_PK INTEGER PRIMARY KEY, ZNOTE INTEGER, ZDATA BLOB);
 INSERT INTO ZICCLOUDSYNCINGOBJECT (Z_PK, Z_ENT, ZIDENTIFIER, ZTITLE2) VALUES (1, 12, 'F1', 'Notes'), (2, 12, 'F2', 'Work');
 INSERT INTO ZICCLOUDSYNCINGOBJECT (Z_PK, Z_ENT, ZIDENTIFIER, ZTITLE1, ZSNIPPET, ZFOLDER, ZCREATIONDATE1, ZMODIFICATIONDATE1) VALUES
@@ -80,6 +80,24 @@ INSERT INTO ZNOTEBODY VALUES (1, 1, 'Shopping<div>Milk</div>'), (2, 2, 'Plan'), 
                 Assert.Equal(3, note.Attachments[0].Record.Size);
                 using (Stream s = note.Attachments[1].Open(FileStreamAccess.Read, FileOptions.None))
                     Assert.Equal(3, s.Length);
+            }
+        }
+
+        [Fact]
+        public void Ios9_LockedNoteListedWithoutBody()
+        {
+            using (var fx = new BackupFixture("14.2"))
+            {
+                fx.AddDb(Group, "NoteStore.sqlite", NoteStore.Replace("{0}", NoteData("Shopping\nMilk")) + @"
+INSERT INTO ZICCLOUDSYNCINGOBJECT (Z_PK, Z_ENT, ZTITLE1, ZFOLDER, ZCREATIONDATE1, ZISPASSWORDPROTECTED) VALUES (9, 14, 'Secret', 2, 600000400, 1);
+INSERT INTO ZICNOTEDATA VALUES (2, 9, X'8A3F01C2');");
+                NotesManager manager = Load(fx);
+
+                Assert.Equal("Shopping\nMilk", manager.Folders[0].Items.Single().Content);
+                NoteItem locked = manager.Folders[1].Items.Single(n => n.Title == "Secret");
+                Assert.Null(locked.Content);
+                Assert.Equal(2, manager.Folders[1].Items.Count);
+                Assert.NotEqual(default(DateTime), locked.AddedTime);
             }
         }
 

@@ -49,7 +49,7 @@ namespace ZALRELIN.Device.Base
         const string FoldersSql = "select Z_PK as id, ZNAME as title from ZSTORE";
         const string FoldersIOS9Sql = "select Z_PK as id, ZTITLE2 as title from ZICCLOUDSYNCINGOBJECT where";
         const string NotesSql = "select n.Z_PK as id, n.ZTITLE as title, n.ZSUMMARY as summary, n.ZAUTHOR as author, b.ZCONTENT as content, cast(n.ZCREATIONDATE as real) as created, cast(n.ZMODIFICATIONDATE as real) as modified from ZNOTE n left join ZNOTEBODY b on b.ZOWNER = n.Z_PK where n.ZSTORE = @id";
-        const string NotesIOS9Sql = "select n.Z_PK as id, n.ZTITLE1 as title, n.ZSNIPPET as summary, d.ZDATA as data, cast(n.ZCREATIONDATE1 as real) as created, cast(n.ZMODIFICATIONDATE1 as real) as modified from ZICCLOUDSYNCINGOBJECT n left join ZICNOTEDATA d on d.ZNOTE = n.Z_PK where n.ZFOLDER = @id";
+        const string NotesIOS9Sql = "select n.Z_PK as id, n.ZTITLE1 as title, n.ZSNIPPET as summary, case n.ZISPASSWORDPROTECTED when 1 then null else d.ZDATA end as data, cast(n.ZCREATIONDATE1 as real) as created, cast(n.ZMODIFICATIONDATE1 as real) as modified from ZICCLOUDSYNCINGOBJECT n left join ZICNOTEDATA d on d.ZNOTE = n.Z_PK where n.ZFOLDER = @id";
         const string AttachmentsSql = "select a.Z_PK as id, a.ZPARENTATTACHMENT as parentid, m.ZIDENTIFIER as media, m.ZFILENAME as filename from ZICCLOUDSYNCINGOBJECT a left join ZICCLOUDSYNCINGOBJECT m on m.Z_PK = a.ZMEDIA where a.ZNOTE = @id and a.";
         const string ThumbnailsSql = "select ZIDENTIFIER as thumbname from ZICCLOUDSYNCINGOBJECT where ZATTACHMENT = @id and";
         const string DevicePath = "/var/mobile/Applications/group.com.apple.notes/Media/";
