@@ -73,12 +73,15 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         [Fact]
-        public void FolderWithoutBackupIsNoPackageAndMissingFileFallsToSnapshotZero()
+        public void FolderWithoutOrWithCutShortRecordIsNoPackageAndMissingFileFallsToSnapshotZero()
         {
             using (var fx = new BackupFixture())
             {
                 var manager = new iCloudDataManager();
                 Assert.Null(manager.Add(Directory.CreateDirectory(Path.Combine(fx.PackagePath, "empty")).FullName));
+                string cut = Directory.CreateDirectory(Path.Combine(fx.PackagePath, "cut")).FullName;
+                File.WriteAllText(Path.Combine(cut, DownloadRecord.FileName), File.ReadAllText(Path.Combine(fx.PackagePath, DownloadRecord.FileName)).Substring(0, 80));
+                Assert.Null(manager.Add(cut));
                 Assert.Empty(manager.Packages);
                 Assert.Equal(Path.Combine(fx.PackagePath, "0", "3d0d7e5fb2ce288813306e4d4636395e047a3d28"), fx.Open().BackupDirectoryInfo.SMSDBFullPath);
             }

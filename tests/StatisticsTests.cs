@@ -36,6 +36,25 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
             }
         }
 
+        // The newer call log and voice memo DBs (iOS 14) and the old notes DB (iOS 8) are sized as well as counted.
+        [Theory]
+        [InlineData("14.2", "HomeDomain", "Library/CallHistoryDB/CallHistory.storedata", "ZCALLRECORD", MobileDataType.Call)]
+        [InlineData("14.2", "MediaDomain", "Media/Recordings/CloudRecordings.db", "ZCLOUDRECORDING", MobileDataType.Recordings)]
+        [InlineData("8.4", "HomeDomain", "Library/Notes/notes.sqlite", "ZNOTE", MobileDataType.Notes)]
+        public void SizesTheFileTheReaderCounts(string version, string domain, string path, string table, MobileDataType type)
+        {
+            using (var fx = new BackupFixture(version))
+            {
+                string db = fx.AddDb(domain, path, "CREATE TABLE " + table + " (Z_PK INTEGER PRIMARY KEY); INSERT INTO " + table + " VALUES (1), (2);");
+                var stats = fx.Open().DataStatistics;
+
+                Assert.True(stats.Load(null, null).WaitTaskDone());
+                IStatItem2 item = stats.Stats.Get(type);
+                Assert.Equal(2, item.Count);
+                Assert.Equal(new FileInfo(db).Length, item.Size);
+            }
+        }
+
         [Fact]
         public void AnEmptyBackupGivesZeros()
         {

@@ -187,7 +187,7 @@ namespace ZALRELIN.Device.iCloudBackup
                                     for (int packageIndex = 0; packageIndex < packageList.Length; packageIndex++)
                                     {
                                         DirectoryInfo packageDir = packageList[packageIndex];
-                                        ZALRELIN.Device.iCloudBackup.DownloadRecord record = se(packageDir.FullName);
+                                        ZALRELIN.Device.iCloudBackup.DownloadRecord record = LoadDownloadRecord(packageDir.FullName);
                                         if (record != null)
                                         {
                                             records.Add(record);
@@ -246,7 +246,7 @@ namespace ZALRELIN.Device.iCloudBackup
                                             for (int packageIndex = 0; packageIndex < packageList.Length; packageIndex++)
                                             {
                                                 DirectoryInfo packageDir = packageList[packageIndex];
-                                                ZALRELIN.Device.iCloudBackup.DownloadRecord record = se(packageDir.FullName);
+                                                ZALRELIN.Device.iCloudBackup.DownloadRecord record = LoadDownloadRecord(packageDir.FullName);
                                                 if (record != null)
                                                 {
                                                     records.Add(record);
@@ -274,7 +274,7 @@ namespace ZALRELIN.Device.iCloudBackup
             }
         }
         #region 下载记录读取
-        public static ZALRELIN.Device.iCloudBackup.DownloadRecord se(string packagePath)
+        public static ZALRELIN.Device.iCloudBackup.DownloadRecord LoadDownloadRecord(string packagePath)
         {
             try
             {

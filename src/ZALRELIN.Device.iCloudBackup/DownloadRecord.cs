@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Xml;
 using System.Xml.Serialization;
 
 namespace ZALRELIN.Device.iCloudBackup
@@ -35,38 +33,17 @@ namespace ZALRELIN.Device.iCloudBackup
         }
 
         /// <summary>
-        /// The record of a package folder; null when the folder holds none. A record written for another folder
-        /// gives an empty record.
+        /// The record of a package folder; null when the folder holds none or a damaged one. A record written for
+        /// another folder gives an empty record.
         /// </summary>
         public static DownloadRecord Load(string packagePath)
         {
-            string recordFile = Path.Combine(packagePath, FileName);
-            if (!File.Exists(recordFile))
-            {
-                return null;
-            }
-            using (FileStream stream = new FileStream(recordFile, FileMode.Open, FileAccess.Read))
-            {
-                if (stream.Length == 0)
-                {
-                    return new DownloadRecord();
-                }
-                XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
-                using (XmlReader reader = XmlReader.Create(stream, settings))
-                {
-                    var record = (DownloadRecord)new XmlSerializer(typeof(DownloadRecord)).Deserialize(reader);
-                    return string.Equals(record.PackagePath, packagePath) ? record : new DownloadRecord();
-                }
-            }
+            return iCloudDataHelper.LoadDownloadRecord(packagePath);
         }
 
         public bool Save()
         {
-            using (FileStream stream = new FileStream(Path.Combine(PackagePath, FileName), FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
-            {
-                new XmlSerializer(typeof(DownloadRecord)).Serialize(stream, this);
-            }
-            return true;
+            return iCloudDataHelper.AddUpdateDownloadRecord(this);
         }
     }
 }

@@ -194,7 +194,8 @@ namespace ZALRELIN.Device.iCloudBackup
                     {
                         statItem.Load(backupInfo,
                             "2b2b0084a1bc3a5ac8c27afdf14afb42c61a19ca",
-                            "5aeac6b6e379351b8c12acf5c03e3b74da688415");
+                            "5aeac6b6e379351b8c12acf5c03e3b74da688415",
+                            "5a4935c78a5255723f707230a451d79c540d2741");
                         statItem.Count = db.GetCallCount();
                     }
                     statItem.IsDirtied = false;
@@ -261,7 +262,8 @@ namespace ZALRELIN.Device.iCloudBackup
                     {
                         statItem.Load(backupInfo,
                             "4f98687d8ab0d6d1a371110e6b7300f6e465bef2",
-                            "cabf4f03ef39845b0f54f876bb07cbae07f1fecd");
+                            "cabf4f03ef39845b0f54f876bb07cbae07f1fecd",
+                            "ca3bc056d4da0bbf88b5fb3be254f3b7147e639c");
                         statItem.Count = notesDB.GetNotesCount();
                     }
                     statItem.IsDirtied = false;
@@ -311,7 +313,8 @@ namespace ZALRELIN.Device.iCloudBackup
                     {
                         statItem.Load(backupInfo,
                             "303e04f2a5b473c5ca2127d65365db4c3e055c05",
-                            "d76ab850cb94f7a2e126a6d651b2e518cc4b362f");
+                            "d76ab850cb94f7a2e126a6d651b2e518cc4b362f",
+                            "d772584b01fa324f5e88f2775869130f56a46e02");
                         statItem.Count = db.GetCount();
                     }
                     statItem.IsDirtied = false;
