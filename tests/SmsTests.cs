@@ -44,12 +44,13 @@ INSERT INTO message (ROWID, address, date, text, flags, group_id, read) VALUES (
  (2, '+15551234567', 1300000100, NULL, 3, 1, 1), (3, '+15550000002', 1300000200, 'Group hi', 0, 2, 0), (4, '+15550000003', 1300000300, 'Yo', 2, 3, 1);
 INSERT INTO msg_pieces VALUES (1, 2, NULL, 0, 1, 'image/jpeg', 0, 1, 0, 1, 'IMG_1.jpg', NULL), (2, 2, X'4C6F6F6B', 1, -1, 'text/plain', 0, 1, 4, 2, 'text_0002.txt', NULL);";
 
+        // The madrid chat has ROWID 1, as msg_group 1 (both tables number from 1).
         const string Ios5 = @"
 CREATE TABLE madrid_chat (ROWID INTEGER PRIMARY KEY, style INTEGER, state INTEGER, account_id TEXT, properties BLOB, chat_identifier TEXT, service_name TEXT,
  guid TEXT, room_name TEXT, account_login TEXT, participants BLOB);
 CREATE TABLE madrid_attachment (ROWID INTEGER PRIMARY KEY, attachment_guid TEXT, created_date INTEGER, start_date INTEGER, filename TEXT, uti_type TEXT,
  mime_type TEXT, transfer_state INTEGER, is_incoming INTEGER, message_id INTEGER);
-INSERT INTO madrid_chat VALUES (10, 45, 3, 'A2', NULL, 'bob@example.com', 'Madrid', '-BOB@EXAMPLE.COM', NULL, 'me@icloud.com', NULL);
+INSERT INTO madrid_chat VALUES (1, 45, 3, 'A2', NULL, 'bob@example.com', 'Madrid', '-BOB@EXAMPLE.COM', NULL, 'me@icloud.com', NULL);
 INSERT INTO message (ROWID, date, text, flags, group_id, read, madrid_handle, madrid_service, madrid_flags, is_madrid) VALUES
  (5, 320000400, 'Hey Bob', 0, 0, 1, 'bob@example.com', 'Madrid', 12289, 1);";
 
@@ -73,6 +74,13 @@ CREATE TABLE ABMultiValueEntryKey (value);
 INSERT INTO ABPerson (ROWID, First, Last) VALUES (1, 'John', 'Appleseed');
 INSERT INTO ABMultiValue VALUES (1, 1, 3, 0, NULL, '+15551234567');");
             fx.AddDb("HomeDomain", "Library/AddressBook/AddressBookImages.sqlitedb", "CREATE TABLE ABThumbnailImage (record_id, format, data); CREATE TABLE ABFullSizeImage (record_id, crop_x, data);");
+        }
+
+        // The picture of message 2, in folders that do not follow from its id, after its preview.
+        static string AddPart(BackupFixture fx)
+        {
+            fx.AddFile("MediaDomain", "Library/SMS/Parts/a5/14/2-0-preview.jpg", new byte[2]);
+            return fx.AddFile("MediaDomain", "Library/SMS/Parts/a5/14/2-0.jpg", Jpeg);
         }
 
         static SMSManager LoadThreads(BackupFixture fx, bool success = true)
@@ -154,7 +162,7 @@ INSERT INTO ABMultiValue VALUES (1, 1, 3, 0, NULL, '+15551234567');");
             using (var fx = new BackupFixture("5.1.1"))
             {
                 fx.AddDb("HomeDomain", SmsDb, string.Format(Ios4, Ios5Columns) + Ios5);
-                string picture = fx.AddFile("MediaDomain", "Library/SMS/Parts/02/02/2-0.jpg", Jpeg);
+                string picture = AddPart(fx);
                 SMSManager manager = LoadThreads(fx);
 
                 Assert.Equal(4, manager.Threads.Count);
@@ -177,7 +185,7 @@ INSERT INTO ABMultiValue VALUES (1, 1, 3, 0, NULL, '+15551234567');");
             using (var fx = new BackupFixture("4.3"))
             {
                 fx.AddDb("HomeDomain", SmsDb, string.Format(Ios4, ""));
-                string picture = fx.AddFile("MediaDomain", "Library/SMS/Parts/02/02/2-0.jpg", Jpeg);
+                string picture = AddPart(fx);
                 SMSManager manager = LoadThreads(fx);
 
                 Assert.Equal(3, manager.Threads.Count);

@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using ZALRELIN.Common;
 using ZALRELIN.Device.Base;
+using ZALRELIN.Device.IOS.Protocols;
 using ZALRELIN.Serialization;
 
 namespace ZALRELIN.Device.iCloudBackup
@@ -24,9 +25,9 @@ namespace ZALRELIN.Device.iCloudBackup
             }
             else if (version.Major == 5)
             {
-                return new SMSDB5(version, dbPath);
+                return new SMSDB5(version, dbPath) { backup = directory };
             }
-            return new SMSDB4(version, dbPath);
+            return new SMSDB4(version, dbPath) { backup = directory };
         }
 
         public IList<IOSAttachmentRecord> GetAttachments(SmsItem smsItem, string smsRootPath, bool useHashFileName)
@@ -51,6 +52,8 @@ namespace ZALRELIN.Device.iCloudBackup
 
     internal sealed partial class SMSDB5
     {
+        internal BackupDirectoryInfo backup;
+
         public IList<IOSAttachmentRecord> GetAttachments(SmsItem smsItem, string smsRootPath, bool useHashFileName)
         {
             return GetAttachments(smsItem, smsRootPath);
@@ -59,7 +62,7 @@ namespace ZALRELIN.Device.iCloudBackup
         public long GetTotalAttachmentSize()
         {
             List<string> files = new List<string>(GetAllAttachmentFileFullNameList());
-            files.AddRange(SMSUtils.GetPartPaths(helper));
+            files.AddRange(SMSUtils.GetPartPaths(helper, backup));
             return SMSUtils.GetLocalFilesSize(dbPath, files);
         }
 
@@ -77,13 +80,15 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             public void Fill(SmsItem smsItem, IOSAttachmentRecord record, string smsRootPath)
             {
-                SMSUtils.FillPiece(smsItem.Id, id, part_id, content_type, content_loc, data, record, smsRootPath);
+                SMSUtils.FillPiece(smsItem, id, part_id, content_type, content_loc, data, record, smsRootPath);
             }
         }
     }
 
     internal sealed partial class SMSDB4
     {
+        internal BackupDirectoryInfo backup;
+
         public IList<IOSAttachmentRecord> GetAttachments(SmsItem smsItem, string smsRootPath, bool useHashFileName)
         {
             return GetAttachments(smsItem, smsRootPath);
@@ -91,14 +96,14 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public long GetTotalAttachmentSize()
         {
-            return SMSUtils.GetLocalFilesSize(dbPath, SMSUtils.GetPartPaths(helper));
+            return SMSUtils.GetLocalFilesSize(dbPath, SMSUtils.GetPartPaths(helper, backup));
         }
 
         internal partial class DBSmsPiecesRecord
         {
             public void Fill(SmsItem smsItem, IOSAttachmentRecord record, string smsRootPath)
             {
-                SMSUtils.FillPiece(smsItem.Id, id, part_id, content_type, content_loc, data, record, smsRootPath);
+                SMSUtils.FillPiece(smsItem, id, part_id, content_type, content_loc, data, record, smsRootPath);
             }
         }
     }
@@ -131,8 +136,6 @@ namespace ZALRELIN.Device.iCloudBackup
 
     internal static partial class SMSUtils
     {
-        public const string PartsDevicePath = "/var/mobile/Library/SMS/Parts/";
-
         public static MediaType GetMediaType(string mimeType)
         {
             string type = (mimeType ?? string.Empty).ToLowerInvariant();
@@ -152,14 +155,22 @@ namespace ZALRELIN.Device.iCloudBackup
         }
 
         /// <summary>
-        /// MMS 部件（msg_pieces）在设备上的路径：Parts/xx/yy/消息id-部件id.扩展名
+        /// MMS 部件（msg_pieces）在设备上的路径：备份清单 MediaDomain Library/SMS/Parts/ 下名为 消息id-部件id.扩展名 的文件（不取 -preview）；找不到为 null
         /// </summary>
-        public static string GetPartDevicePath(int messageId, int partId, string contentLoc)
+        public static string GetPartDevicePath(BackupDirectoryInfo backup, int messageId, int partId)
         {
-            return PartsDevicePath + string.Format("{0:x2}/{1:x2}/{2}-{3}{4}", messageId & 0xFF, messageId & 0x0F, messageId, partId, Path.GetExtension(contentLoc));
+            BackupSearchRole role = new BackupSearchRole("MediaDomain", MbdbFileType.File, "Library/SMS/Parts/", null) { PathMatchType = BackupPathMatchType.StartsWith };
+            foreach (MBFileRecord file in backup.ManifestDB.SearchItems(role))
+            {
+                if (Path.GetFileNameWithoutExtension(file.Path) == messageId + "-" + partId)
+                {
+                    return "/var/mobile/" + file.Path;
+                }
+            }
+            return null;
         }
 
-        public static void FillPiece(int messageId, int pieceId, int partId, string contentType, string contentLoc, byte[] data, IOSAttachmentRecord record, string smsRootPath)
+        public static void FillPiece(SmsItem smsItem, int pieceId, int partId, string contentType, string contentLoc, byte[] data, IOSAttachmentRecord record, string smsRootPath)
         {
             record.id = pieceId;
             record.mimeType = contentType;
@@ -171,18 +182,18 @@ namespace ZALRELIN.Device.iCloudBackup
                 return;
             }
             record.title = contentLoc;
-            record.path = GetPartDevicePath(messageId, partId, contentLoc);
+            record.path = GetPartDevicePath(smsItem.Thread.Owner.Device.BackupDirectoryInfo, smsItem.Id, partId);
             DevicePathToLocalPath(smsRootPath, record.path, out record.localPath, out record.extension);
         }
 
-        public static IList<string> GetPartPaths(ZALRELIN.Common.Data.SqliteHelper helper)
+        public static IList<string> GetPartPaths(ZALRELIN.Common.Data.SqliteHelper helper, BackupDirectoryInfo backup)
         {
             List<string> paths = new List<string>();
             using (System.Data.SQLite.SQLiteDataReader reader = helper.ExecuteReader("select message_id, part_id, content_loc from msg_pieces where content_id is not null and content_loc is not null"))
             {
                 while (reader.Read())
                 {
-                    paths.Add(GetPartDevicePath(reader.GetInt32(0), reader.GetInt32(1), reader.GetString(2)));
+                    paths.Add(GetPartDevicePath(backup, reader.GetInt32(0), reader.GetInt32(1)));
                 }
             }
             return paths;

@@ -1096,7 +1096,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public IList<IOSSmsRecord> GetItems(SmsThread thread)
         {
-            if (thread.Record.Ids != null && thread.Record.Ids.Count == 0)
+            if (!thread.IsMadrid && thread.Record.Ids != null && thread.Record.Ids.Count == 0)
             {
                 thread.Record.Ids.Add(thread.Id);
             }
