@@ -14,7 +14,7 @@ namespace Example
     {
         static int Main(string[] args)
         {
-            if (args.Length >= 3 && args[0] == "--icloud")
+            if (args.Length >= 3 && (args[0] == "--icloud" || args[0] == "--icloud-windows"))
             {
                 string downloaded = DownloadFromICloud(args);
                 if (downloaded == null)
@@ -362,37 +362,50 @@ namespace Example
         }
 
         /// <summary>
-        /// Runs a task in this thread (or waits for it) and prints its error.
-        /// </summary>
-        /// <summary>
         /// example --icloud &lt;AppleID&gt; &lt;password&gt; [code [backup number]]: signs in through the ibx back end (the stand-in
-        /// serves the account folder named by ICLOUD_ACCOUNT_FOLDER), lists the backups, downloads the chosen one (default: the latest).
+        /// serves the account folder named by ICLOUD_ACCOUNT_FOLDER), lists the latest backup of each device (what the ibx
+        /// download fetches), downloads the chosen one (default: the first). --icloud-windows: the same through the Windows
+        /// back end (LoginTask, the engine's DeviceChannel.iCloudDevice), which lists and downloads every backup.
         /// </summary>
         static string DownloadFromICloud(string[] args)
         {
-            var login = new MacLoginTask(args[1], args[2], null, null, null);
+            bool windows = args[0] == "--icloud-windows";
+            AsyncTask login = windows ? (AsyncTask)new LoginTask(args[1], args[2], null, null, null) : new MacLoginTask(args[1], args[2], null, null, null);
             int asked = 0;
             login.StepChanged += (s, e) => { e.Handled = args.Length > 3 && asked++ == 0; e.UserValue = e.Handled ? args[3] : null; };
             if (!Run(login))
             {
+                Console.Error.WriteLine("iCloud error {0} ({1})", login.ErrorCode, (iCloudErrorCode)login.ErrorCode);
                 return null;
             }
-            IiCloudGetBackupInfoTask list = login.GetBackupList(null, null);
+            IiCloudGetBackupInfoTask list = ((IiCloudLoginTask)login).GetBackupList(null, null);
             if (!Run(list))
             {
                 return null;
             }
+            if (windows)
+            {
+                var data = new System.Collections.Generic.List<IOSData.iCloudData>();
+                foreach (IOSData.iCloudData backup in list.BackupInfos)
+                {
+                    data.Add(backup);
+                    Console.WriteLine("Backup {0}: {1} ({2}), iOS {3}, {4}, {5} bytes", data.Count, backup.DeviceName, backup.UDID, backup.OSVersion, backup.BackupTime, backup.BackupSize);
+                }
+                IOSData.iCloudData picked = data[args.Length > 4 ? int.Parse(args[4]) - 1 : 0];
+                var done = new System.Threading.ManualResetEvent(false);
+                SyncCompletedEventArgs result = null;
+                new DeviceChannel.iCloudDevice(new iCloudDataManager(), picked, (s, e) => { result = e; done.Set(); }, null).StartDownloadiCloudData();
+                done.WaitOne();
+                Console.WriteLine(result.Result == SyncResult.Success ? "Downloaded to " + picked.PackagePath : "Failed: " + result.ErrorText);
+                return result.Result == SyncResult.Success ? picked.PackagePath : null;
+            }
             var backups = new System.Collections.Generic.List<BackupFileInfo>();
-            foreach (BackupFileInfo backup in list.BackupInfos)
+            foreach (BackupFileInfo backup in list.LatestBackupInfos)
             {
                 backups.Add(backup);
                 Console.WriteLine("Backup {0}: {1} ({2}), iOS {3}, {4}, {5} bytes", backups.Count, backup.DeviceName, backup.UDID, backup.OSVersion, backup.CreationTime, backup.Size);
             }
-            BackupFileInfo chosen = args.Length > 4 ? backups[int.Parse(args[4]) - 1] : null;
-            foreach (BackupFileInfo latest in list.LatestBackupInfos)
-            {
-                chosen = chosen ?? latest;
-            }
+            BackupFileInfo chosen = backups[args.Length > 4 ? int.Parse(args[4]) - 1 : 0];
             var download = new MaciCloudDownloadTask(chosen, iCloudBackupContentTypes.All, null, null);
             download.ProgressChanged += (s, e) => Console.Write("\rDownloading {0}%", e.Percent);
             if (!Run(download))
@@ -403,6 +416,9 @@ namespace Example
             return chosen.PackagePath;
         }
 
+        /// <summary>
+        /// Runs a task in this thread (or waits for it) and prints its error.
+        /// </summary>
         static bool Run(IAsyncTask task)
         {
             var asyncTask = task as AsyncTask;

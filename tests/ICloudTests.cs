@@ -24,11 +24,11 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
             string account = Path.Combine(root, "account");
             using (var fx = new BackupFixture())
             {
-                fx.AddFile("HomeDomain", "Library/SMS/sms.db", new byte[10]);
                 fx.AddFile("CameraRollDomain", Photo, new byte[3000]);
                 fx.AddFile("CameraRollDomain", "Media/DCIM/100APPLE/IMG_0002.JPG", new byte[200000]);
                 foreach (string time in new[] { "2019-01-01T10:00:00", "2019-02-01T10:00:00" })
                 {
+                    fx.AddFile("HomeDomain", "Library/SMS/sms.db", new byte[time[6] - '0']);
                     string backup = Path.Combine(account, time.Substring(0, 10));
                     foreach (string file in Directory.GetFiles(fx.PackagePath, "*", SearchOption.AllDirectories))
                     {
@@ -122,6 +122,19 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
             Assert.True(done.WaitOne(20000));
             Assert.True(File.Exists(Path.Combine(data.TempFolder, iCloudDataHelper.PhotoFolderName, "IMG_1234.JPG")));
             iCloudDataHelper.DeleteFolder(Path.GetDirectoryName(data.TempFolder));
+        }
+
+        [Fact]
+        public void WindowsDownloadsTheChosenOlderBackup()
+        {
+            IiCloudGetBackupInfoTask list = ((IiCloudLoginTask)Login(false, "pw", null)).GetBackupList(null, null);
+            Assert.True(list.WaitTaskDone(), list.ErrorText);
+            iCloudData older = list.BackupInfos.Cast<iCloudData>().Single(d => d.BackupTime.Month == 1);
+            var done = new ManualResetEvent(false);
+            new DeviceChannel.iCloudDevice(new iCloudDataManager(), older, (s, e) => done.Set(), null).StartDownloadiCloudData();
+            Assert.True(done.WaitOne(20000));
+            var manager = new iCloudDataManager();
+            Assert.Equal(1, new FileInfo(manager.Open(manager.Add(older.PackagePath)).BackupDirectoryInfo.GetBackupFilePath("HomeDomain", "Library/SMS/sms.db")).Length);
         }
 
         [Fact]

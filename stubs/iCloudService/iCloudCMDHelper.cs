@@ -1,3 +1,7 @@
+// Stand-in for the command helper of the native iCloud engine of the Windows build ("iCloudCMD", with its download,
+// compositing and domain-copy jobs and their callbacks) that DeviceChannel.iCloudDevice and iCloudDataHelper drive:
+// it downloads the files that ICloudParseAndDownload serves from the account folder, composites them into the
+// snapshot folders and copies type folders.
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;

@@ -1,3 +1,5 @@
+// Stand-in for the native engine's extractor that iCloudDataHelper uses: it takes the files out of a downloaded
+// type folder (a plain copy, as the account-folder stand-in serves them unpacked) and reads its Manifest.db entries.
 using System;
 using System.Data.SQLite;
 using System.IO;
