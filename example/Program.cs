@@ -169,6 +169,17 @@ namespace Example
                 {
                     Console.WriteLine("  exported {0} and its thumbnail to {1}", camera.Items[0].FileName, dir);
                 }
+                Photo heic = camera == null ? null : System.Linq.Enumerable.FirstOrDefault(camera.Items, p => p.IsHeifPhoto);
+                if (heic != null)
+                {
+                    string jpeg = Path.Combine(dir, Path.ChangeExtension(heic.FileName, ".jpg"));
+                    using (Stream source = heic.Open(ZALRELIN.Device.Base.Photos.IOSPhotoFileType.Adjustments, FileStreamAccess.Read, FileOptions.None))
+                    using (Stream file = File.Create(jpeg))
+                    {
+                        source.CopyTo(file);
+                    }
+                    Console.WriteLine("  {0} as JPEG: {1}", heic.FileName, jpeg);
+                }
             }
 
             if (Run(device.VideoManager.Load(null, null)))

@@ -1,7 +1,9 @@
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Xunit;
 using ZALRELIN.Device.Base;
 using ZALRELIN.Device.Base.Photos;
@@ -24,7 +26,8 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         // Photos.sqlite as iOS 8-12 has it: camera roll (ZKIND 1000) and a user album (ZKIND 2, a favourite list),
-        // a JPEG whose size is missing (-1), a live photo (HEIC + MOV beside it) and a video; the albums' assets in Z_26ASSETS.
+        // a JPEG whose size is missing (-1), a live photo (HEIC + MOV beside it) and two videos, one not in the backup (optimised
+        // storage); the albums' assets in Z_26ASSETS.
         static BackupFixture PhotoBackup()
         {
             var fx = new BackupFixture();
@@ -45,8 +48,9 @@ INSERT INTO ZGENERICALBUM VALUES (3, 27, 2, 'A1B2C3D4-0000-0000-0000-00000000000
 INSERT INTO ZGENERICASSET VALUES (1, 35, 'B0000000-0000-0000-0000-000000000001', 0, 'DCIM/100APPLE', 'IMG_0001.JPG', 0, 560000000, 560000000, 3, 1, NULL, 0, 0);
 INSERT INTO ZGENERICASSET VALUES (2, 35, 'B0000000-0000-0000-0000-000000000002', 0, 'DCIM/100APPLE', 'IMG_0002.HEIC', 1, 560000100, 560000100, 3, 1, NULL, 0, 0);
 INSERT INTO ZGENERICASSET VALUES (3, 35, 'B0000000-0000-0000-0000-000000000003', 1, 'DCIM/100APPLE', 'IMG_0003.MOV', 2, 560000200, 560000200, 3, 1, NULL, 4.5, 0);
-INSERT INTO ZADDITIONALASSETATTRIBUTES VALUES (1, 1, -1, 8, 6), (2, 2, 16, 4032, 3024), (3, 3, 12, 1920, 1080);
-INSERT INTO Z_26ASSETS VALUES (1, 1, 1), (1, 2, 2), (1, 3, 3), (2, 1, 1);");
+INSERT INTO ZGENERICASSET VALUES (4, 35, 'B0000000-0000-0000-0000-000000000004', 1, 'DCIM/100APPLE', 'IMG_0004.MOV', 3, 560000300, 560000300, 3, 1, NULL, 2, 0);
+INSERT INTO ZADDITIONALASSETATTRIBUTES VALUES (1, 1, -1, 8, 6), (2, 2, 16, 4032, 3024), (3, 3, 12, 1920, 1080), (4, 4, 12, 1920, 1080);
+INSERT INTO Z_26ASSETS VALUES (1, 1, 1), (1, 2, 2), (1, 3, 3), (1, 4, 4), (2, 1, 1);");
             fx.AddFile("CameraRollDomain", "Media/DCIM/100APPLE/IMG_0001.JPG", Jpeg());
             fx.AddFile("CameraRollDomain", "Media/DCIM/100APPLE/IMG_0002.HEIC", Heic);
             fx.AddFile("CameraRollDomain", "Media/DCIM/100APPLE/IMG_0002.MOV", Movie);
@@ -74,18 +78,16 @@ INSERT INTO Z_26ASSETS VALUES (1, 1, 1), (1, 2, 2), (1, 3, 3), (2, 1, 1);");
 
                 PhotoFolder camera = manager.Folders.CameraFolder;
                 Assert.Equal("Camera Roll", camera.Title);
-                Assert.Equal(new[] { "IMG_0001.JPG", "IMG_0002.HEIC", "IMG_0003.MOV" }, camera.Items.Select(p => p.FileName).ToArray());
+                Assert.Equal(new[] { "IMG_0001.JPG", "IMG_0002.HEIC" }, camera.Items.Select(p => p.FileName).ToArray());   // videos: VideoManager only
                 Assert.Empty(manager.Folders.LibraryFolder.Items);
-                Assert.Equal(3, manager.PhotoCount);
+                Assert.Equal(2, manager.PhotoCount);
 
-                Photo jpeg = camera.Items[0], live = camera.Items[1], video = camera.Items[2];
+                Photo jpeg = camera.Items[0], live = camera.Items[1];
                 Assert.Equal(Jpeg().Length, jpeg.Size);   // size missing in the DB: the backup file's length
                 Assert.False(jpeg.IsLivePhoto);
                 Assert.True(live.IsLivePhoto && live.IsHeifPhoto);
                 Assert.Equal("IMG_0002.MOV", live.LivePhotoName);
                 Assert.Equal(Movie, ReadAll(live.Open(IOSPhotoFileType.LivePhoto, FileStreamAccess.Read, FileOptions.None)));
-                Assert.Equal(MediaType.Video, video.MediaType);
-                Assert.Equal(MediaCategoryType.CameraVideo, video.Category);
 
                 FavoriteFolder trip = manager.Favorites.Single();
                 Assert.Equal("Trip", trip.Title);
@@ -102,7 +104,7 @@ INSERT INTO Z_26ASSETS VALUES (1, 1, 1), (1, 2, 2), (1, 3, 3), (2, 1, 1);");
             {
                 VideoManager videos = fx.Open().VideoManager;
                 Assert.True(videos.Load(null, null).WaitTaskDone());
-                Video movie = ((VideoFolder)videos.Folders.CameraFolder).Items.Single();
+                Video movie = ((VideoFolder)videos.Folders.CameraFolder).Items.Single();   // IMG_0004.MOV, not in the backup, left out
                 Assert.Equal("IMG_0003.MOV", movie.FileName);
                 Assert.Equal(Movie.Length, movie.Size);
             }
@@ -125,6 +127,51 @@ INSERT INTO Z_26ASSETS VALUES (1, 1, 1), (1, 2, 2), (1, 3, 3), (2, 1, 1);");
                 using (var thumb = Image.FromFile(thumbFile))
                 {
                     Assert.True(thumb.Width <= 4 && thumb.Height <= 3);
+                }
+            }
+        }
+
+        [DllImport("libheif.so.1")] static extern IntPtr heif_context_alloc();
+        // heif_error (returned in registers) is not read; a failure shows in the file written.
+        [DllImport("libheif.so.1")] static extern void heif_image_create(int width, int height, int colorspace, int chroma, out IntPtr image);
+        [DllImport("libheif.so.1")] static extern void heif_image_add_plane(IntPtr image, int channel, int width, int height, int bitDepth);
+        [DllImport("libheif.so.1")] static extern IntPtr heif_image_get_plane(IntPtr image, int channel, out int stride);
+        [DllImport("libheif.so.1")] static extern void heif_context_get_encoder_for_format(IntPtr context, int format, out IntPtr encoder);
+        [DllImport("libheif.so.1")] static extern void heif_context_encode_image(IntPtr context, IntPtr image, IntPtr encoder, IntPtr options, IntPtr handle);
+        [DllImport("libheif.so.1")] static extern void heif_context_write_to_file(IntPtr context, string file);
+
+        // A 64x48 HEIC of one colour, encoded by libheif (HEVC) from interleaved RGB.
+        static byte[] EncodeHeic(Color colour, string file)
+        {
+            IntPtr context = heif_context_alloc(), image, encoder;
+            heif_image_create(64, 48, 1, 10, out image);
+            heif_image_add_plane(image, 10, 64, 48, 8);
+            IntPtr plane = heif_image_get_plane(image, 10, out int stride);
+            byte[] row = Enumerable.Range(0, 64 * 3).Select(i => i % 3 == 0 ? colour.R : i % 3 == 1 ? colour.G : colour.B).ToArray();
+            for (int y = 0; y < 48; y++)
+            {
+                Marshal.Copy(row, 0, plane + y * stride, row.Length);
+            }
+            heif_context_get_encoder_for_format(context, 1, out encoder);
+            heif_context_encode_image(context, image, encoder, IntPtr.Zero, IntPtr.Zero);
+            heif_context_write_to_file(context, file);
+            return File.ReadAllBytes(file);
+        }
+
+        [Fact]
+        public void AHeicPhotoOpensAsJpeg()
+        {
+            using (var fx = PhotoBackup())
+            {
+                fx.AddFile("CameraRollDomain", "Media/DCIM/100APPLE/IMG_0002.HEIC", EncodeHeic(Color.FromArgb(200, 40, 100), Path.Combine(fx.PackagePath, "x.heic")));
+                PhotoManager manager = fx.Open().PhotoManager;
+                Assert.True(manager.Load(null, null).WaitTaskDone());
+                using (var jpeg = new Bitmap(new MemoryStream(ReadAll(manager.Folders.CameraFolder.Items[1].Open(IOSPhotoFileType.Adjustments, FileStreamAccess.Read, FileOptions.None)))))
+                {
+                    Assert.Equal(ImageFormat.Jpeg.Guid, jpeg.RawFormat.Guid);
+                    Assert.Equal(new Size(64, 48), jpeg.Size);
+                    Color pixel = jpeg.GetPixel(32, 24);
+                    Assert.True(Math.Abs(pixel.R - 200) + Math.Abs(pixel.G - 40) + Math.Abs(pixel.B - 100) < 30, pixel.ToString());
                 }
             }
         }

@@ -357,7 +357,7 @@ namespace ZALRELIN.Device.iCloudBackup
                                         Photo photo;
                                         if (photoInfo.mediaType == MediaType.Photo) { photo = new Photo(folder, photoInfo); }
                                         else if (photoInfo.mediaType == MediaType.CamPhoto) { photo = new CamPhoto(folder, photoInfo); }
-                                        else { photo = new Photo(folder, photoInfo); if (folder.Category == MediaFolderCategory.Camera) CameraList.Add(photoInfo); }
+                                        else { photo = null; if (folder.Category == MediaFolderCategory.Camera) CameraList.Add(photoInfo); }
                                         if (photo != null)
                                         {
                                             photo.Path = dest;

@@ -213,6 +213,7 @@ namespace ZALRELIN.Device.iCloudBackup
 						if (HEIF.ConvertTo(src, ms, System.Drawing.Imaging.ImageFormat.Jpeg))
 						{
 							src.Close();
+							ms.Position = 0;
 							src = ms;
 						}
 						else

@@ -30,6 +30,7 @@ namespace ZALRELIN.Device.iCloudBackup
             task.ExecuteTask(device.PhotoManager.GetLoadTask(null, null));
             foreach (IOSPhotoRecord record in device.PhotoManager.CameraVideos)
             {
+                if (!System.IO.File.Exists(record.path)) continue;   // not in the backup (optimised storage)
                 Video video = new Video(folders.CameraFolder, record.id, record.path, record.filename, MediaCategoryType.CameraVideo);
                 video.Title = record.title;
                 folders.CameraFolder.Items.ListAdd(video);
