@@ -56,6 +56,21 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         [Fact]
+        public void Calls_DeletedCallWithItsAddressAsBlobComesBackMarked()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddDb("HomeDomain", "Library/CallHistoryDB/CallHistory.storedata", CallLogTests.NewDb +
+                    "UPDATE ZCALLRECORD SET ZADDRESS = CAST(ZADDRESS AS BLOB); PRAGMA secure_delete = OFF; DELETE FROM ZCALLRECORD WHERE Z_PK = 2;");
+                ICallItemList list = fx.Open().CallLogManager.CallLog;
+
+                Assert.True(list.Load(MobileResLoadWay.Deleted, null, null).WaitTaskDone());
+                Assert.Equal(new[] { "+15551234567", "+15550000003" }, Titles(list, c => ((ICallItem)c).Number, false));
+                Assert.Equal(new[] { "+15550000002" }, Titles(list, c => ((ICallItem)c).Number, true));
+            }
+        }
+
+        [Fact]
         public void Notes_DeletedNoteComesBackMarked()
         {
             using (var fx = new BackupFixture())

@@ -321,7 +321,7 @@ namespace ZALRELIN.Device.Recovery
                 string type = columns[i].Type;
                 if (type.Contains("INT") && !(v is long))
                     return false;
-                if ((type.Contains("CHAR") || type.Contains("TEXT") || type.Contains("CLOB")) && !(v is string))
+                if ((type.Contains("CHAR") || type.Contains("TEXT") || type.Contains("CLOB")) && !(v is string || v is byte[]))
                     return false;
                 if ((type.Contains("REAL") || type.Contains("FLOA") || type.Contains("DOUB") || type == "TIMESTAMP") && (v is string || v is byte[]))
                     return false;
