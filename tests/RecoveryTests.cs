@@ -70,28 +70,33 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
             }
         }
 
-        [Fact]
-        public void Notes_DeletedNoteComesBackMarked()
+        // Core Data's column order (integers, dates, then text), as on iOS; 120: a row of 128 bytes or more, whose payload length takes a 2-byte varint
+        [Theory]
+        [InlineData(21)]
+        [InlineData(120)]
+        public void Notes_DeletedNoteComesBackMarked(int length)
         {
+            string snippet = "A secret trip to Rome".PadRight(length, '.');
             using (var fx = new BackupFixture())
             {
                 fx.AddDb("AppDomainGroup-group.com.apple.notes", "NoteStore.sqlite", "PRAGMA secure_delete = OFF;" +
                     "CREATE TABLE Z_PRIMARYKEY (Z_ENT INTEGER PRIMARY KEY, Z_NAME VARCHAR, Z_SUPER INTEGER, Z_MAX INTEGER);" +
                     "INSERT INTO Z_PRIMARYKEY VALUES (12, 'ICFolder', 0, 1), (14, 'ICNote', 0, 3), (5, 'ICAttachment', 0, 0);" +
-                    "CREATE TABLE ZICCLOUDSYNCINGOBJECT (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, ZIDENTIFIER VARCHAR, ZTITLE1 VARCHAR, ZTITLE2 VARCHAR, ZSNIPPET VARCHAR," +
-                    " ZFOLDER INTEGER, ZCREATIONDATE1 TIMESTAMP, ZMODIFICATIONDATE1 TIMESTAMP, ZNOTE INTEGER, ZMEDIA INTEGER, ZPARENTATTACHMENT INTEGER, ZATTACHMENT INTEGER, ZFILENAME VARCHAR);" +
+                    "CREATE TABLE ZICCLOUDSYNCINGOBJECT (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZFOLDER INTEGER, ZNOTE INTEGER, ZMEDIA INTEGER, ZPARENTATTACHMENT INTEGER, ZATTACHMENT INTEGER," +
+                    " ZCREATIONDATE1 TIMESTAMP, ZMODIFICATIONDATE1 TIMESTAMP, ZLASTVIEWEDMODIFICATIONDATE TIMESTAMP, ZIDENTIFIER VARCHAR, ZTITLE1 VARCHAR, ZTITLE2 VARCHAR, ZSNIPPET VARCHAR, ZFILENAME VARCHAR);" +
                     "CREATE TABLE ZICNOTEDATA (Z_PK INTEGER PRIMARY KEY, ZNOTE INTEGER, ZDATA BLOB);" +
                     "INSERT INTO ZICCLOUDSYNCINGOBJECT (Z_PK, Z_ENT, ZTITLE2) VALUES (1, 12, 'Notes');" +
                     "INSERT INTO ZICCLOUDSYNCINGOBJECT (Z_PK, Z_ENT, ZTITLE1, ZSNIPPET, ZFOLDER, ZMODIFICATIONDATE1) VALUES" +
-                    " (2, 14, 'Shopping', 'Milk', 1, 600000000), (3, 14, 'Old plan', 'A secret trip to Rome', 1, 600000100);" +
-                    "DELETE FROM ZICCLOUDSYNCINGOBJECT WHERE Z_PK = 3;");
+                    " (2, 14, 'Shopping', 'Milk', 1, 600000000), (3, 14, 'Old plan', '" + snippet + "', 1, 600000100), (4, 14, 'Trip', 'Rome', 1, 600000200);" +
+                    "DELETE FROM ZICCLOUDSYNCINGOBJECT WHERE Z_PK IN (3, 4);");
                 NotesManager manager = fx.Open().NotesManager;
 
                 Assert.True(manager.Load(MobileResLoadWay.Recover, null, null).WaitTaskDone());
                 NoteItemList notes = ((NoteFolder)manager.Folders.Single()).Items;
                 Assert.Equal(new[] { "Shopping" }, Titles(notes, n => ((NoteItem)n).Title, false));
-                Assert.Equal(new[] { "Old plan" }, Titles(notes, n => ((NoteItem)n).Title, true));
-                Assert.Equal("A secret trip to Rome", notes.Cast<NoteItem>().Last().Summary);
+                Assert.Equal(new[] { "Trip", "Old plan" }, Titles(notes, n => ((NoteItem)n).Title, true));
+                Assert.Equal(snippet, notes.Cast<NoteItem>().Last().Summary);
+                Assert.Equal(new System.DateTime(2020, 1, 6, 10, 41, 40, System.DateTimeKind.Utc), notes.Cast<NoteItem>().Last().ModifiedTime.ToUniversalTime());
             }
         }
 

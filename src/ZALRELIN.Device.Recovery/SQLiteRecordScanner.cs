@@ -301,7 +301,8 @@ namespace ZALRELIN.Device.Recovery
                 if (h >= cell + 4 && data[h] != headerLength)
                     continue;
                 object[] values = DecodeValues(types, p, limit, out end);
-                if (values != null && Fits(values, columns))
+                // the prefix holds the payload length (a varint of the bytes from h to end) and the rowid (a byte at least)
+                if (values != null && Fits(values, columns) && (end - h < 128 ? 2 : end - h < 16384 ? 3 : 4) <= prefix)
                     return WithRowId(values, null, columns);
             }
             return null;
