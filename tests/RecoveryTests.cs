@@ -70,10 +70,12 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
             }
         }
 
-        // Core Data's column order (integers, dates, then text), as on iOS; 120: a row of 128 bytes or more, whose payload length takes a 2-byte varint
+        // Core Data's column order (integers, dates, then text), as on iOS; 120: a row of 128 bytes or more, whose payload length takes a 2-byte varint;
+        // 192: the two rows make a free block of 258 bytes, whose header 00 00 01 02 after zero bytes also reads as a cell a byte early
         [Theory]
         [InlineData(21)]
         [InlineData(120)]
+        [InlineData(192)]
         public void Notes_DeletedNoteComesBackMarked(int length)
         {
             string snippet = "A secret trip to Rome".PadRight(length, '.');

@@ -248,8 +248,9 @@ namespace ZALRELIN.Device.Recovery
                 int p = region.Key;
                 while (p + 4 < region.Value)
                 {
-                    // four zero bytes start neither a cell nor a free block (never written space)
-                    if (data[p] == 0 && data[p + 1] == 0 && data[p + 2] == 0 && data[p + 3] == 0)
+                    // a deleted cell starts with a free-block header, whose size is 4 or more (four zero bytes: never written space),
+                    // or, when it joined the free block before it, with its payload length and rowid, which read as more too
+                    if (U16(p + 2) < 4)
                     {
                         p++;
                         continue;
