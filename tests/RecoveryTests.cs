@@ -70,6 +70,21 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
             }
         }
 
+        [Fact]
+        public void Messages_DeletedIos6MessageGetsItsNumberFromTheHandleTable()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddDb("HomeDomain", "Library/SMS/sms.db", "PRAGMA secure_delete = OFF;" + SmsTests.Ios6 + "DELETE FROM message WHERE ROWID = 4;");
+                SmsThreadList threads = fx.Open().SMSManager.Threads;
+
+                Assert.True(threads.Load(MobileResLoadWay.Recovery, null, null).WaitTaskDone());
+                SmsThread thread = threads.Cast<SmsThread>().Last();
+                Assert.Equal(new[] { "bob@example.com" }, thread.Numbers);
+                Assert.Equal(new[] { "Yo:bob@example.com" }, Titles(thread.Items, m => ((SmsItem)m).Body + ":" + ((SmsItem)m).Number, true));
+            }
+        }
+
         // Core Data's column order (integers, dates, then text), as on iOS; 120: a row of 128 bytes or more, whose payload length takes a 2-byte varint;
         // 192: the two rows make a free block of 258 bytes, whose header 00 00 01 02 after zero bytes also reads as a cell a byte early
         [Theory]

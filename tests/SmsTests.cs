@@ -11,7 +11,7 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         const string SmsDb = "Library/SMS/sms.db";
 
         // iOS 6+: an SMS chat and an iMessage chat with the same number (one conversation), a group chat, a chat with an e-mail handle.
-        const string Ios6 = @"
+        internal const string Ios6 = @"
 CREATE TABLE handle (ROWID INTEGER PRIMARY KEY, id TEXT, country TEXT, service TEXT, uncanonicalized_id TEXT);
 CREATE TABLE chat (ROWID INTEGER PRIMARY KEY, guid TEXT, style INTEGER, account_id TEXT, properties BLOB, chat_identifier TEXT, service_name TEXT, room_name TEXT, account_login TEXT, group_id TEXT);
 CREATE TABLE chat_handle_join (chat_id INTEGER, handle_id INTEGER);

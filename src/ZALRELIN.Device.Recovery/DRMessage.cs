@@ -31,7 +31,7 @@ namespace ZALRELIN.Device.Recovery
 
         private string Number
         {
-            get { return GetString("address") ?? GetString("madrid_handle"); }
+            get { return GetString("address") ?? GetString("madrid_handle") ?? GetLinkedValue("handle", "id", GetInt64("handle_id")) as string; }
         }
 
         public void Fill(IOSThreadRecord record)

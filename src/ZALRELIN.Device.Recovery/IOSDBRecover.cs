@@ -125,6 +125,7 @@ namespace ZALRELIN.Device.Recovery
             {
                 T item = new T();
                 item.Load(columns, rows[i], deleted[i]);
+                item.Scanner = scanner;
                 callback(item, (i + 1) * 100 / rows.Count);
             }
         }
@@ -146,6 +147,8 @@ namespace ZALRELIN.Device.Recovery
 
         public bool Deleted { get; set; }
 
+        internal SQLiteRecordScanner Scanner;
+
         internal void Load(List<SQLiteRecordScanner.Column> columns, object[] row, bool deleted)
         {
             for (int i = 0; i < columns.Count; i++)
@@ -159,6 +162,22 @@ namespace ZALRELIN.Device.Recovery
         {
             object value;
             return values.TryGetValue(column, out value) ? value : null;
+        }
+
+        /// <summary>
+        /// A column of the live row of another table of the same database, found by its rowid (null if there is none).
+        /// </summary>
+        protected object GetLinkedValue(string table, string column, long rowid)
+        {
+            List<SQLiteRecordScanner.Column> columns;
+            int root;
+            if (Scanner == null || !Scanner.FindTable(table, out columns, out root))
+                return null;
+            int i = columns.FindIndex(c => string.Equals(c.Name, column, StringComparison.OrdinalIgnoreCase));
+            foreach (KeyValuePair<long, object[]> row in Scanner.ReadLive(root, new HashSet<int>()))
+                if (row.Key == rowid && i >= 0 && i < row.Value.Length)
+                    return row.Value[i];
+            return null;
         }
 
         protected string GetString(string column)
