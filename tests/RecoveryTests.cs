@@ -137,6 +137,18 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         [Fact]
+        public void Line_TwoDeletedMessagesOfOneChatBothComeBackMarked()
+        {
+            using (var fx = new BackupFixture())
+            {
+                LineManager manager = ViberLineTests.OpenLine(fx, "PRAGMA secure_delete = OFF; DELETE FROM ZMESSAGE WHERE Z_PK IN (1, 2);");
+
+                Assert.True(manager.Threads.Load(MobileResLoadWay.Deleted, null, null).WaitTaskDone());
+                Assert.Equal(new[] { "Hello", "Hi Ann" }, Titles(manager.Threads[0].Items, m => ((LineMsgItem)m).Body, true).OrderBy(b => b));
+            }
+        }
+
+        [Fact]
         public void Reminders_DeletedReminderComesBackMarkedNotTheDeletedEvent()
         {
             using (var fx = new BackupFixture())

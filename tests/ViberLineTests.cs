@@ -44,7 +44,7 @@ INSERT INTO ZMESSAGE VALUES (1, 4, 1, 1, 1, 0, 1546300800000, '9001', 'Hello'), 
             return manager.Threads.Cast<ViberThread>().ToArray();
         }
 
-        static LineManager OpenLine(BackupFixture fx, string sqlExtra = "")
+        internal static LineManager OpenLine(BackupFixture fx, string sqlExtra = "")
         {
             fx.AddPlist(LineDomain, "Library/Preferences/group.com.linecorp.line.plist", LinePlist);
             fx.AddDb(LineDomain, "Library/Application Support/PrivateStore/P_u0me/Messages/Line.sqlite", Line + sqlExtra);

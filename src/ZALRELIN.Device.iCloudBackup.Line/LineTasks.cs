@@ -124,7 +124,7 @@ namespace ZALRELIN.Device.iCloudBackup.Line
             }
             foreach (LineMsgItem item in thread.Items)
             {
-                if (item.Id == msg.RowID || (item.Number == msg.Sender && item.Body == msg.Body && item.Time == msg.Time))
+                if ((msg.RowID != 0 && item.Id == msg.RowID) || (item.Number == msg.Sender && item.Body == msg.Body && item.Time == msg.Time))
                 {
                     base.OnProgress(percent);
                     return;
