@@ -15,6 +15,14 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
             " title TEXT, url TEXT, num_children INTEGER, order_index INTEGER); INSERT INTO bookmarks (id, parent, type, title, url) VALUES (0, NULL, 1, 'Root', NULL)," +
             " (1, 0, 0, 'Apple', 'https://www.apple.com/'), (2, 0, 0, 'Old shop', 'https://shop.example.com/cart');";
 
+        // iOS 12: reminders (entity_type 3) and events (2) in CalendarItem; iOS 14: the Reminders store. A reminder of the list Errands is deleted, and on iOS 12 an event.
+        const string Calendar12 = CalendarTests.Schema + "INSERT INTO CalendarItem (ROWID, summary, calendar_id, entity_type, priority) VALUES" +
+            " (1, 'Buy milk', 5, 3, 1), (2, 'Call the plumber about the leak', 5, 3, 5), (3, 'Dentist appointment', 1, 2, 0); DELETE FROM CalendarItem WHERE ROWID IN (2, 3);";
+        const string Reminders14 = "CREATE TABLE ZREMCDBASELIST (Z_PK INTEGER PRIMARY KEY, ZNAME TEXT); INSERT INTO ZREMCDBASELIST VALUES (5, 'Errands');" +
+            "CREATE TABLE ZREMCDREMINDER (Z_PK INTEGER PRIMARY KEY, ZTITLE TEXT, ZNOTES TEXT, ZCREATIONDATE TIMESTAMP, ZLASTMODIFIEDDATE TIMESTAMP, ZDUEDATE TIMESTAMP, ZPRIORITY INTEGER," +
+            " ZLIST INTEGER, ZCOMPLETED INTEGER, ZMARKEDFORDELETION INTEGER); INSERT INTO ZREMCDREMINDER (Z_PK, ZTITLE, ZLIST, ZPRIORITY) VALUES" +
+            " (1, 'Buy milk', 5, 1), (2, 'Call the plumber about the leak', 5, 5); DELETE FROM ZREMCDREMINDER WHERE Z_PK = 2;";
+
         static string[] Titles(System.Collections.IEnumerable items, System.Func<object, string> title, bool recovered)
         {
             return items.Cast<object>().Where(i => IRecoveryDataItemHelper.IsRecovered(i) == recovered).Select(title).ToArray();
@@ -148,21 +156,21 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
             }
         }
 
-        [Fact]
-        public void Reminders_DeletedReminderComesBackMarkedNotTheDeletedEvent()
+        [Theory]
+        [InlineData("12.1", "Library/Calendar/Calendar.sqlitedb", Calendar12)]
+        [InlineData("14.2", "Library/Reminders/Container_v1/Stores/Data-1.sqlite", Reminders14)]
+        public void Reminders_DeletedReminderComesBackMarkedWithItsListNotTheDeletedEvent(string version, string path, string sql)
         {
-            using (var fx = new BackupFixture())
+            using (var fx = new BackupFixture(version))
             {
-                fx.AddDb("HomeDomain", "Library/Calendar/Calendar.sqlitedb", "PRAGMA secure_delete = OFF;" + CalendarTests.Schema +
-                    "INSERT INTO CalendarItem (ROWID, summary, calendar_id, entity_type, priority) VALUES" +
-                    " (1, 'Buy milk', 5, 3, 1), (2, 'Call the plumber about the leak', 5, 3, 5), (3, 'Dentist appointment', 1, 2, 0);" +
-                    "DELETE FROM CalendarItem WHERE ROWID IN (2, 3);");
+                fx.AddDb("HomeDomain", path, "PRAGMA secure_delete = OFF;" + sql);
                 ReminderList list = fx.Open().ReminderManager.Reminders;
 
                 Assert.True(list.Load(MobileResLoadWay.Repair, null, null).WaitTaskDone());
                 Assert.Equal(new[] { "Buy milk" }, Titles(list, r => ((Reminder)r).Title, false));
                 Assert.Equal(new[] { "Call the plumber about the leak" }, Titles(list, r => ((Reminder)r).Title, true));
                 Assert.Equal(5, list.Cast<Reminder>().Last().Priority);
+                Assert.Equal("Errands", list.Cast<Reminder>().Last().List);
             }
         }
     }

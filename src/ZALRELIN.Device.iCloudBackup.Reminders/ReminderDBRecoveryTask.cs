@@ -59,6 +59,7 @@ namespace ZALRELIN.Device.iCloudBackup.Reminders
                 record.modifiedTime = CalendarDB.ToTime(GetValue(IsCalendarItem ? "last_modified" : "ZLASTMODIFIEDDATE"));
                 record.dueTime = CalendarDB.ToTime(GetValue(IsCalendarItem ? "due_date" : "ZDUEDATE"));
                 record.priority = (int)GetInt64(IsCalendarItem ? "priority" : "ZPRIORITY");
+                record.list = GetLinkedValue(IsCalendarItem ? "Calendar" : "ZREMCDBASELIST", IsCalendarItem ? "title" : "ZNAME", GetInt64(IsCalendarItem ? "calendar_id" : "ZLIST")) as string;
                 record.completed = IsCalendarItem ? GetValue("completion_date") != null : GetInt64("ZCOMPLETED") != 0;
             }
         }
