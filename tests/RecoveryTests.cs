@@ -173,5 +173,18 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
                 Assert.Equal("Errands", list.Cast<Reminder>().Last().List);
             }
         }
+
+        [Fact]
+        public void Calendar_Ios12DeletedEventComesBackMarkedNotTheDeletedReminder()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddDb("HomeDomain", "Library/Calendar/Calendar.sqlitedb", "PRAGMA secure_delete = OFF;" + Calendar12);
+                CalendarManager manager = fx.Open().CalendarManager;
+
+                Assert.True(manager.Load(MobileResLoadWay.AndRecovery, null, null).WaitTaskDone());
+                Assert.Equal(new[] { "Dentist appointment" }, Titles(manager.Events, e => ((CalendarEvent)e).Title, true));
+            }
+        }
     }
 }

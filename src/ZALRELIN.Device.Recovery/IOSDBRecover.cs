@@ -38,7 +38,8 @@ namespace ZALRELIN.Device.Recovery
         }
 
         /// <summary>
-        /// The database file (domain, relative path) and table of each kind, newest form first.
+        /// The database file (domain, relative path) and table of each kind, newest form first;
+        /// then, where the table holds other rows too, the column and the value of the rows of that kind.
         /// </summary>
         private static string[][] Sources(ScanDBType dbType)
         {
@@ -49,7 +50,7 @@ namespace ZALRELIN.Device.Recovery
                 case ScanDBType.CallHistory:
                     return new[] { new[] { "HomeDomain", "Library/CallHistoryDB/CallHistory.storedata", "ZCALLRECORD" }, new[] { "WirelessDomain", "Library/CallHistory/call_history.db", "call" } };
                 case ScanDBType.Calendar:
-                    return new[] { new[] { "HomeDomain", "Library/Calendar/Calendar.sqlitedb", "CalendarItem" } };
+                    return new[] { new[] { "HomeDomain", "Library/Calendar/Calendar.sqlitedb", "CalendarItem", "entity_type", "2" } };
                 case ScanDBType.Notes_iCloud:
                     return new[] { new[] { "AppDomainGroup-group.com.apple.notes", "NoteStore.sqlite", "ZICCLOUDSYNCINGOBJECT" }, new[] { "HomeDomain", "Library/Notes/notes.sqlite", "ZNOTE" } };
                 case ScanDBType.Browser:
@@ -66,7 +67,7 @@ namespace ZALRELIN.Device.Recovery
                 string path = FindBackupFile(backupFolder, source[0], source[1]);
                 if (path != null)
                 {
-                    ScanFile<T>(path, source[2], callback, scanType);
+                    ScanFile<T>(path, source[2], source.Length < 5 ? callback : (item, percent) => { if (Convert.ToString(item.GetValue(source[3])) == source[4]) callback(item, percent); }, scanType);
                     return;
                 }
             }
@@ -158,7 +159,7 @@ namespace ZALRELIN.Device.Recovery
             Deleted = deleted;
         }
 
-        protected object GetValue(string column)
+        protected internal object GetValue(string column)
         {
             object value;
             return values.TryGetValue(column, out value) ? value : null;
