@@ -15,6 +15,14 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
             " title TEXT, url TEXT, num_children INTEGER, order_index INTEGER); INSERT INTO bookmarks (id, parent, type, title, url) VALUES (0, NULL, 1, 'Root', NULL)," +
             " (1, 0, 0, 'Apple', 'https://www.apple.com/'), (2, 0, 0, 'Old shop', 'https://shop.example.com/cart');";
 
+        // iOS 12: reminders (entity_type 3) and events (2) in CalendarItem; iOS 14: the Reminders store. A reminder of the list Errands is deleted, and on iOS 12 an event.
+        const string Calendar12 = CalendarTests.Schema + "INSERT INTO CalendarItem (ROWID, summary, calendar_id, entity_type, priority) VALUES" +
+            " (1, 'Buy milk', 5, 3, 1), (2, 'Call the plumber about the leak', 5, 3, 5), (3, 'Dentist appointment', 1, 2, 0); DELETE FROM CalendarItem WHERE ROWID IN (2, 3);";
+        const string Reminders14 = "CREATE TABLE ZREMCDBASELIST (Z_PK INTEGER PRIMARY KEY, ZNAME TEXT); INSERT INTO ZREMCDBASELIST VALUES (5, 'Errands');" +
+            "CREATE TABLE ZREMCDREMINDER (Z_PK INTEGER PRIMARY KEY, ZTITLE TEXT, ZNOTES TEXT, ZCREATIONDATE TIMESTAMP, ZLASTMODIFIEDDATE TIMESTAMP, ZDUEDATE TIMESTAMP, ZPRIORITY INTEGER," +
+            " ZLIST INTEGER, ZCOMPLETED INTEGER, ZMARKEDFORDELETION INTEGER); INSERT INTO ZREMCDREMINDER (Z_PK, ZTITLE, ZLIST, ZPRIORITY) VALUES" +
+            " (1, 'Buy milk', 5, 1), (2, 'Call the plumber about the leak', 5, 5); DELETE FROM ZREMCDREMINDER WHERE Z_PK = 2;";
+
         static string[] Titles(System.Collections.IEnumerable items, System.Func<object, string> title, bool recovered)
         {
             return items.Cast<object>().Where(i => IRecoveryDataItemHelper.IsRecovered(i) == recovered).Select(title).ToArray();
@@ -56,27 +64,64 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         [Fact]
-        public void Notes_DeletedNoteComesBackMarked()
+        public void Calls_DeletedCallWithItsAddressAsBlobComesBackMarked()
         {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddDb("HomeDomain", "Library/CallHistoryDB/CallHistory.storedata", CallLogTests.NewDb +
+                    "UPDATE ZCALLRECORD SET ZADDRESS = CAST(ZADDRESS AS BLOB); PRAGMA secure_delete = OFF; DELETE FROM ZCALLRECORD WHERE Z_PK = 2;");
+                ICallItemList list = fx.Open().CallLogManager.CallLog;
+
+                Assert.True(list.Load(MobileResLoadWay.Deleted, null, null).WaitTaskDone());
+                Assert.Equal(new[] { "+15551234567", "+15550000003" }, Titles(list, c => ((ICallItem)c).Number, false));
+                Assert.Equal(new[] { "+15550000002" }, Titles(list, c => ((ICallItem)c).Number, true));
+            }
+        }
+
+        [Fact]
+        public void Messages_DeletedIos6MessageGetsItsNumberFromTheHandleTable()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddDb("HomeDomain", "Library/SMS/sms.db", "PRAGMA secure_delete = OFF;" + SmsTests.Ios6 + "DELETE FROM message WHERE ROWID = 4;");
+                SmsThreadList threads = fx.Open().SMSManager.Threads;
+
+                Assert.True(threads.Load(MobileResLoadWay.Recovery, null, null).WaitTaskDone());
+                SmsThread thread = threads.Cast<SmsThread>().Last();
+                Assert.Equal(new[] { "bob@example.com" }, thread.Numbers);
+                Assert.Equal(new[] { "Yo:bob@example.com" }, Titles(thread.Items, m => ((SmsItem)m).Body + ":" + ((SmsItem)m).Number, true));
+            }
+        }
+
+        // Core Data's column order (integers, dates, then text), as on iOS; 120: a row of 128 bytes or more, whose payload length takes a 2-byte varint;
+        // 192: the two rows make a free block of 258 bytes, whose header 00 00 01 02 after zero bytes also reads as a cell a byte early
+        [Theory]
+        [InlineData(21)]
+        [InlineData(120)]
+        [InlineData(192)]
+        public void Notes_DeletedNoteComesBackMarked(int length)
+        {
+            string snippet = "A secret trip to Rome".PadRight(length, '.');
             using (var fx = new BackupFixture())
             {
                 fx.AddDb("AppDomainGroup-group.com.apple.notes", "NoteStore.sqlite", "PRAGMA secure_delete = OFF;" +
                     "CREATE TABLE Z_PRIMARYKEY (Z_ENT INTEGER PRIMARY KEY, Z_NAME VARCHAR, Z_SUPER INTEGER, Z_MAX INTEGER);" +
                     "INSERT INTO Z_PRIMARYKEY VALUES (12, 'ICFolder', 0, 1), (14, 'ICNote', 0, 3), (5, 'ICAttachment', 0, 0);" +
-                    "CREATE TABLE ZICCLOUDSYNCINGOBJECT (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, ZIDENTIFIER VARCHAR, ZTITLE1 VARCHAR, ZTITLE2 VARCHAR, ZSNIPPET VARCHAR," +
-                    " ZFOLDER INTEGER, ZCREATIONDATE1 TIMESTAMP, ZMODIFICATIONDATE1 TIMESTAMP, ZISPASSWORDPROTECTED INTEGER, ZNOTE INTEGER, ZMEDIA INTEGER, ZPARENTATTACHMENT INTEGER, ZATTACHMENT INTEGER, ZFILENAME VARCHAR);" +
+                    "CREATE TABLE ZICCLOUDSYNCINGOBJECT (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZFOLDER INTEGER, ZNOTE INTEGER, ZMEDIA INTEGER, ZPARENTATTACHMENT INTEGER, ZATTACHMENT INTEGER, ZISPASSWORDPROTECTED INTEGER," +
+                    " ZCREATIONDATE1 TIMESTAMP, ZMODIFICATIONDATE1 TIMESTAMP, ZLASTVIEWEDMODIFICATIONDATE TIMESTAMP, ZIDENTIFIER VARCHAR, ZTITLE1 VARCHAR, ZTITLE2 VARCHAR, ZSNIPPET VARCHAR, ZFILENAME VARCHAR);" +
                     "CREATE TABLE ZICNOTEDATA (Z_PK INTEGER PRIMARY KEY, ZNOTE INTEGER, ZDATA BLOB);" +
                     "INSERT INTO ZICCLOUDSYNCINGOBJECT (Z_PK, Z_ENT, ZTITLE2) VALUES (1, 12, 'Notes');" +
                     "INSERT INTO ZICCLOUDSYNCINGOBJECT (Z_PK, Z_ENT, ZTITLE1, ZSNIPPET, ZFOLDER, ZMODIFICATIONDATE1) VALUES" +
-                    " (2, 14, 'Shopping', 'Milk', 1, 600000000), (3, 14, 'Old plan', 'A secret trip to Rome', 1, 600000100);" +
-                    "DELETE FROM ZICCLOUDSYNCINGOBJECT WHERE Z_PK = 3;");
+                    " (2, 14, 'Shopping', 'Milk', 1, 600000000), (3, 14, 'Old plan', '" + snippet + "', 1, 600000100), (4, 14, 'Trip', 'Rome', 1, 600000200);" +
+                    "DELETE FROM ZICCLOUDSYNCINGOBJECT WHERE Z_PK IN (3, 4);");
                 NotesManager manager = fx.Open().NotesManager;
 
                 Assert.True(manager.Load(MobileResLoadWay.Recover, null, null).WaitTaskDone());
                 NoteItemList notes = ((NoteFolder)manager.Folders.Single()).Items;
                 Assert.Equal(new[] { "Shopping" }, Titles(notes, n => ((NoteItem)n).Title, false));
-                Assert.Equal(new[] { "Old plan" }, Titles(notes, n => ((NoteItem)n).Title, true));
-                Assert.Equal("A secret trip to Rome", notes.Cast<NoteItem>().Last().Summary);
+                Assert.Equal(new[] { "Trip", "Old plan" }, Titles(notes, n => ((NoteItem)n).Title, true));
+                Assert.Equal(snippet, notes.Cast<NoteItem>().Last().Summary);
+                Assert.Equal(new System.DateTime(2020, 1, 6, 10, 41, 40, System.DateTimeKind.Utc), notes.Cast<NoteItem>().Last().ModifiedTime.ToUniversalTime());
             }
         }
 
@@ -100,20 +145,45 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         [Fact]
-        public void Reminders_DeletedReminderComesBackMarkedNotTheDeletedEvent()
+        public void Line_TwoDeletedMessagesOfOneChatBothComeBackMarked()
         {
             using (var fx = new BackupFixture())
             {
-                fx.AddDb("HomeDomain", "Library/Calendar/Calendar.sqlitedb", "PRAGMA secure_delete = OFF;" + CalendarTests.Schema +
-                    "INSERT INTO CalendarItem (ROWID, summary, calendar_id, entity_type, priority) VALUES" +
-                    " (1, 'Buy milk', 5, 3, 1), (2, 'Call the plumber about the leak', 5, 3, 5), (3, 'Dentist appointment', 1, 2, 0);" +
-                    "DELETE FROM CalendarItem WHERE ROWID IN (2, 3);");
+                LineManager manager = ViberLineTests.OpenLine(fx, "PRAGMA secure_delete = OFF; DELETE FROM ZMESSAGE WHERE Z_PK IN (1, 2);");
+
+                Assert.True(manager.Threads.Load(MobileResLoadWay.Deleted, null, null).WaitTaskDone());
+                Assert.Equal(new[] { "Hello", "Hi Ann" }, Titles(manager.Threads[0].Items, m => ((LineMsgItem)m).Body, true).OrderBy(b => b));
+            }
+        }
+
+        [Theory]
+        [InlineData("12.1", "Library/Calendar/Calendar.sqlitedb", Calendar12)]
+        [InlineData("14.2", "Library/Reminders/Container_v1/Stores/Data-1.sqlite", Reminders14)]
+        public void Reminders_DeletedReminderComesBackMarkedWithItsListNotTheDeletedEvent(string version, string path, string sql)
+        {
+            using (var fx = new BackupFixture(version))
+            {
+                fx.AddDb("HomeDomain", path, "PRAGMA secure_delete = OFF;" + sql);
                 ReminderList list = fx.Open().ReminderManager.Reminders;
 
                 Assert.True(list.Load(MobileResLoadWay.Repair, null, null).WaitTaskDone());
                 Assert.Equal(new[] { "Buy milk" }, Titles(list, r => ((Reminder)r).Title, false));
                 Assert.Equal(new[] { "Call the plumber about the leak" }, Titles(list, r => ((Reminder)r).Title, true));
                 Assert.Equal(5, list.Cast<Reminder>().Last().Priority);
+                Assert.Equal("Errands", list.Cast<Reminder>().Last().List);
+            }
+        }
+
+        [Fact]
+        public void Calendar_Ios12DeletedEventComesBackMarkedNotTheDeletedReminder()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddDb("HomeDomain", "Library/Calendar/Calendar.sqlitedb", "PRAGMA secure_delete = OFF;" + Calendar12);
+                CalendarManager manager = fx.Open().CalendarManager;
+
+                Assert.True(manager.Load(MobileResLoadWay.AndRecovery, null, null).WaitTaskDone());
+                Assert.Equal(new[] { "Dentist appointment" }, Titles(manager.Events, e => ((CalendarEvent)e).Title, true));
             }
         }
     }

@@ -248,8 +248,9 @@ namespace ZALRELIN.Device.Recovery
                 int p = region.Key;
                 while (p + 4 < region.Value)
                 {
-                    // four zero bytes start neither a cell nor a free block (never written space)
-                    if (data[p] == 0 && data[p + 1] == 0 && data[p + 2] == 0 && data[p + 3] == 0)
+                    // a deleted cell starts with a free-block header, whose size is 4 or more (four zero bytes: never written space),
+                    // or, when it joined the free block before it, with its payload length and rowid, which read as more too
+                    if (U16(p + 2) < 4)
                     {
                         p++;
                         continue;
@@ -301,7 +302,8 @@ namespace ZALRELIN.Device.Recovery
                 if (h >= cell + 4 && data[h] != headerLength)
                     continue;
                 object[] values = DecodeValues(types, p, limit, out end);
-                if (values != null && Fits(values, columns))
+                // the prefix holds the payload length (a varint of the bytes from h to end) and the rowid (a byte at least)
+                if (values != null && Fits(values, columns) && (end - h < 128 ? 2 : end - h < 16384 ? 3 : 4) <= prefix)
                     return WithRowId(values, null, columns);
             }
             return null;
@@ -321,7 +323,7 @@ namespace ZALRELIN.Device.Recovery
                 string type = columns[i].Type;
                 if (type.Contains("INT") && !(v is long))
                     return false;
-                if ((type.Contains("CHAR") || type.Contains("TEXT") || type.Contains("CLOB")) && !(v is string))
+                if ((type.Contains("CHAR") || type.Contains("TEXT") || type.Contains("CLOB")) && !(v is string || v is byte[]))
                     return false;
                 if ((type.Contains("REAL") || type.Contains("FLOA") || type.Contains("DOUB") || type == "TIMESTAMP") && (v is string || v is byte[]))
                     return false;
