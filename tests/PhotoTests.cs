@@ -159,19 +159,26 @@ INSERT INTO Z_26ASSETS VALUES (1, 1, 1), (1, 2, 2), (1, 3, 3), (1, 4, 4), (2, 1,
         }
 
         [Fact]
-        public void AHeicPhotoOpensAsJpeg()
+        public void AHeicPhotoOpensAsJpegAndHasAThumbnail()
         {
             using (var fx = PhotoBackup())
             {
                 fx.AddFile("CameraRollDomain", "Media/DCIM/100APPLE/IMG_0002.HEIC", EncodeHeic(Color.FromArgb(200, 40, 100), Path.Combine(fx.PackagePath, "x.heic")));
                 PhotoManager manager = fx.Open().PhotoManager;
                 Assert.True(manager.Load(null, null).WaitTaskDone());
-                using (var jpeg = new Bitmap(new MemoryStream(ReadAll(manager.Folders.CameraFolder.Items[1].Open(IOSPhotoFileType.Adjustments, FileStreamAccess.Read, FileOptions.None)))))
+                Photo heic = manager.Folders.CameraFolder.Items[1];
+                string thumbFile = Path.Combine(fx.PackagePath, "thumb.jpg");
+                Assert.True(((AsyncTask)heic.GetThumbnail(new FileProvider(thumbFile), new Size(16, 12), null, null)).Start().WaitTaskDone());
+                using (var jpeg = new Bitmap(new MemoryStream(ReadAll(heic.Open(IOSPhotoFileType.Adjustments, FileStreamAccess.Read, FileOptions.None)))))
+                using (var thumb = new Bitmap(thumbFile))
                 {
-                    Assert.Equal(ImageFormat.Jpeg.Guid, jpeg.RawFormat.Guid);
-                    Assert.Equal(new Size(64, 48), jpeg.Size);
-                    Color pixel = jpeg.GetPixel(32, 24);
-                    Assert.True(Math.Abs(pixel.R - 200) + Math.Abs(pixel.G - 40) + Math.Abs(pixel.B - 100) < 30, pixel.ToString());
+                    foreach (var (image, size) in new[] { (jpeg, new Size(64, 48)), (thumb, new Size(16, 12)) })
+                    {
+                        Assert.Equal(ImageFormat.Jpeg.Guid, image.RawFormat.Guid);
+                        Assert.Equal(size, image.Size);
+                        Color pixel = image.GetPixel(size.Width / 2, size.Height / 2);
+                        Assert.True(Math.Abs(pixel.R - 200) + Math.Abs(pixel.G - 40) + Math.Abs(pixel.B - 100) < 30, pixel.ToString());
+                    }
                 }
             }
         }

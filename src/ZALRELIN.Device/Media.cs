@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using ZALRELIN.Conversion;
 using ZALRELIN.Device.Base;
 
 namespace ZALRELIN.Device
@@ -106,7 +107,18 @@ namespace ZALRELIN.Device
         {
             return AsyncTask.NewTask(string.Empty, delegate(AsyncTask task, object state)
             {
-                using (Image image = Image.FromFile(path))
+                MemoryStream heic = null;
+                if (HEIF.IsHEICFile(path))
+                {
+                    heic = new MemoryStream();
+                    using (Stream source = File.OpenRead(path))
+                    {
+                        HEIF.ConvertTo(source, heic, ImageFormat.Jpeg);
+                    }
+                    heic.Position = 0;
+                }
+                using (heic)
+                using (Image image = heic != null ? Image.FromStream(heic) : Image.FromFile(path))
                 {
                     double scale = Math.Min((double)resolution.Width / image.Width, (double)resolution.Height / image.Height);
                     using (Image thumb = new Bitmap(image, Math.Max(1, (int)(image.Width * scale)), Math.Max(1, (int)(image.Height * scale))))

@@ -1,4 +1,4 @@
-// STAND-IN for the HEIF converter (HEIC -> JPEG) that Photo.Open calls; the original took it from a native image library.
+// STAND-IN for the HEIF converter (HEIC -> JPEG) that Photo.Open and FileMediaHelper.GetThumbnail call; the original took it from a native image library.
 // It hands on to libheif (Debian's libheif1, libheif.so.1): ConvertTo decodes the primary image to interleaved RGB and
 // System.Drawing writes it in the asked format. IsHEICFile is real.
 using System;
