@@ -136,6 +136,12 @@ namespace SYRENIX
                     _sqliteAddressBook.Dispose();
                     _sqliteAddressBook = null;
                 }
+
+                if (_sqliteAccounts != null)
+                {
+                    _sqliteAccounts.Dispose();
+                    _sqliteAccounts = null;
+                }
                  
             }
 
@@ -171,8 +177,9 @@ namespace SYRENIX
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MLB.Log(ex.Message, LogType.Error);
                 }
                 return list;
             }
@@ -321,8 +328,8 @@ namespace SYRENIX
                         break;
                 }
 
-                account.IsLocal = StringClass.EqualsStr(account.TypeName, AccountKind.Local.ToString());
-                account.Id = accountId;
+                account.IsLocal = StringClass.EqualsStr(account.TypeName, GetTypeName(AccountKind.Local));
+                if (string.IsNullOrEmpty(account.Id)) account.Id = accountId;
                 return account;
             }
 
@@ -400,12 +407,13 @@ namespace SYRENIX
             private AccountKind ParseLegacyIdentifier(string identifier, ref string displayName)
             {
                 AccountKind kind = AccountKind.Unknown;
-                if (identifier.StartsWith(Strings.Get(2167)) || identifier.StartsWith(Strings.Get(2182)))
+                if ((identifier.StartsWith(Strings.Get(2167)) || identifier.StartsWith(Strings.Get(2182))) && identifier.Contains(Strings.Get(2135)))
                 {
                     int index = identifier.IndexOf(Strings.Get(2135));
                     string user = identifier.Substring(0, index);
                     string host = identifier.Substring(index + 1);
-                    host = host.Substring(0, host.IndexOf(Strings.Get(2105)));
+                    int slash = host.IndexOf(Strings.Get(2105));
+                    if (slash >= 0) host = host.Substring(0, slash);
                     string[] hostParts = host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string part in hostParts)
                     {
