@@ -16,7 +16,7 @@ namespace ZALRELIN.Device.iCloudBackup
         public MediaFolder(string fullName, MediaFolderCategory category)
             : this()
         {
-            Record.Title = System.IO.Path.GetFileNameWithoutExtension(fullName);
+            Record.Title = System.IO.Path.GetFileName(fullName);
             Record.Path = fullName.TrimStart('/');
             Record.Category = category;
         }
