@@ -55,7 +55,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public void Dispose(bool disposing)
         {
-            helper.Dispose();
+            if (disposing && helper != null) helper.Dispose();
         } 
         #endregion
 
