@@ -139,15 +139,17 @@ namespace A
             {
                 string sql = GEB.I(40579);
                 System.Collections.Generic.List<string> values = new System.Collections.Generic.List<string>();
-                System.Data.SQLite.SQLiteDataReader reader = database.I(sql, ZKB.I(0));
-                while (reader.Read())
+                using (System.Data.SQLite.SQLiteDataReader reader = database.I(sql, ZKB.I(0)))
                 {
-                    string value = reader.GetString(0);
-                    if (string.IsNullOrEmpty(value))
+                    while (reader.Read())
                     {
-                        continue;
+                        string value = reader.GetString(0);
+                        if (string.IsNullOrEmpty(value))
+                        {
+                            continue;
+                        }
+                        values.Add(value);
                     }
-                    values.Add(value);
                 }
                 return values;
             }
