@@ -403,7 +403,7 @@ namespace DeviceChannel
                 iCloudData.NeedUpdate = true;
                 if (SyncComplete != null)
                 {
-                    SyncComplete.Invoke(this, new SyncCompletedEventArgs(null, TaskCompletionStatus.Cancelled, 0, string.Empty));
+                    SyncComplete.Invoke(this, new SyncCompletedEventArgs(null, cancelled ? TaskCompletionStatus.Cancelled : TaskCompletionStatus.Failed, 0, string.Empty));
                 }
             }
         }
@@ -421,7 +421,7 @@ namespace DeviceChannel
                 iCloudCMDHelper.Instance.SetCompositorConfig(compositor, "DLProcessMsg_id", iCloudData.PackagePath);
                 bool callbackSet = iCloudCMDHelper.Instance.SetCompositorCallback(compositor, this);
                 bool started = iCloudCMDHelper.Instance.StartCompositing(compositor, iCloudData.PackagePath, iCloudData.BackupInfo);
-                while (!bDownloadDataCompleted)
+                while (callbackSet && started && !bDownloadDataCompleted)
                 {
                     Thread.Sleep(500);
                 }
@@ -555,6 +555,7 @@ namespace DeviceChannel
                 {
                     Trace.WriteLine("ExtractFolder error: " + ex.Message);
                     Trace.WriteLine(ex.StackTrace);
+                    return false;
                 }
             }
             return true;
