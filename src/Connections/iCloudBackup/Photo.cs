@@ -46,10 +46,10 @@ namespace ZALRELIN.Device.iCloudBackup
 
 		private void FixVeryLargeFileSize()
 		{
-			if (Record.filesize < 0)
+			if (Record.filesize < 0 && !string.IsNullOrEmpty(Record.path))
 			{
 				FileInfo fi = new FileInfo(Record.path);
-				if (fi != null)
+				if (fi.Exists)
 				{
 					Record.filesize = fi.Length;
 				}
@@ -160,7 +160,7 @@ namespace ZALRELIN.Device.iCloudBackup
 				case IOSPhotoFileType.Original:
 					return GetFile(Path, storage, completed, userState);
 				case IOSPhotoFileType.LivePhoto:
-					return GetFile(LivePhotoPath, storage, null, null);
+					return GetFile(LivePhotoPath, storage, completed, userState);
 				case IOSPhotoFileType.Adjustments:
 					{
 						fileName = AdjustOrOriginalPath;
