@@ -78,6 +78,29 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
             }
         }
 
+        [Theory]
+        [InlineData("11.4", "Recordings.db", "ZRECORDING", "/var/mobile/Media/Recordings/")]
+        [InlineData("12.1", "CloudRecordings.db", "ZCLOUDRECORDING", "")]
+        public void ExportsTheAudioOfAVoiceMemoKeptAsAComposition(string version, string db, string table, string folder)
+        {
+            using (var fx = new BackupFixture(version))
+            {
+                fx.AddDb("MediaDomain", "Media/Recordings/" + db, string.Format(
+                    "CREATE TABLE {0} (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZDATE TIMESTAMP, ZDURATION FLOAT, ZCUSTOMLABEL VARCHAR, ZPATH VARCHAR);" +
+                    "INSERT INTO {0} VALUES (1, 1, 1, 567993600, 3.5, 'Lecture', '{1}20190101 000000.m4a');", table, folder));
+                fx.AddPlist("MediaDomain", "Media/Recordings/20190101 000000.composition/manifest.plist", "<plist version=\"1.0\"><dict><key>RCDecomposedFragments</key><array><dict>" +
+                    "<key>RCAVOutputURL</key><string>file:///var/mobile/Media/Recordings/20190101%20000000.composition/fragment-0.m4a</string></dict></array></dict></plist>");
+                fx.AddFile("MediaDomain", "Media/Recordings/20190101 000000.composition/fragment-0.m4a", Audio);
+                RecordingManager manager = fx.Open().RecordingManager;
+
+                Assert.True(manager.Load(null, null).WaitTaskDone());
+                RecordingMedia memo = manager.Voicememos.Cast<RecordingMedia>().Single();
+                string target = Path.Combine(fx.PackagePath, "out.m4a");
+                Assert.True(Export(memo.Get(new FileProvider(target), null, null)));
+                Assert.Equal(Audio, File.ReadAllBytes(target));
+            }
+        }
+
         [Fact]
         public void BackupWithNeitherDatabaseListsNothing()
         {

@@ -111,15 +111,16 @@ namespace ZALRELIN.Device.iCloudBackup
 							try
 							{
 								string recordingPrefix = "/var/mobile/Media/Recordings/";
-								string manifestPath = UnixPath.ChangeExtension(recording.Path, ".composition");
+								string manifestPath = UnixPath.ChangeExtension(rr.FileName, ".composition");
 								string manifestFile = UnixPath.Combine(manifestPath, "manifest.plist");
 								
 								realPath = string.Empty;
-								rr.Path = this.Device.BackupDirectoryInfo.GetRecordingPath(manifestFile, out realPath);
-								info = new FileInfo(rr.Path);
+								string manifestBackupPath = this.Device.BackupDirectoryInfo.GetRecordingPath(manifestFile, out realPath);
+								rr.Path = string.Empty;
+								info = new FileInfo(manifestBackupPath);
 
 								if(info != null && info.Exists) {
-									NSDictionary pdict = NSDictionary.FromFile(manifestFile, NSPropertyListFormat.Binary);
+									NSDictionary pdict = NSDictionary.FromFile(manifestBackupPath, NSPropertyListFormat.Binary);
 									if (pdict != null)
 									{
 										NSArray array = pdict.TryGetArray("RCDecomposedFragments", null);
@@ -130,16 +131,13 @@ namespace ZALRELIN.Device.iCloudBackup
 											{
 												string fileurl = fragment.TryGetString("RCAVOutputURL");
 												Uri uri;
-												Uri.TryCreate(fileurl, UriKind.Absolute, out uri);
-
-												if (uri.LocalPath.StartsWith(recordingPrefix))
+												if (Uri.TryCreate(fileurl, UriKind.Absolute, out uri) && uri.LocalPath.StartsWith(recordingPrefix))
 												{
 													string newPath = uri.LocalPath.Substring(recordingPrefix.Length);
 													rr.Path = this.Device.BackupDirectoryInfo.GetRecordingPath(newPath, out realPath);
 													info = new FileInfo(rr.Path);
 													if (info != null && info.Exists)
 													{
-														rr.Path = newPath;
 														rr.Extension = UnixPath.GetExtensionWithoutDot(newPath);
 														rr.ModifiedTime = info.LastWriteTime;
 														rr.FileSize = info.Length;
