@@ -106,6 +106,17 @@ INSERT INTO ZACCOUNT VALUES (1, 'ACC-1', 'iCloud');");
         }
 
         [Fact]
+        public void GroupAddedToContactHasName()
+        {
+            using (var fx = AddressBookBackup())
+            {
+                Contact.GroupProperty group = Load(fx).Contacts.Find(2).Groups.Add();
+                group.GroupId = 1;
+                Assert.Equal("Family", group.Name);
+            }
+        }
+
+        [Fact]
         public void BackupWithoutAddressBookFailsEmpty()
         {
             using (var fx = new BackupFixture())

@@ -433,6 +433,13 @@ namespace ZALRELIN.Device.iCloudBackup
 				base.Add(item);
 			}
 
+			public override GroupProperty Add()
+			{
+				GroupProperty item = base.Add();
+				item.owner = this.owner;
+				return item;
+			}
+
 			#region IContactGroupPropertyList Members
 
 			public IContactGroupProperty Add(int groupid)
