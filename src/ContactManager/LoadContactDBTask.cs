@@ -212,6 +212,11 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                     imageHelper.Close();
                     imageHelper = null;
                 }
+                if (accountHelper != null)
+                {
+                    accountHelper.Close();
+                    accountHelper = null;
+                }
             }
 
             public List<Contact> GetContacts(SelectDataKind kind)
@@ -245,8 +250,9 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                             contacts.Add(contact);
                         }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Loger.WriteLine("GetContacts:" + ex.Message, LogLevel.Error);
                 }
                 return contacts;
             }
@@ -525,7 +531,9 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                     int index = identifier.IndexOf("@");
                     string icloudStr = identifier.Substring(0, index);
                     string emailStr = identifier.Substring(index + 1);
-                    emailStr = emailStr.Substring(0, emailStr.IndexOf("/"));
+                    int slash = emailStr.IndexOf("/");
+                    if (slash >= 0)
+                        emailStr = emailStr.Substring(0, slash);
                     string[] ssl = emailStr.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string str in ssl)
                     {
