@@ -531,6 +531,19 @@ namespace A
 
                 return true;
             }
+            catch
+            {
+                foreach (UTB album in pending)
+                {
+                    if (!base.Contains(album))
+                    {
+                        base.ListAdd(album);
+                        album.DH();
+                    }
+                }
+                syncState = EIN.Failed;
+                throw;
+            }
             finally
             {
                 provider.sh();
