@@ -87,7 +87,16 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 foreach (DBContactAccount row in contactDB.GetAccounts(kind))
                 {
-                    ContactAccount account = ConvertToAccount(row);
+                    ContactAccount account;
+                    try
+                    {
+                        account = ConvertToAccount(row);
+                    }
+                    catch (Exception rowErr)
+                    {
+                        Loger.Write(rowErr);
+                        continue;
+                    }
 
                     //将Other放到最后
                     if (account.Type == ML.GetText("INF_OtherAccount", "Other Account"))
@@ -245,7 +254,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     }
                     break;
             }
-            item.CanAdd = item.Type == "Phone" ? true : false;
+            item.CanAdd = item.Type == GetAccountType(AccountType.Phone) ? true : false;
             item.UUID = uuid;
             return item;
         }
@@ -351,10 +360,19 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 //截取去掉@后的部分
                 int iIndex = identifier.IndexOf("@");
+                if (iIndex < 0)
+                {
+                    email = string.Empty;
+                    return type;
+                }
                 string firstString = identifier.Substring(0, iIndex);
                 string leftString = identifier.Substring(iIndex + 1);
 
-                leftString = leftString.Substring(0, leftString.IndexOf("/"));
+                int slashIndex = leftString.IndexOf("/");
+                if (slashIndex >= 0)
+                {
+                    leftString = leftString.Substring(0, slashIndex);
+                }
 
                 //检查是不是icloud
                 string[] temps = leftString.Split(new Char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
