@@ -86,6 +86,24 @@ INSERT INTO ZMESSAGE VALUES (1, 4, 1, 1, 1, 0, 1546300800000, '9001', 'Hello'), 
         }
 
         [Fact]
+        public void ViberCallSaveReportsTheCallAndTheCallersState()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddDb(ViberDomain, ViberDb, Viber);
+                ViberManager manager = fx.Open().ViberManager;
+                Assert.True(manager.CallLogs.Load(null, null).WaitTaskDone());
+                ViberCallItem call = manager.CallLogs[2];
+                call.Delete();
+                object saved = null, state = null;
+                call.Save((s, e) => saved = e.Item, null);
+                manager.CallLogs.Save((s, e) => state = e.UserState, "mine");
+                Assert.True(manager.Commit().WaitTaskDone());
+                Assert.Equal(new object[] { call, "mine" }, new[] { saved, state });
+            }
+        }
+
+        [Fact]
         public void ViberLoadWithDeletedRecoversChatsMessagesAndCalls()
         {
             using (var fx = new BackupFixture())

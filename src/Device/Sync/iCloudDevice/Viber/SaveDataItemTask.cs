@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.iCloudBackup.Viber
         private ViberCallItem owner;
         /// <summary>初始化<see cref="SaveViberCallItemTask"/>类的新实例。</summary>
         public SaveViberCallItemTask(ViberCallItem owner, SyncItemCompletedHandler completed, object userstate)
-            : base(null, completed, userstate)
+            : base(owner, completed, userstate)
         {
             this.owner = owner;
         }
@@ -35,7 +35,7 @@ namespace ZALRELIN.Device.iCloudBackup.Viber
         private ViberThread owner;
         /// <summary>初始化<see cref="SaveViberThreadTask"/>类的新实例。</summary>
         public SaveViberThreadTask(ViberThread owner, SyncItemCompletedHandler completed, object userstate)
-            : base(null, completed, userstate)
+            : base(owner, completed, userstate)
         {
             this.owner = owner;
         }
