@@ -51,6 +51,10 @@ namespace ZALRELIN.Device.iCloudBackup
             copy.MemberCount = memberCount;
             copy.AccountName = AccountName;
             copy.AccountType = AccountType;
+            copy.Note = Note;
+            copy.Record.members = Record.members;
+            copy.AccountId = accountId;
+            copy.StoreType = storeType;
             return copy;
         }
 
