@@ -186,5 +186,20 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
                 Assert.Equal(new[] { "Dentist appointment" }, Titles(manager.Events, e => ((CalendarEvent)e).Title, true));
             }
         }
+
+        [Fact]
+        public void Messages_DeletedIos6MessagesOfTwoChatsStayApart()
+        {
+            using (var fx = new BackupFixture())
+            {
+                fx.AddDb("HomeDomain", "Library/SMS/sms.db", "PRAGMA secure_delete = OFF;" + SmsTests.Ios6 + "DELETE FROM message WHERE ROWID IN (1, 4);");
+                SmsThreadList threads = fx.Open().SMSManager.Threads;
+
+                Assert.True(threads.Load(MobileResLoadWay.Recovery, null, null).WaitTaskDone());
+                SmsThread thread = threads.Cast<SmsThread>().Last();
+                Assert.Equal(new[] { "bob@example.com" }, thread.Numbers);
+                Assert.Equal(new[] { "Yo:bob@example.com" }, Titles(thread.Items, m => ((SmsItem)m).Body + ":" + ((SmsItem)m).Number, true));
+            }
+        }
     }
 }

@@ -180,6 +180,17 @@ INSERT INTO ABMultiValue VALUES (1, 1, 3, 0, NULL, '+15551234567');");
         }
 
         [Fact]
+        public void Ios5StatsSkipAttachmentWithoutFile()
+        {
+            using (var fx = new BackupFixture("5.1.1"))
+            {
+                fx.AddDb("HomeDomain", SmsDb, string.Format(Ios4, Ios5Columns) + Ios5 + "INSERT INTO madrid_attachment (ROWID, filename) VALUES (1, NULL);");
+                AddPart(fx);
+                Assert.True(LoadThreads(fx).Threads.GetLoadStatTask(null, null).Start().WaitTaskDone());
+            }
+        }
+
+        [Fact]
         public void Ios4ReadsGroupsAndMmsPieces()
         {
             using (var fx = new BackupFixture("4.3"))
@@ -211,10 +222,10 @@ INSERT INTO ABMultiValue VALUES (1, 1, 3, 0, NULL, '+15551234567');");
                 fx.AddDb("HomeDomain", SmsDb, "PRAGMA secure_delete = OFF;" + string.Format(Ios4, "") + "DELETE FROM message WHERE ROWID = 1;");
                 SMSManager manager = fx.Open().SMSManager;
                 Assert.True(manager.Threads.Load(MobileResLoadWay.Recovery, null, null).WaitTaskDone());
-                SmsThread recovered = Threads(manager).Last(t => t.Id == 1);
+                SmsThread recovered = Threads(manager).Single(t => t.Id == 1);
                 Assert.Equal(new[] { "+15551234567" }, recovered.Numbers);
-                Assert.Equal(new[] { "Hi" }, Bodies(recovered.Items));
-                Assert.Equal(SmsSendState.Received, recovered.Items[0].SendState);
+                Assert.Equal(new[] { null, "Hi" }, Bodies(recovered.Items));
+                Assert.Equal(SmsSendState.Received, recovered.Items[1].SendState);
             }
         }
 

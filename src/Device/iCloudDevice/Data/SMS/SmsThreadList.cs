@@ -172,8 +172,8 @@ namespace ZALRELIN.Device.iCloudBackup
             SmsThread threadFind = null;
             if (null != message)
             {
-                if (((bool)message.Deleted)
-                    || !this.Find(message, out threadFind))
+                if (message.GroupId == 0 || !this.Find(message, out threadFind)
+                    || ((bool)message.Deleted))
                 {
                     if (null == threadFind)
                     {
