@@ -24,6 +24,10 @@ namespace A
 				return pathCache[name];
 			}
 			string path = CreateHiddenDirectory(backupRelativePath);
+			if (string.IsNullOrEmpty(path))
+			{
+				return Path.Combine(Path.Combine(GetRootPath(), backupRelativePath), name);
+			}
 			path = Path.Combine(path, name);
 			pathCache.Add(name, path);
 			return path;
@@ -505,9 +509,16 @@ namespace A
 			bool success = length > 0;
 			if (success) {
 				using (Stream stream = source.QF(FileOptions.SequentialScan)) {
-					base.BT.pj = new byte[length];
-					int read = stream.Read(base.BT.pj, 0, length);
+					byte[] buffer = new byte[length];
+					int read = 0;
+					int count;
+					while (read < length && (count = stream.Read(buffer, read, length - read)) > 0) {
+						read += count;
+					}
 					success = read == length;
+					if (success) {
+						base.BT.pj = buffer;
+					}
 				}
 			}
 			return new TTK(success, completed, state);
@@ -717,7 +728,7 @@ namespace A
 			base.BT.po = QXH.ICloud;
 		}
 		public HOE(string path, EYH type) : this() {
-			base.BT.I = Path.GetFileNameWithoutExtension(path);
+			base.BT.I = Path.GetFileName(path);
 			base.BT.pp = path.TrimStart(new char[] { 
 				'/' 
 			});
