@@ -462,7 +462,7 @@ namespace ZALRELIN.Device.iCloudBackup
                         this.properties = PListHelper.ToPlist(d);
                     }
                 }
-                else if (record.numbers.Length == 1)
+                else if (record.numbers != null && record.numbers.Length == 1)
                 {
                     this.style = 45;
                     string number = record.numbers[0];
@@ -1033,7 +1033,7 @@ namespace ZALRELIN.Device.iCloudBackup
         }
         public void Dispose(bool disposing)
         {
-            helper.Dispose();
+            if (disposing && helper != null) helper.Dispose();
         }
         #endregion
 
@@ -1169,15 +1169,17 @@ namespace ZALRELIN.Device.iCloudBackup
                 string sql = "select filename from madrid_attachment";
                 List<string> list = new List<string>();
 
-                var datareader = helper.ExecuteReader(sql);
-                while (datareader.Read())
+                using (var datareader = helper.ExecuteReader(sql))
                 {
-                    string fullName = datareader.GetString(0);
-                    if (string.IsNullOrEmpty(fullName))
+                    while (datareader.Read())
                     {
-                        continue;
+                        string fullName = datareader.IsDBNull(0) ? null : datareader.GetString(0);
+                        if (string.IsNullOrEmpty(fullName))
+                        {
+                            continue;
+                        }
+                        list.Add(fullName);
                     }
-                    list.Add(fullName);
                 }
                 return list;
             }
