@@ -38,8 +38,9 @@ namespace ZALRELIN.Device.iCloudBackup
             string retData = p.StandardOutput.ReadToEnd();
             Trace.WriteLine("DFDSAttach retData = " + retData);
             p.WaitForExit();
+            int exitCode = p.ExitCode;
             p.Close();
-            return 0;
+            return exitCode;
         }
 
         private static string EscapeArgument(string value)
