@@ -422,7 +422,7 @@ namespace ZALRELIN.Device.Base.Photos
         public IOSPhotoRecord GetPhoto(Guid uid)
         {
             object id;
-            if (version.Major >= 8)
+            if (version != null && version.Major >= 8)
             {
                 id = uid.ToString().ToUpper();
             }
@@ -443,7 +443,7 @@ namespace ZALRELIN.Device.Base.Photos
 
         private IList<AlbumInfo> QueryAlbums()
         {
-            if (version.Major >= 8)
+            if (version != null && version.Major >= 8)
             {
                 return connection.ExecuteDataList<AlbumInfo>(selectIOS8AlbumsSql);
             }
