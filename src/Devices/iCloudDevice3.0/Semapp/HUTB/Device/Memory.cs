@@ -61,7 +61,7 @@ namespace A
                 if ((item.Flags & QXH.Touched) == QXH.Touched)
                     removedItems.Add(item);
 
-                if ((item.Flags & QXH.Exists) == QXH.Exists)
+                if ((item.Flags & (QXH.Exists | QXH.Touched)) == (QXH.Exists | QXH.Touched))
                     idItems.Add(item.UniqueId, item);
             }
 
