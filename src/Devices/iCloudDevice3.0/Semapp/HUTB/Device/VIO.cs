@@ -142,6 +142,7 @@ namespace A
             ((FTB)this.items).OHB += new MWH(this.ItemsListChanged);
 
             BT = new FolderData(disk_id, Guid.NewGuid(), name, category, CPE.I);
+            BT.ParentId = parent_id;
         }
 
         /* [] ..$ <constructor from db>
