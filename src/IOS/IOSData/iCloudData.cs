@@ -107,7 +107,7 @@ namespace IOSData
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (UDID == null ? 0 : UDID.GetHashCode()) ^ (AppleID == null ? 0 : AppleID.GetHashCode()) ^ BackupTime.GetHashCode();
         }
 
         /// <summary>
