@@ -30,6 +30,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public IVideoFolder Find(string path)
         {
+            path = Utility.Utilitys.PathRepaceDirectorySeperatorChars(path).TrimStart('/');
             foreach (IVideoFolder folder in this)
             {
                 if (string.Equals(folder.Path, path, StringComparison.CurrentCultureIgnoreCase))
