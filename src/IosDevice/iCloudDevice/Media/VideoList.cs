@@ -30,6 +30,14 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             string fullName = Utility.Utilitys.PathCombile(folder.Path, destFileName);
 
+            foreach (Video existing in this)
+            {
+                if (existing.Record.Id > maxId)
+                {
+                    maxId = existing.Record.Id;
+                }
+            }
+
             IVideo item = new Video(folder, ++maxId, fullName, "", category);
             ((Video)item).StoreMedium = folder.StoreMedium;
 
