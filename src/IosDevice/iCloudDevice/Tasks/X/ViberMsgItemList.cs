@@ -59,7 +59,7 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 ((MultiAsyncTask)task).Add(item.GetSaveTask(itemCallback, userState));
             }
-            this.owner.Owner.AddTaskDelayCommit(task);
+            this.smsManager.AddTaskDelayCommit(task);
                 
             return task;
         }
@@ -72,7 +72,7 @@ namespace ZALRELIN.Device.iCloudBackup
             item.Record.state = status;
          
             item.autoid = ++autoId;
-            item.Id = ++owner.Owner.maxMsgId;
+            item.Id = ++smsManager.maxMsgId;
 
             this.Add(item);
                
@@ -83,7 +83,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             ViberMsgItem item = new ViberMsgItem(this.owner, number, body);
             item.autoid = ++autoId;
-            item.Id = ++owner.Owner.maxMsgId;
+            item.Id = ++smsManager.maxMsgId;
             this.Add(item);
             return item;
         }
