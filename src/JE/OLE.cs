@@ -148,6 +148,11 @@ namespace A
                     this.imagesDb.I();
                     this.imagesDb = null;
                 }
+                if (this.lookupDb != null)
+                {
+                    this.lookupDb.I();
+                    this.lookupDb = null;
+                }
             }
 
             public List<ALE> ReadContacts(A.OLE.JLE mode)
@@ -186,8 +191,9 @@ namespace A
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    VPK.I(ex.Message, UPK.Error);
                 }
                 return list;
             }
@@ -335,8 +341,8 @@ namespace A
                             break;
                         }
                 }
-                store.WI = store.UI == KLE.I.ToString();
-                store.NHB = accountId;
+                store.WI = store.UI == GetSourceName(KLE.I);
+                if (string.IsNullOrEmpty(store.NHB)) store.NHB = accountId;
                 return store;
             }
 
@@ -421,12 +427,13 @@ namespace A
             private KLE ParseSourceV5(string text, out string label)
             {
                 KLE result = KLE.FB;
-                if (text.StartsWith(DTE.I(2167)) || text.StartsWith(DTE.I(2182)))
+                if ((text.StartsWith(DTE.I(2167)) || text.StartsWith(DTE.I(2182))) && text.Contains(DTE.I(2135)))
                 {
                     int separator = text.IndexOf(DTE.I(2135));
                     string account = text.Substring(0, separator);
                     string rest = text.Substring(separator + 1);
-                    rest = rest.Substring(0, rest.IndexOf(DTE.I(2105)));
+                    int slash = rest.IndexOf(DTE.I(2105));
+                    if (slash >= 0) rest = rest.Substring(0, slash);
                     string[] parts = rest.Split(new char[1]
                     {
                     '.'
