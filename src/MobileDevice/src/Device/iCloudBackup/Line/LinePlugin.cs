@@ -724,7 +724,12 @@ namespace ZALRELIN.Device.iCloudBackup
                 using (Stream stream = source.OpenRead(FileOptions.SequentialScan))
                 {
                     this.Record.Thumbnail = new byte[len];
-                    int nRead = stream.Read(this.Record.Thumbnail, 0, len);
+                    int nRead = 0;
+                    int n;
+                    while ((nRead < len) && ((n = stream.Read(this.Record.Thumbnail, nRead, len - nRead)) > 0))
+                    {
+                        nRead += n;
+                    }
                     retVal = (nRead == len);
                 }
             }
