@@ -127,10 +127,11 @@ namespace ZALRELIN.Device.IOS
                 FileInfo fi = new FileInfo(Filepath);
 
                 Filebuff = new byte[fi.Length];
-                System.IO.FileStream fs1 = new System.IO.FileStream(Filepath, System.IO.FileMode.Open);
-
-                fs1.Read(Filebuff, 0, (int)fi.Length);
-                fs1.Close();
+                using (System.IO.FileStream fs1 = new System.IO.FileStream(Filepath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                {
+                    fs1.Read(Filebuff, 0, (int)fi.Length);
+                    fs1.Close();
+                }
             }
             catch (System.Exception e)
             {
@@ -188,7 +189,7 @@ namespace ZALRELIN.Device.IOS
             Random play_2 = new Random(System.Guid.NewGuid().GetHashCode());
             for (int i = 0; i < 4; i++)
             {
-                int index = play_2.Next(0, 25);
+                int index = play_2.Next(0, NUM.Length);
                 sb = sb.Insert(i, NUM[index]);
             }
 
@@ -202,8 +203,8 @@ namespace ZALRELIN.Device.IOS
             long uid = 0;
             for (int i = 0; i < 8; i++)
             {
-                uid += (play_2.Next(Int32.MaxValue)) % 256;
                 uid <<= 8;
+                uid += (play_2.Next(Int32.MaxValue)) % 256;
             }
 
             return uid;
@@ -216,8 +217,8 @@ namespace ZALRELIN.Device.IOS
             int uid = 0;
             for (int i = 0; i < 4; i++)
             {
-                uid += (play_2.Next(Int32.MaxValue)) % 256;
                 uid <<= 8;
+                uid += (play_2.Next(Int32.MaxValue)) % 256;
             }
 
             return uid;
