@@ -87,6 +87,10 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 var item = new AlarmClock(owner, record);
                 ListAdd(item);
+                if (item.Id > maxId)
+                {
+                    maxId = item.Id;
+                }
 
                 ((DataItem<BaseAlarmClockRecord>)item).AcceptChanges();
             }
