@@ -272,7 +272,6 @@ namespace ZALRELIN.Device.iCloudBackup
                 if (ismadrid)
                 {
                     service_name = "iMessage";
-                    last_addressed_handle = account_login;
 
                     if (String.IsNullOrEmpty(record.accountId))
                     {
@@ -284,6 +283,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     }
                     account_id = record.accountId;
                     account_login = record.accountLogin;
+                    last_addressed_handle = account_login;
 
                     if (String.IsNullOrEmpty(thread.Owner.giMsgAccount_id) && !String.IsNullOrEmpty(account_id))
                         thread.Owner.giMsgAccount_id = account_id;
@@ -302,7 +302,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     {
                         if (record.numbers != null && record.numbers.Length > 1)
                             account_login = "E:";
-                        else if (record.numbers.Length == 1)
+                        else if (record.numbers != null && record.numbers.Length == 1)
                             account_login = "E:" + record.numbers[0];
                         else
                             account_login = "E:";
@@ -340,7 +340,7 @@ namespace ZALRELIN.Device.iCloudBackup
                         properties = PListHelper.ToPlist(dic);
                     }
                 }
-                else if (record.numbers.Length == 1)
+                else if (record.numbers != null && record.numbers.Length == 1)
                 {
                     style = 45;
                     var number = record.numbers[0];
@@ -673,7 +673,7 @@ namespace ZALRELIN.Device.iCloudBackup
         }
         public void Dispose(bool disposing)
         {
-            helper.Dispose();
+            if (disposing && helper != null) helper.Dispose();
         }
         #endregion
 
@@ -716,7 +716,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     {
                         threads.Add(_thread);
                         _thread.Ids.Add(record.id);
-                        if (_thread.numbers.Length == 1)
+                        if (_thread.numbers != null && _thread.numbers.Length == 1)
                         {
                             dicTheards.Add(mergeKey, _thread);
                         }
@@ -788,7 +788,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 {
                     while (reader.Read())
                     {
-                        String fileName = reader.GetString(0);
+                        String fileName = reader.IsDBNull(0) ? null : reader.GetString(0);
                         if (String.IsNullOrEmpty(fileName))
                             continue;
                         else
