@@ -76,7 +76,7 @@ namespace ZALRELIN.Device.iCloudBackup
             task.IncStep();
 
             LoadContactDBTask contactDBTask = new LoadContactDBTask(this);
-            ret = task.ExecuteTask(contactDBTask);
+            ret = task.ExecuteTask(contactDBTask) && ret;
 
             if (MobileResLoadWayHelper.IsInclude(loadWay, MobileResLoadWay.Deleted))
             {
