@@ -65,6 +65,7 @@ namespace ZALRELIN.Device.Base
         string Id { get; }
         string PhoneNumber { get; }
         string Name { get; }
+        string HeadImage { get; }
     }
 
     public interface IWeChatThread : IMsgThread

@@ -246,7 +246,7 @@ namespace ZALRELIN.Device.iCloudBackup
             }
             set
             {
-                wechatAccount = new WeChatAccount(value.Id, value.PhoneNumber, value.Name);
+                wechatAccount = new WeChatAccount(value.Id, value.PhoneNumber, value.Name) { HeadImage = value.HeadImage };
             }
         }
 
