@@ -35,7 +35,7 @@ namespace A {
                 ki = uid;
                 pe = mediaType;
                 pg = createdTime;
-                ((HSE) this).Z = DateTime.MinValue;
+                ((HSE) this).Z = modifiedTime;
                 kj = double.PositiveInfinity;
                 this.Z = double.PositiveInfinity;
             }
@@ -94,9 +94,9 @@ namespace A {
         #region
 
         private void UpdateFileSize() {
-            if (BT.pf < 0) {
+            if (BT.pf < 0 && !string.IsNullOrEmpty(((ISE) BT).AB)) {
                 FileInfo fileInfo = new FileInfo(((ISE) BT).AB);
-                if (fileInfo != null) {
+                if (fileInfo.Exists) {
                     BT.pf = fileInfo.Length;
                 }
             }
