@@ -59,6 +59,21 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
         }
 
         [Fact]
+        public void SearchesManifestXmlWithoutDomainOrWithoutConditions()
+        {
+            using (var fx = new BackupFixture())
+            {
+                Directory.CreateDirectory(Path.Combine(fx.PackagePath, "0"));
+                File.WriteAllText(Path.Combine(fx.PackagePath, "0", "Manifest.xml"), "<root><file><domain>AppDomainGroup-group.com.kik.chat</domain>"
+                    + "<relativePath>cores/private/A1/kik.sqlite</relativePath><hashName>0a</hashName><size>3</size><type>1</type></file></root>");
+                var manifest = fx.Open().BackupDirectoryInfo.ManifestDB;
+
+                Assert.Single(manifest.SearchItems(new BackupSearchRole(null, MbdbFileType.File, "kik.sqlite", null) { PathMatchType = BackupPathMatchType.EndsWith }));
+                Assert.Single(manifest.SearchItems());
+            }
+        }
+
+        [Fact]
         public void NewestSnapshotWins()
         {
             using (var fx = new BackupFixture())

@@ -146,7 +146,7 @@ namespace ZALRELIN.Device.iCloudBackup
         private static bool IsSearchCondition(MBFileRecord record, params BackupSearchRole[] conditions)
         {
             bool isAdd = false;
-            if (conditions == null)
+            if (conditions == null || conditions.Length == 0)
             {
                 isAdd = true;
             }
@@ -169,7 +169,7 @@ namespace ZALRELIN.Device.iCloudBackup
         private static bool IsAddDomain(string domain, string conditionDomain, BackupPathMatchType matchType)
         {
             bool isAdd = false;
-            if (!string.IsNullOrEmpty(domain))
+            if (!string.IsNullOrEmpty(conditionDomain))
             {
                 switch (matchType)
                 {
@@ -275,6 +275,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public bool UpdateItem(MBFileRecord record)
         {
+            Load();
             modified = true;
             files[record.FileId] = record;
             return true;
@@ -293,6 +294,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public bool DeleteItem(string fileId)
         {
+            Load();
             modified = true;
             return files.Remove(fileId);
         }
