@@ -131,6 +131,31 @@ INSERT INTO Z_26ASSETS VALUES (1, 1, 1), (1, 2, 2), (1, 3, 3), (1, 4, 4), (2, 1,
             }
         }
 
+        [Fact]
+        public void APhotoOfUnknownSizeMissingFromTheBackupIsStillListed()
+        {
+            using (var fx = PhotoBackup())
+            {
+                File.Delete(fx.AddFile("CameraRollDomain", "Media/DCIM/100APPLE/IMG_0001.JPG", Jpeg()));
+                PhotoManager manager = fx.Open().PhotoManager;
+                Assert.True(manager.Load(null, null).WaitTaskDone());
+                Assert.Equal(2, manager.PhotoCount);
+            }
+        }
+
+        [Fact]
+        public void AFavouriteAddedHereOutlivesAReload()
+        {
+            using (var fx = PhotoBackup())
+            {
+                PhotoManager manager = fx.Open().PhotoManager;
+                Assert.True(manager.Load(null, null).WaitTaskDone());
+                manager.Favorites.Add(manager.Folders.CameraFolder.UID, "Mine");
+                Assert.True(manager.Load(null, null).WaitTaskDone());
+                Assert.Equal(new[] { "Trip", "Mine" }, manager.Favorites.Select(f => f.Title).ToArray());
+            }
+        }
+
         [DllImport("libheif.so.1")] static extern IntPtr heif_context_alloc();
         // heif_error (returned in registers) is not read; a failure shows in the file written.
         [DllImport("libheif.so.1")] static extern void heif_image_create(int width, int height, int colorspace, int chroma, out IntPtr image);

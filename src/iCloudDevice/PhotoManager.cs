@@ -542,9 +542,37 @@ namespace ZALRELIN.Device.iCloudBackup
                     }
                 }
 
+                foreach (FavoriteFolder folder in library.Values)
+                {
+                    this.ListAdd(folder);
+                }
+                foreach (FavoriteFolder folder in favoritesOnPhone)
+                {
+                    if (!library.ContainsKey(folder.UID))
+                    {
+                        this.ListAdd(folder);
+                    }
+                }
+
                 this.IncVersion();
                 syncState = SyncState.Success;
                 return true;
+            }
+            catch
+            {
+                foreach (FavoriteFolder folder in library.Values)
+                {
+                    this.ListAdd(folder);
+                }
+                foreach (FavoriteFolder folder in favoritesOnPhone)
+                {
+                    if (!library.ContainsKey(folder.UID))
+                    {
+                        this.ListAdd(folder);
+                    }
+                }
+                syncState = SyncState.Failed;
+                throw;
             }
             finally
             {
