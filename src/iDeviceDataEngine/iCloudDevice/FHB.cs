@@ -142,19 +142,19 @@ namespace A
 					var entity = this.entities.Find(new Predicate<PhotoLibraryDatabase.EntityInfo>(this.IsAssetEntity));
 					if (entity != null)
 					{
-						this.assetEntityId = entity.super;
+						this.assetEntityId = entity.id;
 					}
 
 					entity = this.entities.Find(new Predicate<PhotoLibraryDatabase.EntityInfo>(this.IsAlbumEntity));
 					if (entity != null)
 					{
-						this.albumEntityId = entity.super;
+						this.albumEntityId = entity.id;
 					}
 
 					entity = this.entities.Find(new Predicate<PhotoLibraryDatabase.EntityInfo>(this.IsAttributesEntity));
 					if (entity != null)
 					{
-						this.attributesEntityId = entity.super;
+						this.attributesEntityId = entity.id;
 					}
 				}
 			}
@@ -344,7 +344,7 @@ namespace A
 				string.Format(
 					@"select asset.Z_PK as id, ZUUID as uid, ZKIND as kind, ZDIRECTORY as directory, ZFILENAME as filename, ZTHUMBNAILINDEX as thumbnailindex, ROUND(asset.ZDATECREATED) as createdtime, ROUND(asset.ZMODIFICATIONDATE) as modifiedtime,  ZSAVEDASSETTYPE as assetype, ZCOMPLETE as complete, addasset.ZORIGINALFILESIZE as filesize, asset.ZLOCATIONDATA as locationdata, addasset.ZORIGINALWIDTH as width, addasset.ZORIGINALHEIGHT as height, ZDURATION as duration from ZGENERICASSET as asset left join ZADDITIONALASSETATTRIBUTES as addasset on asset.Z_PK = addasset.ZASSET left join Z_{0}ASSETS as assets on assets.Z_{1}ASSETS = asset.Z_PK where assets.Z_{0}ALBUMS = @id order by asset.Z_PK ASC ",
 					this.albumEntityId,
-					this.attributesEntityId),
+					this.assetEntityId),
 					new SQLiteParameter("@id", albumId));
 		}
 
