@@ -335,10 +335,10 @@ namespace A
 
 		private void UpdateFileSize()
 		{
-			if (this.QT.po < 0)
+			if (this.QT.po < 0 && !string.IsNullOrEmpty(((ZYB)this.QT).DL))
 			{
 				FileInfo fileInfo = new FileInfo(((ZYB)this.QT).DL);
-				if (fileInfo != null)
+				if (fileInfo.Exists)
 				{
 					this.QT.po = fileInfo.Length;
 				}
@@ -444,7 +444,7 @@ namespace A
 				this.Uid = uid;
 				this.pn = mediaType;
 				this.pp = createdTime;
-				((HYB)this).Z = DateTime.MinValue;
+				((HYB)this).Z = modifiedTime;
 				this.Longitude = double.PositiveInfinity;
 				this.Latitude = double.PositiveInfinity;
 			}
