@@ -154,6 +154,13 @@ namespace ZALRELIN.Device.iCloudBackup
         public IBookmark Add(string title, string url, int parentId, BookmarkType type)
         {
             Bookmark newBookmark = new Bookmark(owner, title, url, parentId, type);
+            foreach (Bookmark bookmark in this)
+            {
+                if (bookmark.Id > this.maxId)
+                {
+                    this.maxId = bookmark.Id;
+                }
+            }
             newBookmark.Id = ++this.maxId;
             this.Add(newBookmark);
             return newBookmark;
