@@ -182,13 +182,15 @@ namespace A
 
                 List<string> returnList = new List<string>();
 
-                SQLiteDataReader reader = _database.I(sql);
-                while (reader.Read())
+                using (SQLiteDataReader reader = _database.I(sql))
                 {
-                    string number = reader.GetString(0);
-                    if (string.IsNullOrEmpty(number))
-                        continue;
-                    returnList.Add(number);
+                    while (reader.Read())
+                    {
+                        string number = reader.GetString(0);
+                        if (string.IsNullOrEmpty(number))
+                            continue;
+                        returnList.Add(number);
+                    }
                 }
                 return returnList;
             }
