@@ -40,6 +40,7 @@ namespace ZALRELIN.Device.iCloudBackup {
 
         public IAsyncTask ClearAll(SyncCompletedHandler callback, object userState) {
             threads.ListClear();
+            allSms.ListClear();
             return new DummyAsyncTask(true, callback, userState);
         }
 
