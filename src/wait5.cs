@@ -34,7 +34,7 @@ namespace ZALRELIN.Device.iCloudBackup {
         public SmsThread Add(int id, string[] numbers, DateTime lastTime) {
             SmsThread thread = new SmsThread(owner);
             thread.autoid = ++autoid;
-            thread.Id = ++owner.maxThreadId;
+            thread.Id = id > 0 ? id : ++owner.maxThreadId;
             thread.Record.numberInfos.Add(numbers);
             thread.Time = lastTime;
             
