@@ -278,8 +278,13 @@ namespace DeviceChannel
 
             iCloudCompositor compositor = iCloudCMDHelper.Instance.CreateCompositor();
             iCloudCMDHelper.Instance.SetCompositorConfig(compositor, "DLProcessMsg_id", _icloudDataItem.PackagePath);
-            iCloudCMDHelper.Instance.SetCompositorCallback(compositor, this);
+            bool callbackSet = iCloudCMDHelper.Instance.SetCompositorCallback(compositor, this);
             bool started = iCloudCMDHelper.Instance.StartCompositing(compositor, _icloudDataItem.PackagePath, _icloudDataItem.BackupInfo);
+            if (!callbackSet || !started)
+            {
+                UpdateiCloudDataInfo(false);
+                UpdateDownloadState(false, string.Empty, 0);
+            }
         }
 
         /// <summary>
