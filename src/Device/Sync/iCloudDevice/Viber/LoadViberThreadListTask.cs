@@ -65,7 +65,7 @@ namespace ZALRELIN.Device.iCloudBackup.Viber
                         IEnumerable<BaseViberChatRecord> mssgRecords = db.GetThreads();
                         base.OnStepChanged(0.05 * stepWeight);
 
-                        stepWeight -= 0.1;
+                        stepWeight -= 0.1 * stepWeight;
                         double msgweight = stepWeight / (msgCount + chatCount * 2);
                         int index = 0;
                         foreach (BaseViberChatRecord rcd in mssgRecords)
