@@ -42,6 +42,10 @@ namespace ZALRELIN.Device.iCloudBackup
                 return backupPathCache[name];
             }
             string backupPath = GetHiddenDirectory(mobileSyncBackupFolder);
+            if (string.IsNullOrEmpty(backupPath))
+            {
+                return Path.Combine(Path.Combine(GetSystemRoot(), mobileSyncBackupFolder), name);
+            }
             backupPath = Path.Combine(backupPath, name);
             backupPathCache.Add(name, backupPath);
             return backupPath;
