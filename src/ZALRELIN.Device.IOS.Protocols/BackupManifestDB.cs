@@ -160,7 +160,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         {
             foreach (var record in Files.Values)
             {
-                if (conditions == null || Array.Exists(conditions, c => IsMatch(record, c)))
+                if (conditions == null || conditions.Length == 0 || Array.Exists(conditions, c => IsMatch(record, c)))
                 {
                     yield return record;
                 }
