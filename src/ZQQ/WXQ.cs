@@ -89,9 +89,18 @@ namespace A
             {
                 using (Stream stream = source.HL(FileOptions.SequentialScan))
                 {
-                    QT.ps = ZCB.I(length);
-                    int read = stream.Read(QT.ps, 0, length);
+                    byte[] buffer = ZCB.I(length);
+                    int read = 0;
+                    int count;
+                    while ((read < length) && ((count = stream.Read(buffer, read, length - read)) > 0))
+                    {
+                        read += count;
+                    }
                     success = (read == length);
+                    if (success)
+                    {
+                        QT.ps = buffer;
+                    }
                 }
             }
             return new VJN(success, callback, state);
@@ -408,7 +417,7 @@ namespace A
         public HTB(string path, HNP kind)
             : this()
         {
-            QT.I = Path.GetFileNameWithoutExtension(path);
+            QT.I = Path.GetFileName(path);
             QT.py = path.TrimStart('/');
             QT.pw = kind;
         }
