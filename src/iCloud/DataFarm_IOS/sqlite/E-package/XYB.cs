@@ -139,9 +139,10 @@ namespace A
 
                 FileInfo finfo = new FileInfo(path);
                 datas = new byte[finfo.Length];
-                FileStream fs = new FileStream(path, FileMode.Open);
-                fs.Read(datas, 0, (int)finfo.Length);
-                fs.Close();
+                using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    fs.Read(datas, 0, (int)finfo.Length);
+                }
             }
             catch (Exception e)
             {
@@ -226,8 +227,8 @@ namespace A
             long l = 0;
             for (int i = 0; i < 8; i++)
             {
-                l += (rd.Next(int.MaxValue)%256);
                 l <<= 8;
+                l += (rd.Next(int.MaxValue)%256);
             }
             return l;
         }
@@ -241,8 +242,8 @@ namespace A
             int l = 0;
             for (int i = 0; i < 4; i++)
             {
-                l += (rd.Next(int.MaxValue) % 256);
                 l <<= 8;
+                l += (rd.Next(int.MaxValue) % 256);
             }
             return l;
         }
