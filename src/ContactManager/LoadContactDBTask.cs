@@ -106,7 +106,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
             public static string GetMembersByGroupId_ABGroupMembers = "SELECT member_id as id FROM ABGroupMembers WHERE group_id = {0}";
             public static string GetGroupsByMemberId_ABGroupMembers = "SELECT UID, group_id as id FROM ABGroupMembers WHERE member_id = {0}";
 
-            public static string GetDates_ABMultiValue = "SELECT UID, a.value as value, a.identifier as identifier, b.value as label FROM ABMultiValue a LEFT JOIN ABMultiValueLabel b ON a.label = b.rowid WHERE a.record_id = @recordId AND a.property = @property ";
+            public static string GetMultiValues_ABMultiValue = "SELECT UID, a.value as value, a.identifier as identifier, b.value as label FROM ABMultiValue a LEFT JOIN ABMultiValueLabel b ON a.label = b.rowid WHERE a.record_id = @recordId AND a.property = @property ";
             public static string GetALLSubProperties_ABMultiValueEntry = "SELECT b.value as label, a.value as value FROM ABMultiValueEntry a LEFT JOIN ABMultiValueEntryKey b ON a.key = b.rowid ";
             public static string GetSubPropertiesByUID_ABMultiValueEntry = GetALLSubProperties_ABMultiValueEntry + " WHERE a.parent_id = {0}";
             public static string GetThumbImg = "SELECT data FROM ABThumbnailImage WHERE record_id = {0}";
@@ -392,16 +392,16 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                 account.ID = DataRowHelper.SafeGetInt(row, "id");
                 string name = DataRowHelper.SafeGetStr(row, "Name");
                 string identifier = DataRowHelper.SafeGetStr(row, "exIdentify");
-                string AccountIdentifier = string.Empty;
-                string accDesc = string.Empty;
+                string accountIdentifier = string.Empty;
+                string accountDescription = string.Empty;
                 if (accountExists)
                 {
-                    AccountIdentifier = DataRowHelper.SafeGetStr(row, "AccountIdentifier");
-                    if (!string.IsNullOrEmpty(AccountIdentifier))
+                    accountIdentifier = DataRowHelper.SafeGetStr(row, "AccountIdentifier");
+                    if (!string.IsNullOrEmpty(accountIdentifier))
                     {
                         try
                         {
-                            accDesc = Convert.ToString(accountHelper.ExecuteScalar("select ZACCOUNTDESCRIPTION as accountdesc from ZACCOUNT WHERE ZIDENTIFIER=@UUID", new SQLiteParameter("@UUID", AccountIdentifier)));
+                            accountDescription = Convert.ToString(accountHelper.ExecuteScalar("select ZACCOUNTDESCRIPTION as accountdesc from ZACCOUNT WHERE ZIDENTIFIER=@UUID", new SQLiteParameter("@UUID", accountIdentifier)));
                         }
                         catch (Exception)
                         { }
@@ -429,8 +429,8 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                         break;
                     case 1:
                         account.Type = GetAccountType(AccountType.Exchange);
-                        if (!string.IsNullOrEmpty(accDesc))
-                            account.Name = accDesc;
+                        if (!string.IsNullOrEmpty(accountDescription))
+                            account.Name = accountDescription;
                         else
                             account.Name = GetAccountName(name + "_Exchange");
                         break;
@@ -438,15 +438,15 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                         {
                             string email = string.Empty;
                             account.Type = GetAccountType(CutIdentifierStr(identifier, out email));
-                            if (!string.IsNullOrEmpty(accDesc))
-                                account.Name = accDesc;
+                            if (!string.IsNullOrEmpty(accountDescription))
+                                account.Name = accountDescription;
                             else
                                 account.Name = !string.IsNullOrEmpty(email) ? email : GetAccountName(account.Type);
                         }
                         break;
                 }
                 account.CanAdd = account.Type == GetAccountType(AccountType.Phone) ? true : false;
-                account.UUID = AccountIdentifier;
+                account.UUID = accountIdentifier;
                 return account;
             }
 
@@ -475,12 +475,12 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                 }
                 else
                 {
-                    string[] ssl = identifier.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] parts = identifier.Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
 
                     if (identifier.Contains("carddav/"))
                     {
                         string emailType = string.Empty;
-                        foreach (string str in ssl)
+                        foreach (string str in parts)
                         {
                             if (str.Contains("%40"))
                             {
@@ -529,13 +529,13 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                 if ((identifier.StartsWith("http://") || identifier.StartsWith("https://")) && identifier.Contains("@"))
                 {
                     int index = identifier.IndexOf("@");
-                    string icloudStr = identifier.Substring(0, index);
-                    string emailStr = identifier.Substring(index + 1);
-                    int slash = emailStr.IndexOf("/");
+                    string userPart = identifier.Substring(0, index);
+                    string host = identifier.Substring(index + 1);
+                    int slash = host.IndexOf("/");
                     if (slash >= 0)
-                        emailStr = emailStr.Substring(0, slash);
-                    string[] ssl = emailStr.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
-                    foreach (string str in ssl)
+                        host = host.Substring(0, slash);
+                    string[] parts = host.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+                    foreach (string str in parts)
                     {
                         if (str.ToLower() == "icloud")
                         {
@@ -544,18 +544,18 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                         }
                     }
 
-                    icloudStr = icloudStr.Replace("http://", null);
-                    icloudStr = icloudStr.Replace("https://", null);
+                    userPart = userPart.Replace("http://", null);
+                    userPart = userPart.Replace("https://", null);
                     string emailType = string.Empty;
-                    if (icloudStr.Contains("%2540"))
+                    if (userPart.Contains("%2540"))
                     {
-                        emailType = icloudStr.Substring(icloudStr.IndexOf("%2540")).ToLower();
-                        email = icloudStr.Replace("%2540", "@");
+                        emailType = userPart.Substring(userPart.IndexOf("%2540")).ToLower();
+                        email = userPart.Replace("%2540", "@");
                     }
-                    else if (icloudStr.Contains("%40"))
+                    else if (userPart.Contains("%40"))
                     {
-                        emailType = icloudStr.Substring(icloudStr.IndexOf("%40")).ToLower();
-                        email = icloudStr.Replace("%40", "@");
+                        emailType = userPart.Substring(userPart.IndexOf("%40")).ToLower();
+                        email = userPart.Replace("%40", "@");
                     }
                     else
                     {
@@ -582,7 +582,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                 return AccountType.Other;
             }
 
-            private string SetLabel(string label)
+            private string ResolveLabel(string label)
             {
                 string sLabel = string.Empty;
                 if (label.StartsWith("_$!<") && label.EndsWith(">!$_"))
@@ -622,7 +622,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                     List<SQLiteParameter> paramsList = new List<SQLiteParameter>();
                     paramsList.Add(new SQLiteParameter("@recordId", contact.Id));
                     paramsList.Add(new SQLiteParameter("@property", (int)kind));
-                    DataRowCollection rows = SqliteMethods.GetDatarows(addressHelper, ContactSql.GetDates_ABMultiValue, paramsList.ToArray());
+                    DataRowCollection rows = SqliteMethods.GetDatarows(addressHelper, ContactSql.GetMultiValues_ABMultiValue, paramsList.ToArray());
                     if (rows != null)
                         foreach (DataRow row in rows)
                         {
@@ -665,7 +665,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
             {
                 string label = DataRowHelper.SafeGetStr(row, "label");
                 string value = DataRowHelper.SafeGetStr(row, "value");
-                string sLabel = SetLabel(label);
+                string sLabel = ResolveLabel(label);
                 Contact.NormalProperty item = new Contact.NormalProperty(0, sLabel, value);
                 item.Id = DataRowHelper.SafeGetInt(row, "UID");
                 return item;
@@ -678,7 +678,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                     List<SQLiteParameter> paramsList = new List<SQLiteParameter>();
                     paramsList.Add(new SQLiteParameter("@recordId", contact.Id));
                     paramsList.Add(new SQLiteParameter("@property", (int)PropertyKind.Date));
-                    DataRowCollection rows = SqliteMethods.GetDatarows(addressHelper, ContactSql.GetDates_ABMultiValue, paramsList.ToArray());
+                    DataRowCollection rows = SqliteMethods.GetDatarows(addressHelper, ContactSql.GetMultiValues_ABMultiValue, paramsList.ToArray());
                     if (rows != null)
                         foreach (DataRow row in rows)
                         {
@@ -688,7 +688,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                                 DateTime dt = DateTimeUtils.DateTimeFrom2001(dbl);
                                 string label = DataRowHelper.SafeGetStr(row, "label");
                                 int identifier = DataRowHelper.SafeGetInt(row, "identifier");
-                                string sLabel = SetLabel(label);
+                                string sLabel = ResolveLabel(label);
                                 Contact.DateProperty item = new Contact.DateProperty(sLabel, dt);
                                 item.Record.Key = string.Format("{0}/{1}/{2}", (int)PropertyKind.Date, contact.Id, identifier);
                                 contact.Dates.Add(item);
@@ -723,28 +723,28 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                     List<SQLiteParameter> paramsList = new List<SQLiteParameter>();
                     paramsList.Add(new SQLiteParameter("@recordId", contact.Id));
                     paramsList.Add(new SQLiteParameter("@property", (int)kind));
-                    DataRowCollection rows = SqliteMethods.GetDatarows(addressHelper, ContactSql.GetDates_ABMultiValue, paramsList.ToArray());
+                    DataRowCollection rows = SqliteMethods.GetDatarows(addressHelper, ContactSql.GetMultiValues_ABMultiValue, paramsList.ToArray());
                     if (rows != null)
                         foreach (DataRow row in rows)
                         {
                             string label = DataRowHelper.SafeGetStr(row, "label");
-                            int UID = DataRowHelper.SafeGetInt(row, "UID");
+                            int uid = DataRowHelper.SafeGetInt(row, "UID");
                             int identifier = DataRowHelper.SafeGetInt(row, "identifier");
                             switch (kind)
                             {
                                 case PropertyKind.StreetAddress:
                                     {
-                                    string sLabel = SetLabel(label);
+                                    string sLabel = ResolveLabel(label);
                                     Contact.AddressProperty item = new Contact.AddressProperty(sLabel);
-                                    item.Id = UID;
+                                    item.Id = uid;
                                     item.Record.Key = string.Format("{0}/{1}/{2}", (int)PropertyKind.StreetAddress, contact.Id, identifier);
-                                    string sql = string.Format(ContactSql.GetSubPropertiesByUID_ABMultiValueEntry, UID);
-                                    DataRowCollection rows1 = SqliteMethods.GetDatarows(addressHelper, sql);
-                                    if (rows1 != null)
-                                        foreach (DataRow row1 in rows1)
+                                    string sql = string.Format(ContactSql.GetSubPropertiesByUID_ABMultiValueEntry, uid);
+                                    DataRowCollection subRows = SqliteMethods.GetDatarows(addressHelper, sql);
+                                    if (subRows != null)
+                                        foreach (DataRow subRow in subRows)
                                         {
-                                            string subLabel = DataRowHelper.SafeGetStr(row1, "label");
-                                            string subValue = DataRowHelper.SafeGetStr(row1, "value");
+                                            string subLabel = DataRowHelper.SafeGetStr(subRow, "label");
+                                            string subValue = DataRowHelper.SafeGetStr(subRow, "value");
                                             if (subLabel == SubPropertyKind.City.ToString())
                                                 item.City = subValue;
                                             else if (subLabel == SubPropertyKind.Country.ToString())
@@ -763,38 +763,38 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                                     }
                                 case PropertyKind.IM:
                                     {
-                                        string slabel = SetLabel(label);
+                                        string slabel = ResolveLabel(label);
                                         string svalue = DataRowHelper.SafeGetStr(row, "value");
-                                        Contact.IMAddressProperty item2 = new Contact.IMAddressProperty(slabel, svalue);
-                                        item2.Id = UID;
-                                        item2.Record.Key = string.Format("{0}/{1}/{2}", (int)PropertyKind.IM, contact.Id, identifier);
-                                        string sql2 = string.Format(ContactSql.GetSubPropertiesByUID_ABMultiValueEntry, UID);
-                                        DataRowCollection rows2 = SqliteMethods.GetDatarows(addressHelper, sql2);
-                                        if (rows2 != null)
-                                            foreach (DataRow row2 in rows2)
+                                        Contact.IMAddressProperty item = new Contact.IMAddressProperty(slabel, svalue);
+                                        item.Id = uid;
+                                        item.Record.Key = string.Format("{0}/{1}/{2}", (int)PropertyKind.IM, contact.Id, identifier);
+                                        string sql = string.Format(ContactSql.GetSubPropertiesByUID_ABMultiValueEntry, uid);
+                                        DataRowCollection subRows = SqliteMethods.GetDatarows(addressHelper, sql);
+                                        if (subRows != null)
+                                            foreach (DataRow subRow in subRows)
                                             {
-                                                string subLabel = DataRowHelper.SafeGetStr(row2, "label");
-                                                string subValue = DataRowHelper.SafeGetStr(row2, "value");
+                                                string subLabel = DataRowHelper.SafeGetStr(subRow, "label");
+                                                string subValue = DataRowHelper.SafeGetStr(subRow, "value");
                                                 if (subLabel == SubPropertyKind.service.ToString())
-                                                    item2.ServiceProvider = subValue;
+                                                    item.ServiceProvider = subValue;
                                                 else if (subLabel == SubPropertyKind.username.ToString())
-                                                    item2.Value = subValue;
+                                                    item.Value = subValue;
                                             }
-                                        contact.IMAddresses.Add(item2);
+                                        contact.IMAddresses.Add(item);
                                         break;
                                     }
                                 case PropertyKind.Social:
                                     {
-                                        string slabel = SetLabel(label);
+                                        string slabel = ResolveLabel(label);
                                         Contact.IMAddressProperty item = new Contact.IMAddressProperty(slabel, string.Empty);
-                                        item.Id = UID;
-                                        string sql2 = string.Format(ContactSql.GetSubPropertiesByUID_ABMultiValueEntry, UID);
-                                        DataRowCollection rows2 = SqliteMethods.GetDatarows(addressHelper, sql2);
-                                        if (rows2 != null)
-                                            foreach (DataRow row2 in rows2)
+                                        item.Id = uid;
+                                        string sql = string.Format(ContactSql.GetSubPropertiesByUID_ABMultiValueEntry, uid);
+                                        DataRowCollection subRows = SqliteMethods.GetDatarows(addressHelper, sql);
+                                        if (subRows != null)
+                                            foreach (DataRow subRow in subRows)
                                             {
-                                                string subLabel = DataRowHelper.SafeGetStr(row2, "label");
-                                                string subValue = DataRowHelper.SafeGetStr(row2, "value");
+                                                string subLabel = DataRowHelper.SafeGetStr(subRow, "label");
+                                                string subValue = DataRowHelper.SafeGetStr(subRow, "value");
                                                 if (subLabel == SubPropertyKind.service.ToString())
                                                     item.ServiceProvider = subValue;
                                                 else if (subLabel == SubPropertyKind.url.ToString())
@@ -823,31 +823,31 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                     string sql = string.Format(ContactSql.GetThumbImg, contact.Id);
                     List<object> list = SqliteMethods.GetObjList(imageHelper, sql, "data");
                     //ABThumbnailImage
-                    bool find = false;
+                    bool found = false;
                     if (list.Count > 0)
                     {
                         for (int i = 0; i < list.Count; ++i)
                         {
                             if (!(list[i] is DBNull))
                             {
-                                find = true;
+                                found = true;
                                 contact.PictureData = (byte[])list[i];
                                 break;
                             }
                         }
                     }
-                    if (!find)
+                    if (!found)
                     {
-                        string sql1 = string.Format(ContactSql.GetSrcImg, contact.Id);
-                        List<object> list1 = SqliteMethods.GetObjList(imageHelper, sql1, "data");
+                        string fullSizeSql = string.Format(ContactSql.GetSrcImg, contact.Id);
+                        List<object> fullSizeList = SqliteMethods.GetObjList(imageHelper, fullSizeSql, "data");
                         //ABFullSizeImage
-                        if (list1.Count > 0)
+                        if (fullSizeList.Count > 0)
                         {
-                            for (int i = 0; i < list1.Count; ++i)
+                            for (int i = 0; i < fullSizeList.Count; ++i)
                             {
-                                if (!(list1[i] is DBNull))
+                                if (!(fullSizeList[i] is DBNull))
                                 {
-                                    contact.PictureData = (byte[])list1[i];
+                                    contact.PictureData = (byte[])fullSizeList[i];
                                     break;
                                 }
                             }
@@ -993,11 +993,11 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
             {
             }
 
-            public static List<object> GetObjList(SqliteHelper sqlHelper, string sql, string param)
+            public static List<object> GetObjList(SqliteHelper sqlHelper, string sql, string columnName)
             {
-                return GetObjList(sqlHelper, sql, null, param);
+                return GetObjList(sqlHelper, sql, null, columnName);
             }
-            public static List<object> GetObjList(SqliteHelper sqlHelper, string sql, SQLiteParameter[] sqlParams, string param)
+            public static List<object> GetObjList(SqliteHelper sqlHelper, string sql, SQLiteParameter[] sqlParams, string columnName)
             {
                 List<object> itemList = new List<object>();
                 DataTable dt;
@@ -1015,7 +1015,7 @@ namespace ZALRELIN.Device.iCloudBackup.Contacts
                     {
                         foreach (DataRow row in dt.Rows)
                         {
-                            itemList.Add(row[param]);
+                            itemList.Add(row[columnName]);
                         }
                     }
                     return itemList;
