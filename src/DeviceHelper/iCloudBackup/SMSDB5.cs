@@ -873,9 +873,9 @@ namespace ZALRELIN.Device.iCloudBackup
                     }
 					if (this.madrid_attributedBody == null && !string.IsNullOrEmpty(record.text))
                     {
-                        NSArchiver ar = new NSArchiver();
-                        ar.Add(record.text);
-                        this.madrid_attributedBody = ar.GetAttributeBody;
+                        NSArchiver archiver = new NSArchiver();
+                        archiver.Add(record.text);
+                        this.madrid_attributedBody = archiver.GetAttributeBody;
                     }
                 }
                 else
@@ -1133,18 +1133,18 @@ namespace ZALRELIN.Device.iCloudBackup
         public IList<IOSAttachmentRecord> GetAttachments(SmsItem smsItem, string smsRootPath)
         {
             byte[] archived = smsItem.AttachmentInfo;
-            NSUnarchiver ua = new NSUnarchiver(archived);
-            var textBuilder = new List<DBAttachmentRecord>();
-            foreach (var txt in ua.Strings)
+            NSUnarchiver unarchiver = new NSUnarchiver(archived);
+            var attachmentRecords = new List<DBAttachmentRecord>();
+            foreach (var guid in unarchiver.Strings)
             {
-                IList<DBAttachmentRecord> textRecords = QueryAttachments(txt);
-                if (textRecords != null)
+                IList<DBAttachmentRecord> records = QueryAttachments(guid);
+                if (records != null)
                 {
-                    textBuilder.AddRange(textRecords);
+                    attachmentRecords.AddRange(records);
                 }
             }
             {
-                IList<IOSAttachmentRecord> list = ConvertAttachments(smsItem, smsRootPath, textBuilder);
+                IList<IOSAttachmentRecord> list = ConvertAttachments(smsItem, smsRootPath, attachmentRecords);
                 {
                     IList<DBSmsPiecesRecord> pieceRecords = QueryMMSAttachments(smsItem.Id);
                     if (pieceRecords != null && pieceRecords.Count > 0)
@@ -1203,18 +1203,18 @@ namespace ZALRELIN.Device.iCloudBackup
                         if (remainText.Length > 0)
                         {
                             string txt = remainText.ToString();
-                            var a = new IOSAttachmentRecord();
-                            var ar = new DBAttachmentRecord(txt);
-                            ar.Fill(smsItem, a, smsRootPath);
-                            list.Add(a);
+                            var attachment = new IOSAttachmentRecord();
+                            var record = new DBAttachmentRecord(txt);
+                            record.Fill(smsItem, attachment, smsRootPath);
+                            list.Add(attachment);
                             remainText.Remove(0, remainText.Length);
                         }
                         if (attachmentRecords != null && attachmentRecords.Count - 1 >= attachIndex)
                         {
-                            var ar = attachmentRecords[attachIndex];
-                            var a = new IOSAttachmentRecord();
-                            ar.Fill(smsItem, a, smsRootPath);
-                            list.Add(a);
+                            var record = attachmentRecords[attachIndex];
+                            var attachment = new IOSAttachmentRecord();
+                            record.Fill(smsItem, attachment, smsRootPath);
+                            list.Add(attachment);
                         }
                         attachIndex++;
                     }
@@ -1227,10 +1227,10 @@ namespace ZALRELIN.Device.iCloudBackup
                 if (attachmentRecords != null && remainText.Length > 0)
                 {
                     string txt = remainText.ToString();
-                    var a = new IOSAttachmentRecord();
-                    var ar = new DBAttachmentRecord(txt);
-                    ar.Fill(smsItem, a, smsRootPath);
-                    list.Add(a);
+                    var attachment = new IOSAttachmentRecord();
+                    var record = new DBAttachmentRecord(txt);
+                    record.Fill(smsItem, attachment, smsRootPath);
+                    list.Add(attachment);
                 }
             }
             else if(smsItem.Body != null)
@@ -1275,11 +1275,11 @@ namespace ZALRELIN.Device.iCloudBackup
             return ret;
         }
 
-        private IList<DBSmsRecord> QueryMadridItems(string threadId)
+        private IList<DBSmsRecord> QueryMadridItems(string roomName)
         {
             var ret = helper.ExecuteDataList<DBSmsRecord>(
                 SMSMadridThreadItemsQuerySql,
-                new SQLiteParameter("@chat_id", threadId)
+                new SQLiteParameter("@chat_id", roomName)
                 );
             return ret;
         }
@@ -1299,11 +1299,11 @@ namespace ZALRELIN.Device.iCloudBackup
                 );
             return ret;
         }
-        private IList<DBAttachmentRecord> QueryAttachments(string msgItemId)
+        private IList<DBAttachmentRecord> QueryAttachments(string attachmentGuid)
         {
             var ret = helper.ExecuteDataList<DBAttachmentRecord>(
                 SMSMessageAttachmentQuerySql,
-                new SQLiteParameter("@msg_id", msgItemId)
+                new SQLiteParameter("@msg_id", attachmentGuid)
                 );
             return ret;
         }
