@@ -458,7 +458,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     if (thread.Time != DateTime.MinValue)
                     {
                         NSDictionary d = new NSDictionary();
-                        d.Add("CKPlaceholderTimeSince1970Property", (double)DateTimeUtils.ToEpoch1970(thread.Time));
+                        d.Add("CKPlaceholderTimeSince1970Property", DateTimeUtils.ToEpoch1970(thread.Time));
                         this.properties = PListHelper.ToPlist(d);
                     }
                 }
@@ -474,7 +474,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     m.Add("CKChatPreviousAccountsDictionaryKey", d);
                     if (thread.Time != DateTime.MinValue)
                     {
-                        m.Add("CKPlaceholderTimeSince1970Property", (double)DateTimeUtils.ToEpoch1970(thread.Time));
+                        m.Add("CKPlaceholderTimeSince1970Property", DateTimeUtils.ToEpoch1970(thread.Time));
                     }
                     d.Add(service_name, account_id);
                     this.properties = PListHelper.ToPlist(m);
@@ -482,7 +482,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 else if (thread.Time != DateTime.MinValue)
                 {
                     NSDictionary d = new NSDictionary();
-                    d.Add("CKPlaceholderTimeSince1970Property", (double)DateTimeUtils.ToEpoch1970(thread.Time));
+                    d.Add("CKPlaceholderTimeSince1970Property", DateTimeUtils.ToEpoch1970(thread.Time));
                     this.properties = PListHelper.ToPlist(d);
                 }
                 if (record.numbers != null)

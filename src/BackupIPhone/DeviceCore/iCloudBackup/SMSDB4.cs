@@ -269,7 +269,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 record.msgcount = msgcount;
                 record.unreadcount = unread_count;
                 record.snippet = this.text;
-                record.time = DateTimeUtils.DateTimeFrom1970((double)date);
+                record.time = DateTimeUtils.DateTimeFrom1970(date);
                 record.read = unread_count == 0;
                 if (!string.IsNullOrEmpty(number))
                 {
@@ -313,7 +313,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 record.text = this.text;
                 record.number = this.number;
                 record.read = this.is_read;
-                record.time = DateTimeUtils.DateTimeFrom1970((double)this.date);
+                record.time = DateTimeUtils.DateTimeFrom1970(this.date);
                 SMSFlags flg = (SMSFlags)flags;
                 switch (flg)
                 {
@@ -435,7 +435,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     long num2 = 0L;
                     for (int index = 0; index < bt.Length; index++)
                     {
-                        num2 = 16777619L * (num1 ^ (int)bt[index]);
+                        num2 = 16777619L * (num1 ^ bt[index]);
                         num1 = num2;
                     }
                     return (int)num1;
@@ -475,7 +475,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 this.ROWID = record.id;
                 this.attachment_guid = record.guid;
                 this.created_date = (long)DateTimeUtils.ToEpoch2001(record.createTime);
-                this.start_date = (long)DateTimeUtils.ToEpoch2001((DateTime)record.modifiedTime);
+                this.start_date = (long)DateTimeUtils.ToEpoch2001(record.modifiedTime);
                 this.filename = record.path;
                 if (!string.IsNullOrEmpty(record.mimeType))
                 {
@@ -567,7 +567,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     this.flags = 4;
                     if (!string.IsNullOrEmpty(record.text))
                     {
-                        this.data = (byte[])Encoding.UTF8.GetBytes(record.text);
+                        this.data = Encoding.UTF8.GetBytes(record.text);
                     }
                 }
                 this.version = 1;
