@@ -546,15 +546,12 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 if (bt != null && 0 < bt.Length)
                 {
-                    long num = 0L,
-                    hash = -2128831035L;
-                    int num3 = 0;
-                    num3 = 0;
-                    while (num3 < bt.Length)
+                    long hash = -2128831035L;
+                    int index = 0;
+                    while (index < bt.Length)
                     {
-                        num = 0x1000193L * (hash ^ bt[num3]);
-                        hash = num;
-                        num3++;
+                        hash = 0x1000193L * (hash ^ bt[index]);
+                        index++;
                     }
                     return (int)hash;
                 }
@@ -1254,66 +1251,58 @@ namespace ZALRELIN.Device.iCloudBackup
         
         public int GetMsgCount()
         {
-            int ret = helper.ExecuteIntScalar(SmsCountQuerySql);
-            return ret;
+            return helper.ExecuteIntScalar(SmsCountQuerySql);
         }
 
         private IList<GroupMemberTable> QueryGroupMembers(int chatId, string address)
         {
-            var ret = helper.ExecuteDataList<GroupMemberTable>(
+            return helper.ExecuteDataList<GroupMemberTable>(
                 SMSGroupMemberQuerySql,
                 new SQLiteParameter("@group_id", chatId),
                 new SQLiteParameter("@address", address)
                 );
-            return ret;
         }
 
         private IList<DBThreadRecord> QueryThreads()
         {
-            var ret = helper.ExecuteDataList<DBThreadRecord>(
+            return helper.ExecuteDataList<DBThreadRecord>(
                 SMSThreadsQuerySql);
-            return ret;
         }
 
         private IList<DBSmsRecord> QueryMadridItems(string roomName)
         {
-            var ret = helper.ExecuteDataList<DBSmsRecord>(
+            return helper.ExecuteDataList<DBSmsRecord>(
                 SMSMadridThreadItemsQuerySql,
                 new SQLiteParameter("@chat_id", roomName)
                 );
-            return ret;
         }
 
         private IList<DBSmsRecord> QueryItems()
         {
-            var ret = helper.ExecuteDataList<DBSmsRecord>(
+            return helper.ExecuteDataList<DBSmsRecord>(
                 SMSItemsQuerySql);
-            return ret;
         }
         
         private IList<DBSmsRecord> QueryItems(int threadId)
         {
-            var ret = helper.ExecuteDataList<DBSmsRecord>(
+            return helper.ExecuteDataList<DBSmsRecord>(
                 SMSThreadItemsQuerySql,
                 new SQLiteParameter("@chat_id", threadId)
                 );
-            return ret;
         }
         private IList<DBAttachmentRecord> QueryAttachments(string attachmentGuid)
         {
-            var ret = helper.ExecuteDataList<DBAttachmentRecord>(
+            return helper.ExecuteDataList<DBAttachmentRecord>(
                 SMSMessageAttachmentQuerySql,
                 new SQLiteParameter("@msg_id", attachmentGuid)
                 );
-            return ret;
         }
 
         private IList<DBSmsPiecesRecord> QueryMMSAttachments(int messageId)
         {
-            var ret = helper.ExecuteDataList<DBSmsPiecesRecord>(
+            return helper.ExecuteDataList<DBSmsPiecesRecord>(
                 SMSMMSAttachmentQuerySql,
                 new SQLiteParameter("@msg_id", messageId));
-            return ret;
         }
         #endregion
     }

@@ -431,14 +431,12 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 if (bt != null && bt.Length > 0)
                 {
-                    long num1 = -2128831035L;
-                    long num2 = 0L;
+                    long hash = -2128831035L;
                     for (int index = 0; index < bt.Length; index++)
                     {
-                        num2 = 16777619L * (num1 ^ bt[index]);
-                        num1 = num2;
+                        hash = 16777619L * (hash ^ bt[index]);
                     }
-                    return (int)num1;
+                    return (int)hash;
                 }
                 return 0;
             }
