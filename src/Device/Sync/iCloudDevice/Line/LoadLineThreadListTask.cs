@@ -31,14 +31,14 @@ namespace ZALRELIN.Device.iCloudBackup.Line
                 }
                 owner.ListClear();
                 bool success = true;
-                LoadLineDBTask syncTask = new LoadLineDBTask(owner.Owner, null, null);
-                success = ExecuteTask(syncTask, null, TaskStep.None, base.RemainWeight - 0.2);
+                LoadLineDBTask loadDbTask = new LoadLineDBTask(owner.Owner, null, null);
+                success = ExecuteTask(loadDbTask, null, TaskStep.None, base.RemainWeight - 0.2);
                 if (success)
                 {
-                    result = LoadLine(syncTask.DBPath, base.RemainWeight - 0.1);
+                    result = LoadLine(loadDbTask.DBPath, base.RemainWeight - 0.1);
                     if (MobileResLoadWayHelper.IsInclude(loadWay, MobileResLoadWay.LoadDeletedData))
                     {
-                        LoadDeleted(syncTask.DBPath, base.RemainWeight);
+                        LoadDeleted(loadDbTask.DBPath, base.RemainWeight);
                     }
                 }
                 if (result)
@@ -67,33 +67,33 @@ namespace ZALRELIN.Device.iCloudBackup.Line
                 {
                     int chatCount = db.GetChatCount();
                     int msgCount = db.GetMsgCount();
-                    StatItem itemsstate = owner.StatItem;
-                    itemsstate.Count = msgCount;
-                    itemsstate.IsDirtied = false;
+                    StatItem statItem = owner.StatItem;
+                    statItem.Count = msgCount;
+                    statItem.IsDirtied = false;
                     base.OnStepChanged(0.05 * stepWeight);
 
-                    IEnumerable<BaseLineChatRecord> mssgRecords = db.GetThreads();
+                    IEnumerable<BaseLineChatRecord> chatRecords = db.GetThreads();
                     base.OnStepChanged(0.05 * stepWeight);
 
                     stepWeight -= 0.1 * stepWeight;
                     double msgweight = stepWeight / (msgCount + chatCount * 2);
                     int index = 0;
-                    foreach (BaseLineChatRecord rcd in mssgRecords)
+                    foreach (BaseLineChatRecord chatRecord in chatRecords)
                     {
-                        LineThread thread = new LineThread(owner.Owner, rcd);
-                        IEnumerable<BaseLineMessageRecord> imssgRecords = db.GetItems(thread);
+                        LineThread thread = new LineThread(owner.Owner, chatRecord);
+                        IEnumerable<BaseLineMessageRecord> messageRecords = db.GetItems(thread);
                         base.OnStepChanged(msgweight);
 
                         int subindex = 0;
-                        foreach (BaseLineMessageRecord lineRecord in imssgRecords)
+                        foreach (BaseLineMessageRecord lineRecord in messageRecords)
                         {
                             LineMsgItem item = new LineMsgItem(thread, lineRecord);
                             IEnumerable<BaseLineAttachmentRecord> attachements = db.GetAttachments(item);
-                            foreach (BaseLineAttachmentRecord Webrcd in attachements)
+                            foreach (BaseLineAttachmentRecord attachmentRecord in attachements)
                             {
-                                LineAttachment lineattach = new LineAttachment(item, Webrcd);
-                                item.Attachments.ListAdd(lineattach);
-                                lineattach.AcceptChanges();
+                                LineAttachment attachment = new LineAttachment(item, attachmentRecord);
+                                item.Attachments.ListAdd(attachment);
+                                attachment.AcceptChanges();
                             }
                             thread.Items.ListAdd(item);
                             item.AcceptChanges();

@@ -69,8 +69,8 @@ namespace ZALRELIN.Device.iCloudBackup.Viber
                         step = stepWeight / count;
                     }
 
-                    IEnumerable<BaseViberCallLog> recors = db.GetCallLogs();
-                    foreach (BaseViberCallLog record in recors)
+                    IEnumerable<BaseViberCallLog> records = db.GetCallLogs();
+                    foreach (BaseViberCallLog record in records)
                     {
                         ViberCallItem callItem = new ViberCallItem(owner.Owner, record);
                         owner.ListAdd(callItem);
@@ -184,9 +184,9 @@ namespace ZALRELIN.Device.iCloudBackup.Viber
                 if (db.Exists)
                 {
                     int msgCount = db.GetMsgCount();
-                    StatItem itemsstate = owner.StatItem;
-                    itemsstate.Count = msgCount;
-                    itemsstate.IsDirtied = false;
+                    StatItem statItem = owner.StatItem;
+                    statItem.Count = msgCount;
+                    statItem.IsDirtied = false;
                     base.OnStepChanged(stepWeight);
                     success = true;
                 }

@@ -57,33 +57,33 @@ namespace ZALRELIN.Device.iCloudBackup.Viber
                     {
                         int chatCount = db.GetChatCount();
                         int msgCount = db.GetMsgCount();
-                        StatItem itemsstate = owner.StatItem;
-                        itemsstate.Count = msgCount;
-                        itemsstate.IsDirtied = false;
+                        StatItem statItem = owner.StatItem;
+                        statItem.Count = msgCount;
+                        statItem.IsDirtied = false;
                         base.OnStepChanged(0.05 * stepWeight);
 
-                        IEnumerable<BaseViberChatRecord> mssgRecords = db.GetThreads();
+                        IEnumerable<BaseViberChatRecord> chatRecords = db.GetThreads();
                         base.OnStepChanged(0.05 * stepWeight);
 
                         stepWeight -= 0.1 * stepWeight;
                         double msgweight = stepWeight / (msgCount + chatCount * 2);
                         int index = 0;
-                        foreach (BaseViberChatRecord rcd in mssgRecords)
+                        foreach (BaseViberChatRecord chatRecord in chatRecords)
                         {
-                            ViberThread thread = new ViberThread(owner.Owner, rcd);
-                            IEnumerable<BaseViberMessageRecord> imssgRecords = db.GetItems(thread);
+                            ViberThread thread = new ViberThread(owner.Owner, chatRecord);
+                            IEnumerable<BaseViberMessageRecord> messageRecords = db.GetItems(thread);
                             base.OnStepChanged(msgweight);
 
                             int subindex = 0;
-                            foreach (BaseViberMessageRecord viberRecord in imssgRecords)
+                            foreach (BaseViberMessageRecord viberRecord in messageRecords)
                             {
                                 ViberMsgItem item = new ViberMsgItem(thread, viberRecord);
                                 IEnumerable<BaseViberAttachmentRecord> attachements = db.GetAttachments(item);
-                                foreach (BaseViberAttachmentRecord Webrcd in attachements)
+                                foreach (BaseViberAttachmentRecord attachmentRecord in attachements)
                                 {
-                                    ViberAttachment skypeattach = new ViberAttachment(item, Webrcd);
-                                    item.Attachments.ListAdd(skypeattach);
-                                    skypeattach.AcceptChanges();
+                                    ViberAttachment attachment = new ViberAttachment(item, attachmentRecord);
+                                    item.Attachments.ListAdd(attachment);
+                                    attachment.AcceptChanges();
                                 }
                                 thread.Items.ListAdd(item);
                                 item.AcceptChanges();
@@ -151,14 +151,14 @@ namespace ZALRELIN.Device.iCloudBackup.Viber
             return true;
         }
 
-        private bool Find(DRViberChat chat, out ViberThread exitThread)
+        private bool Find(DRViberChat chat, out ViberThread existingThread)
         {
-            exitThread = null;
+            existingThread = null;
             foreach (ViberThread thread in owner)
             {
                 if (thread.Id == chat.ChatSessionID)
                 {
-                    exitThread = thread;
+                    existingThread = thread;
                     break;
                 }
             }

@@ -29,14 +29,14 @@ namespace ZALRELIN.Device.iCloudBackup.WeChat
 
             bool result = false;
             WeChatManager manager = owner.SmsItem.Thread.Owner;
-            iCloudDevice dev = manager.Device;
-            lock (((System.Collections.ICollection)dev.WeChatManager.Threads).SyncRoot)
+            iCloudDevice device = manager.Device;
+            lock (((System.Collections.ICollection)device.WeChatManager.Threads).SyncRoot)
             {
                 owner.ListClear();
 
-                BackupFileInfo backinfo = dev.BackupDirectoryInfo;
+                BackupFileInfo backupInfo = device.BackupDirectoryInfo;
 
-                result = LoadAttachments(backinfo, base.RemainWeight);
+                result = LoadAttachments(backupInfo, base.RemainWeight);
 
                 if (result)
                 {
@@ -58,13 +58,13 @@ namespace ZALRELIN.Device.iCloudBackup.WeChat
             {
                 if (db.Exists)
                 {
-                    IEnumerable<BaseWeChatAttachmentRecord> recors = db.GetAttachments(owner.SmsItem);
+                    IEnumerable<BaseWeChatAttachmentRecord> records = db.GetAttachments(owner.SmsItem);
 
-                    foreach (BaseWeChatAttachmentRecord record in recors)
+                    foreach (BaseWeChatAttachmentRecord record in records)
                     {
-                        WeChatAttachment atth = new WeChatAttachment(owner.SmsItem, record);
-                        owner.ListAdd(atth);
-                        atth.AcceptChanges();
+                        WeChatAttachment attachment = new WeChatAttachment(owner.SmsItem, record);
+                        owner.ListAdd(attachment);
+                        attachment.AcceptChanges();
                     }
 
                     success = true;

@@ -51,10 +51,10 @@ namespace ZALRELIN.Device.iCloudBackup
 
                     long totalAttachmentSize = smsDb.GetTotalAttachmentSize();
 
-                    StatItem si = this.owner.StatItem;
-                    si.Count = count;
-                    si.Size = totalAttachmentSize;
-                    si.IsDirtied = false;
+                    StatItem statItem = this.owner.StatItem;
+                    statItem.Count = count;
+                    statItem.Size = totalAttachmentSize;
+                    statItem.IsDirtied = false;
 
                     this.OnStepChanged(weight);
 

@@ -143,15 +143,15 @@ namespace ZALRELIN.Device.iCloudBackup
             return true;
         }
 
-        bool Find(ZALRELIN.Device.Recovery.DRMessage message, out SmsThread exitThread)
+        bool Find(ZALRELIN.Device.Recovery.DRMessage message, out SmsThread existingThread)
         {
-            exitThread = null;
+            existingThread = null;
 
             foreach (SmsThread thread in this.owner)
             {
                 if (thread.Id == message.GroupId)
                 {
-                    exitThread = thread;
+                    existingThread = thread;
                     foreach (ISmsItem item in thread.Items)
                     {
                         if (item.Id == message.RowId)
@@ -169,28 +169,28 @@ namespace ZALRELIN.Device.iCloudBackup
 
         private void OnMessageCallback(ZALRELIN.Device.Recovery.DRMessage message, int percent)
         {
-            SmsThread threadFind = null;
+            SmsThread thread = null;
             if (null != message)
             {
-                if (message.GroupId == 0 || !this.Find(message, out threadFind)
+                if (message.GroupId == 0 || !this.Find(message, out thread)
                     || ((bool)message.Deleted))
                 {
-                    if (null == threadFind)
+                    if (null == thread)
                     {
                         IOSThreadRecord record = new IOSThreadRecord();
                         message.Fill(record);
 
-                        threadFind = new SmsThread(owner.Owner, record);
-                        this.owner.ListAdd(threadFind);
-                        threadFind.AcceptChanges();
+                        thread = new SmsThread(owner.Owner, record);
+                        this.owner.ListAdd(thread);
+                        thread.AcceptChanges();
                     }
 
-                    IOSSmsRecord irecord = new IOSSmsRecord();
-                    message.Fill(irecord);
+                    IOSSmsRecord smsRecord = new IOSSmsRecord();
+                    message.Fill(smsRecord);
 
-                    SmsItem item = new SmsItem(threadFind, irecord);
-                    threadFind.Items.ListAdd(item);
-                    threadFind.Items.SyncState = SyncState.Synced;
+                    SmsItem item = new SmsItem(thread, smsRecord);
+                    thread.Items.ListAdd(item);
+                    thread.Items.SyncState = SyncState.Synced;
                     item.AcceptChanges();
                 }
             }
