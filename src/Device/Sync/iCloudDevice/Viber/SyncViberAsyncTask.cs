@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.iCloudBackup.Viber
     internal abstract class SyncViberAsyncTask : SyncItemAsyncTask, ITransactionAsyncTask
     {
         /// <summary>准备任务数据。</summary>
-        public abstract bool Prepare(ZALRELIN.Device.Base.IViberDB smsdb);
+        public abstract bool Prepare(ZALRELIN.Device.Base.IViberDB db);
 
         /// <summary>初始化<see cref="SyncViberAsyncTask"/>类的新实例。</summary>
         public SyncViberAsyncTask(IDataItem dataItem, SyncItemCompletedHandler itemCompleted, object userState)

@@ -13,9 +13,9 @@ namespace ZALRELIN.Device.iCloudBackup.WeChat
         }
 
         /// <summary>准备任务数据。</summary>
-        public override bool Prepare(ZALRELIN.Device.Base.IWeChatMsgDB whatsappdb)
+        public override bool Prepare(ZALRELIN.Device.Base.IWeChatMsgDB db)
         {
-            base.IsSuccess = whatsappdb.ClearAll() >= 0;
+            base.IsSuccess = db.ClearAll() >= 0;
 
             return base.IsSuccess;
         }

@@ -6,7 +6,7 @@ namespace ZALRELIN.Device.iCloudBackup.WeChat
     internal abstract class SyncWeChatAsyncTask : SyncItemAsyncTask, ITransactionAsyncTask
     {
         /// <summary>准备任务数据。</summary>
-        public abstract bool Prepare(ZALRELIN.Device.Base.IWeChatMsgDB smsdb);
+        public abstract bool Prepare(ZALRELIN.Device.Base.IWeChatMsgDB db);
 
         /// <summary>初始化<see cref="SyncWeChatAsyncTask"/>类的新实例。</summary>
         public SyncWeChatAsyncTask(IDataItem dataItem, SyncItemCompletedHandler itemCompleted, object userState)
@@ -30,9 +30,9 @@ namespace ZALRELIN.Device.iCloudBackup.WeChat
         }
 
         /// <summary>准备任务数据。</summary>
-        public override bool Prepare(ZALRELIN.Device.Base.IWeChatMsgDB whatsappdb)
+        public override bool Prepare(ZALRELIN.Device.Base.IWeChatMsgDB db)
         {
-            base.IsSuccess = whatsappdb.UpdateThread(this.DataItem) > 0;
+            base.IsSuccess = db.UpdateThread(this.DataItem) > 0;
 
             return base.IsSuccess;
         }
@@ -53,7 +53,7 @@ namespace ZALRELIN.Device.iCloudBackup.WeChat
         }
 
         /// <summary>准备任务数据。</summary>
-        public override bool Prepare(ZALRELIN.Device.Base.IWeChatMsgDB wechatappdb)
+        public override bool Prepare(ZALRELIN.Device.Base.IWeChatMsgDB db)
         {
             return base.IsSuccess;
         }
@@ -74,7 +74,7 @@ namespace ZALRELIN.Device.iCloudBackup.WeChat
         }
 
         /// <summary>准备任务数据。</summary>
-        public override bool Prepare(ZALRELIN.Device.Base.IWeChatMsgDB wechatappdb)
+        public override bool Prepare(ZALRELIN.Device.Base.IWeChatMsgDB db)
         {
             return base.IsSuccess;
         }
