@@ -7,9 +7,9 @@ namespace ZALRELIN.Device.iCloudBackup
     {
         private KikMsgItem owner = null;
 
-        public KikAttachmentList(KikMsgItem smsItem)
+        public KikAttachmentList(KikMsgItem msgItem)
         {
-            owner = smsItem;
+            owner = msgItem;
         }
 
         public IAttachment Add(string title, string fileName, string mimeType, MediaType mediaType)

@@ -63,14 +63,14 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public IMsgItem Add(string number, string body)
         {
-            KikMsgItem xxmitem = new KikMsgItem(owner, number, body);
-            xxmitem.autoid = ++autoId;
-            xxmitem.Id = ++smsManager.maxMsgId;
+            KikMsgItem item = new KikMsgItem(owner, number, body);
+            item.autoid = ++autoId;
+            item.Id = ++smsManager.maxMsgId;
 
             // Add item.
-            this.Add(xxmitem);
+            this.Add(item);
 
-            return xxmitem;
+            return item;
         }
 
         public override MobileSyncMethods SupportSyncMethods

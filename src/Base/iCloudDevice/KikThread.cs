@@ -16,7 +16,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             this.owner = owner;
             this.items = new KikMsgItemList(this);
-            items.ItemChanged += new DataItemChangeEventHandler(OnSmsItemChanged);
+            items.ItemChanged += new DataItemChangeEventHandler(OnMsgItemChanged);
         }
 
         internal KikThread(KikManager owner, Base.BaseKikChatRecord record)
@@ -28,10 +28,10 @@ namespace ZALRELIN.Device.iCloudBackup
                 owner.maxThreadId = record.id;
 
             this.items = new KikMsgItemList(this);
-            items.ItemChanged += new DataItemChangeEventHandler(OnSmsItemChanged);
+            items.ItemChanged += new DataItemChangeEventHandler(OnMsgItemChanged);
         }
 
-        private void OnSmsItemChanged(object sender, DataItemChangeEventArgs e)
+        private void OnMsgItemChanged(object sender, DataItemChangeEventArgs e)
         {
             switch (e.Action)
             {

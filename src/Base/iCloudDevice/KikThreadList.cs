@@ -67,16 +67,16 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public IMsgThread Add(string[] numbers, DateTime lastTime)
         {
-            KikThread thRes = new KikThread(owner);
-            thRes.autoid = ++autoid;
-            thRes.Id = ++owner.maxThreadId;
-            thRes.Record.numberInfos.Add(numbers);
-            thRes.Time = lastTime;
+            KikThread thread = new KikThread(owner);
+            thread.autoid = ++autoid;
+            thread.Id = ++owner.maxThreadId;
+            thread.Record.numberInfos.Add(numbers);
+            thread.Time = lastTime;
 
             // call list method to do add.
-            ListAdd(thRes);
+            ListAdd(thread);
 
-            return thRes;
+            return thread;
         }
 
         #endregion

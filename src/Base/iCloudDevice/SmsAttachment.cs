@@ -8,9 +8,9 @@ namespace ZALRELIN.Device.iCloudBackup
     {
         private KikMsgItem owner = null;
 
-        public KikAttachment(KikMsgItem smsItem)
+        public KikAttachment(KikMsgItem msgItem)
         {
-            this.owner = smsItem;
+            this.owner = msgItem;
         }
 
         public KikAttachment(KikMsgItem owner, string title, string fileName, string mimeType, MediaType mediaType)
@@ -19,10 +19,10 @@ namespace ZALRELIN.Device.iCloudBackup
             Record.From(title, fileName, mimeType, mediaType);
         }
 
-        public KikAttachment(KikMsgItem smsItem, Base.BaseKikMsgAttachmentRecord newRecord)
+        public KikAttachment(KikMsgItem msgItem, Base.BaseKikMsgAttachmentRecord newRecord)
             : base(newRecord)
         {
-            this.owner = smsItem;
+            this.owner = msgItem;
         }
 
         public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
