@@ -196,9 +196,9 @@ namespace DeviceChannel
             {
                 return;
             }
-            int iPostion = (int)(pos * _downloadPercent / total);
+            int percent = (int)(pos * _downloadPercent / total);
 
-            UpdateDownloadState(iPostion, pos, total);
+            UpdateDownloadState(percent, pos, total);
         }
 
         public void OnCMDiCloudDownloadBegin()
@@ -261,9 +261,9 @@ namespace DeviceChannel
 
         public void OnCMDiCloudCompositingCount(uint count)
         {
-            int iPostion = 90 + (int)(count * 10 / 100);
+            int percent = 90 + (int)(count * 10 / 100);
 
-            UpdateProgress(iPostion);
+            UpdateProgress(percent);
         }
 
         #endregion

@@ -137,20 +137,20 @@ namespace DeviceChannel
 
         public void OnCMDCopyFileProgress(uint progress)
         {
-            int iPostion = (100 * currentDomainIndex + (int)progress) / 8;
+            int percent = (100 * currentDomainIndex + (int)progress) / 8;
             if (notComposited)
             {
-                iPostion = 5 + iPostion * 45 / 100;
+                percent = 5 + percent * 45 / 100;
             }
             else
             {
-                iPostion /= 2;
+                percent /= 2;
             }
             if (currentDomainIndex >= 8)
             {
-                iPostion = 50;
+                percent = 50;
             }
-            UpdateProgress(iPostion);
+            UpdateProgress(percent);
         }
         #endregion
 
@@ -177,8 +177,8 @@ namespace DeviceChannel
 
         public void OnCMDiCloudCompositingCount(uint count)
         {
-            int iPostion = (int)(count * 5) / 100;
-            UpdateProgress(iPostion);
+            int percent = (int)(count * 5) / 100;
+            UpdateProgress(percent);
         }
         #endregion
 
