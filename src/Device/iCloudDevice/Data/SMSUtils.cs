@@ -28,40 +28,40 @@ namespace ZALRELIN.Device.iCloudBackup
         private const string preview1xExtension = "jpg";
         private const string preview2xExtension = "png";
 
-        private static Dictionary<string, string> cultrueDic;
+        private static Dictionary<string, string> countryCallingCodes;
 
         static SMSUtils()
         {
-            cultrueDic = new Dictionary<string, string>();
-            cultrueDic.Add("US", "+1");
-            cultrueDic.Add("AU", "+61");
-            cultrueDic.Add("DE", "+49");
-            cultrueDic.Add("IT", "+39");
-            cultrueDic.Add("GB", "+44");
-            cultrueDic.Add("IN", "+91");
-            cultrueDic.Add("SA", "+966");
-            cultrueDic.Add("JP", "+81");
-            cultrueDic.Add("CA", "+1");
-            cultrueDic.Add("FR", "+33");
-            cultrueDic.Add("CH", "+41");
-            cultrueDic.Add("SG", "+65");
-            cultrueDic.Add("IL", "+972");
-            cultrueDic.Add("BR", "+55");
-            cultrueDic.Add("NL", "+31");
-            cultrueDic.Add("AT", "+43");
-            cultrueDic.Add("HK", "+852");
-            cultrueDic.Add("NO", "+47");
-            cultrueDic.Add("ES", "+34");
-            cultrueDic.Add("IE", "+353");
-            cultrueDic.Add("DK", "+45");
-            cultrueDic.Add("LB", "+961");
-            cultrueDic.Add("MY", "+60");
-            cultrueDic.Add("KW", "+965");
-            cultrueDic.Add("BE", "+32");
-            cultrueDic.Add("CN", "+86");
-            cultrueDic.Add("PT", "+351");
-            cultrueDic.Add("PL", "+48");
-            cultrueDic.Add("KR", "+82");
+            countryCallingCodes = new Dictionary<string, string>();
+            countryCallingCodes.Add("US", "+1");
+            countryCallingCodes.Add("AU", "+61");
+            countryCallingCodes.Add("DE", "+49");
+            countryCallingCodes.Add("IT", "+39");
+            countryCallingCodes.Add("GB", "+44");
+            countryCallingCodes.Add("IN", "+91");
+            countryCallingCodes.Add("SA", "+966");
+            countryCallingCodes.Add("JP", "+81");
+            countryCallingCodes.Add("CA", "+1");
+            countryCallingCodes.Add("FR", "+33");
+            countryCallingCodes.Add("CH", "+41");
+            countryCallingCodes.Add("SG", "+65");
+            countryCallingCodes.Add("IL", "+972");
+            countryCallingCodes.Add("BR", "+55");
+            countryCallingCodes.Add("NL", "+31");
+            countryCallingCodes.Add("AT", "+43");
+            countryCallingCodes.Add("HK", "+852");
+            countryCallingCodes.Add("NO", "+47");
+            countryCallingCodes.Add("ES", "+34");
+            countryCallingCodes.Add("IE", "+353");
+            countryCallingCodes.Add("DK", "+45");
+            countryCallingCodes.Add("LB", "+961");
+            countryCallingCodes.Add("MY", "+60");
+            countryCallingCodes.Add("KW", "+965");
+            countryCallingCodes.Add("BE", "+32");
+            countryCallingCodes.Add("CN", "+86");
+            countryCallingCodes.Add("PT", "+351");
+            countryCallingCodes.Add("PL", "+48");
+            countryCallingCodes.Add("KR", "+82");
         }
         public static ISMSDB GetSMSDB(IIOSBackupStorage backupInfo, bool needCreate)
         {
@@ -98,11 +98,11 @@ namespace ZALRELIN.Device.iCloudBackup
                 string hashVal = HashHelper.ComputeSHA1(domainRelativePath, System.Text.Encoding.UTF8, false);
                 string[] paths = Directory.GetDirectories(localRootPath);
 
-                int iTotal = paths.Length;
+                int folderCount = paths.Length;
 
                 string path = string.Empty;
 
-                for (int i = iTotal - 1; i >= 0; i--)
+                for (int i = folderCount - 1; i >= 0; i--)
                 {
                     path = Path.Combine(Path.Combine(localRootPath, i.ToString()), hashVal);
 
@@ -135,25 +135,25 @@ namespace ZALRELIN.Device.iCloudBackup
         public static string ActionCultureNum(string cultrue, string number, bool needShortNum)
         {
             string num = number;
-            if (string.IsNullOrEmpty(num) || !SMSUtils.cultrueDic.ContainsKey(cultrue.ToUpper()) || !Regex.IsMatch(num, "^[0-9]*$"))
+            if (string.IsNullOrEmpty(num) || !SMSUtils.countryCallingCodes.ContainsKey(cultrue.ToUpper()) || !Regex.IsMatch(num, "^[0-9]*$"))
             {
                 return num;
             }
 
-            string CountryNumber = SMSUtils.cultrueDic[cultrue.ToUpper()];
+            string countryCode = SMSUtils.countryCallingCodes[cultrue.ToUpper()];
 
             if (needShortNum)
             {
-                if (!num.StartsWith(CountryNumber))
+                if (!num.StartsWith(countryCode))
                 {
-                    num = CountryNumber + num;
+                    num = countryCode + num;
                 }
             }
             else
             {
-                if (num.StartsWith(CountryNumber))
+                if (num.StartsWith(countryCode))
                 {
-                    num = number.Substring(CountryNumber.Length);
+                    num = number.Substring(countryCode.Length);
                 }
             }
 
