@@ -61,8 +61,8 @@ namespace ZALRELIN.Device.iCloudBackup
 			}
 
 			bool loaded = false;
-			FileInfo finfo = new FileInfo(filepath);
-			loaded = finfo.Exists && finfo.Length > 0;
+			FileInfo dbFile = new FileInfo(filepath);
+			loaded = dbFile.Exists && dbFile.Length > 0;
 
 			if (loaded)
 			{
@@ -74,49 +74,49 @@ namespace ZALRELIN.Device.iCloudBackup
 
 					foreach (BaseIOSRecordingRecord recording in recordings)
 					{
-						RecordingMedia.RecordingRecord rr = new RecordingMedia.RecordingRecord();
-						rr.Id = recording.Id;
-						rr.Title = recording.Title;
+						RecordingMedia.RecordingRecord record = new RecordingMedia.RecordingRecord();
+						record.Id = recording.Id;
+						record.Title = recording.Title;
 
-						rr.FileName = UnixPath.GetFileName(recording.Path);
+						record.FileName = UnixPath.GetFileName(recording.Path);
 
 						if (string.IsNullOrEmpty(recording.Title)) {
-							rr.Title = UnixPath.GetFileNameWithoutExtension(rr.FileName);
+							record.Title = UnixPath.GetFileNameWithoutExtension(record.FileName);
 						}
 
 						string realPath;
-						rr.Path = this.Device.BackupDirectoryInfo.GetRecordingPath(rr.FileName, out realPath);
-						rr.Extension = UnixPath.GetExtensionWithoutDot(rr.FileName);
-						rr.MimeType = MimeTypes.MimeTypeByExtension(rr.Extension);
+						record.Path = this.Device.BackupDirectoryInfo.GetRecordingPath(record.FileName, out realPath);
+						record.Extension = UnixPath.GetExtensionWithoutDot(record.FileName);
+						record.MimeType = MimeTypes.MimeTypeByExtension(record.Extension);
 
-						rr.Duration = recording.Duration;
-						rr.MediaType = MediaType.Audio;
-						rr.Category = MediaCategoryType.Recording;
+						record.Duration = recording.Duration;
+						record.MediaType = MediaType.Audio;
+						record.Category = MediaCategoryType.Recording;
 
-						rr.Artist = device.DeviceInfo.DisplayName;
-						rr.Album = ML.GetText("INF_VoiceMemoAlbum", "Voice Memos");
-						rr.Genre = ML.GetText("INF_VoiceMemoGenre", "Voice Memo");
+						record.Artist = device.DeviceInfo.DisplayName;
+						record.Album = ML.GetText("INF_VoiceMemoAlbum", "Voice Memos");
+						record.Genre = ML.GetText("INF_VoiceMemoGenre", "Voice Memo");
 
-						rr.Year = recording.AddedTime.Year;
-						rr.AddedTime = recording.AddedTime;
+						record.Year = recording.AddedTime.Year;
+						record.AddedTime = recording.AddedTime;
 
-						FileInfo info = new FileInfo(rr.Path);
+						FileInfo info = new FileInfo(record.Path);
 						if (info != null && info.Exists)
 						{
-							rr.ModifiedTime = info.LastWriteTime;
-							rr.FileSize = info.Length;
+							record.ModifiedTime = info.LastWriteTime;
+							record.FileSize = info.Length;
 						}
 						else
 						{
 							try
 							{
 								string recordingPrefix = "/var/mobile/Media/Recordings/";
-								string manifestPath = UnixPath.ChangeExtension(rr.FileName, ".composition");
+								string manifestPath = UnixPath.ChangeExtension(record.FileName, ".composition");
 								string manifestFile = UnixPath.Combine(manifestPath, "manifest.plist");
 								
 								realPath = string.Empty;
 								string manifestBackupPath = this.Device.BackupDirectoryInfo.GetRecordingPath(manifestFile, out realPath);
-								rr.Path = string.Empty;
+								record.Path = string.Empty;
 								info = new FileInfo(manifestBackupPath);
 
 								if(info != null && info.Exists) {
@@ -134,13 +134,13 @@ namespace ZALRELIN.Device.iCloudBackup
 												if (Uri.TryCreate(fileurl, UriKind.Absolute, out uri) && uri.LocalPath.StartsWith(recordingPrefix))
 												{
 													string newPath = uri.LocalPath.Substring(recordingPrefix.Length);
-													rr.Path = this.Device.BackupDirectoryInfo.GetRecordingPath(newPath, out realPath);
-													info = new FileInfo(rr.Path);
+													record.Path = this.Device.BackupDirectoryInfo.GetRecordingPath(newPath, out realPath);
+													info = new FileInfo(record.Path);
 													if (info != null && info.Exists)
 													{
-														rr.Extension = UnixPath.GetExtensionWithoutDot(newPath);
-														rr.ModifiedTime = info.LastWriteTime;
-														rr.FileSize = info.Length;
+														record.Extension = UnixPath.GetExtensionWithoutDot(newPath);
+														record.ModifiedTime = info.LastWriteTime;
+														record.FileSize = info.Length;
 													}
 												}
 											}
@@ -154,15 +154,15 @@ namespace ZALRELIN.Device.iCloudBackup
 							}
 						}
 
-						if (!string.IsNullOrEmpty(rr.Path) && File.Exists(rr.Path))
+						if (!string.IsNullOrEmpty(record.Path) && File.Exists(record.Path))
 						{
-							RecordingMedia vm = new RecordingMedia(this, rr);
-							recordingList.ListAdd(vm);
-							vm.AcceptChanges();
+							RecordingMedia media = new RecordingMedia(this, record);
+							recordingList.ListAdd(media);
+							media.AcceptChanges();
 						}
 						else
 						{
-							Loger.Warn(string.Format("Recording file not find: {0}", rr.FileName));
+							Loger.Warn(string.Format("Recording file not find: {0}", record.FileName));
 						}
 					}
 
@@ -328,10 +328,10 @@ namespace ZALRELIN.Device.iCloudBackup
 
 		public IRecordingMedia Add(string destFileName, MediaCategoryType category)
 		{
-			RecordingMedia v = new RecordingMedia(owner, destFileName, category);
-			Add(v);
+			RecordingMedia media = new RecordingMedia(owner, destFileName, category);
+			Add(media);
 
-			return v;
+			return media;
 		}
 
 		public IRecordingMedia Add(DateTime time, double duration, string filepath, string title, string devfilename)
