@@ -19,7 +19,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         protected override bool OnWork(object workUserState)
         {
-            bool IsSuccess = false;
+            bool isSuccess = false;
 
             // Before login, try to stop the timer to trace token's expiration.
             TokenDetection.Instance.Stop();
@@ -28,8 +28,8 @@ namespace ZALRELIN.Device.iCloudBackup
             icloudLogin = icloudDownload.GetILogInICloud();
             string newPassword = password;
             internalTask = new LoginInternalTask(this, icloudLogin, accountId, newPassword, verify_code);
-            IsSuccess = ExecuteTask(internalTask);
-            if (!IsSuccess)
+            isSuccess = ExecuteTask(internalTask);
+            if (!isSuccess)
             {
                 while (!this.IsCancelled)
                 {
@@ -47,9 +47,9 @@ namespace ZALRELIN.Device.iCloudBackup
                     // Start new task.
                     string verifyCode = (string)e.UserValue;
                     internalTask = new LoginInternalTask(this, icloudLogin, accountId, password, verifyCode);
-                    IsSuccess = base.ExecuteTask(internalTask);
+                    isSuccess = base.ExecuteTask(internalTask);
 
-                    if (IsSuccess)
+                    if (isSuccess)
                         break;
 
                     if (ErrorCode == (int)iCloudErrorCode.VerificationCodeCheckNeedContinuingToWait)
@@ -57,13 +57,13 @@ namespace ZALRELIN.Device.iCloudBackup
                 }
             }
             
-            if (IsSuccess)
+            if (isSuccess)
             {
                 // login success, save account.
                 iCloudBackupManager.LoginAccountId = accountId;
             }
             
-            return IsSuccess;
+            return isSuccess;
         }
 
         public IiCloudGetBackupInfoTask GetBackupList(SyncCompletedHandler completed, object userState)
