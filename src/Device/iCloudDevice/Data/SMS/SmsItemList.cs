@@ -17,7 +17,7 @@ namespace ZALRELIN.Device.iCloudBackup
             this.owner = owner;
             this.forceReload = forceReload;
 
-            ((ReadSyncDataItemList<SmsItem,ISmsItem>)owner).SyncState = SyncState.Syncing;
+            owner.SyncState = SyncState.Syncing;
         }
 
       

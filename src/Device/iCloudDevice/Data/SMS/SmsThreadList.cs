@@ -22,7 +22,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         protected override bool OnWork(object workUserState)
         {
-            ((ReadSyncDataItemList<SmsThread, ISmsThread>)owner).SyncState = SyncState.Syncing;
+            owner.SyncState = SyncState.Syncing;
             Loger.Info("<iCloud_SMS> OnWork load ");
 
             bool result = false;
