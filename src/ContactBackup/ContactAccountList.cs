@@ -29,7 +29,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
 		internal AsyncTask GetLoadTask(SyncCompletedHandler callback, object userState)
 		{
-			return new AsyncTask(new AsyncTaskWorkCallback(this.OnLoadWorker), (object)null, callback, userState);
+			return new AsyncTask(new AsyncTaskWorkCallback(this.OnLoadWorker), null, callback, userState);
 		}
 
 		private bool OnLoadWorker(AsyncTask task, object userState)

@@ -14,7 +14,7 @@ namespace ZALRELIN.Device.iCloudBackup
         internal ContactGroup(ContactManager owner)
         {
             this.owner = owner;
-            ContactAccount account = owner.Accounts.LocalAccount as ContactAccount;
+            ContactAccount account = owner.Accounts.LocalAccount;
             if (account != null)
             {
                 accountId = account.ID;
@@ -35,7 +35,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             this.owner = owner;
             Record = record;
-            ContactAccount account = owner.Accounts.LocalAccount as ContactAccount;
+            ContactAccount account = owner.Accounts.LocalAccount;
             if (account != null)
             {
                 accountId = account.ID;
@@ -80,7 +80,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 {
                     foreach (string recordId in MemberIds)
                     {
-                        list.Add((IContact)owner.Contacts.Find(Int32.Parse(recordId)));
+                        list.Add(owner.Contacts.Find(Int32.Parse(recordId)));
                     }
                 }
                 return list;
