@@ -124,9 +124,9 @@ namespace ZALRELIN.Device.iCloudBackup
 									if (pdict != null)
 									{
 										NSArray array = pdict.TryGetArray("RCDecomposedFragments", null);
-										if (array != null && (array as ArrayList).Count > 0)
+										if (array != null && array.Count > 0)
 										{
-											NSDictionary fragment = (array as ArrayList)[0] as NSDictionary;
+											NSDictionary fragment = array[0] as NSDictionary;
 											if (fragment != null)
 											{
 												string fileurl = fragment.TryGetString("RCAVOutputURL");
@@ -298,7 +298,7 @@ namespace ZALRELIN.Device.iCloudBackup
 		{
 			foreach (var recording in this)
 			{
-				RecordingMedia rm = (RecordingMedia)recording;
+				RecordingMedia rm = recording;
 				if (rm.Id == id)
 				{
 					return rm;
