@@ -237,7 +237,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 {
                     foreach (KikThread thread in threads)
                     {
-                        count += (thread as KikThread).Items.Count;
+                        count += thread.Items.Count;
                     }
                 }
                 return count;

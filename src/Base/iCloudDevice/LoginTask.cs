@@ -68,7 +68,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public IiCloudGetBackupInfoTask GetBackupList(SyncCompletedHandler completed, object userState)
         {
-            return (IiCloudGetBackupInfoTask)(Object)new GetBackupInfoTask(completed, userState).Start(ExpectTaskState.Start);
+            return (IiCloudGetBackupInfoTask)new GetBackupInfoTask(completed, userState).Start(ExpectTaskState.Start);
         }
         
         public string AccountId
