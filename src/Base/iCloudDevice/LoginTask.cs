@@ -26,8 +26,7 @@ namespace ZALRELIN.Device.iCloudBackup
             
             icloudDownload = iCloudBackupManager.ICloudDownload;
             icloudLogin = icloudDownload.GetILogInICloud();
-            string newPassword = password;
-            internalTask = new LoginInternalTask(this, icloudLogin, accountId, newPassword, verify_code);
+            internalTask = new LoginInternalTask(this, icloudLogin, accountId, password, verify_code);
             isSuccess = ExecuteTask(internalTask);
             if (!isSuccess)
             {

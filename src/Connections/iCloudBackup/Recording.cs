@@ -407,8 +407,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
 			public override object Clone()
 			{
-				RecordingRecord record = (RecordingRecord)base.Clone();
-				return record;
+				return base.Clone();
 			}
 		}
 

@@ -26,8 +26,7 @@ namespace ZALRELIN.Device.iCloudBackup
         #region IContactAccount メンバー
         public virtual object Clone()
         {
-            ContactAccount copy = (ContactAccount)MemberwiseClone();
-            return copy;
+            return MemberwiseClone();
         }
 
         public int ID
