@@ -22,20 +22,20 @@ namespace ZALRELIN.Device.iCloudBackup
         private static Dictionary<string, string> backupPathCache = new Dictionary<string, string>();
         private static string mobileSyncBackupFolder = "Apple Computer/MobileSync/Backup";
         private static string dataPackagesFolder = "WCMDataPackages";
-        public static string je = ".backup";
-        public static string jf = "Manifest.plist";
-        public static string jg = "Manifest.mbdb";
+        public static string BackupFolderName = ".backup";
+        public static string ManifestPlistFileName = "Manifest.plist";
+        public static string ManifestMbdbFileName = "Manifest.mbdb";
         public static string ManifestFileName = "Manifest.db";
-        public static string BL = "Status.plist";
-        public static string VL = "Info.plist";
+        public static string StatusPlistFileName = "Status.plist";
+        public static string InfoPlistFileName = "Info.plist";
         public static string OL = "db";
         public static string PL = "source";
         public static string SL = string.Empty;
-        public static string XL = "DownloadRecord.xml";
+        public static string DownloadRecordFileName = "DownloadRecord.xml";
         public static string NL = string.Empty;
         private static Regex indexSuffixPattern = new Regex(@"_\d{1}_\d{6,}$");
         #region 路径处理
-        public static string I(string name)
+        public static string GetBackupPath(string name)
         {
             if (backupPathCache.ContainsKey(name))
             {
@@ -51,7 +51,7 @@ namespace ZALRELIN.Device.iCloudBackup
             return backupPath;
         }
 
-        public static string I(QAB package)
+        public static string GetCsvFolder(QAB package)
         {
             string folderName = package.JL;
             DateTime date = package.DL;
@@ -61,14 +61,14 @@ namespace ZALRELIN.Device.iCloudBackup
             if (!Directory.Exists(folder))
             {
                 var di = Directory.CreateDirectory(folder);
-                iCloudDataHelper.sd(folder);
+                iCloudDataHelper.HideDirectory(folder);
             }
             folder = Path.Combine(folder, folderName);
             folder = Path.Combine(folder, date.ToString("yyyyMM"));
             if (!Directory.Exists(folder))
             {
                 var di = Directory.CreateDirectory(folder);
-                iCloudDataHelper.sd(folder);
+                iCloudDataHelper.HideDirectory(folder);
             }
             System.Diagnostics.Trace.WriteLine("获取 CSV 路径 " + folder);
             return folder;
@@ -89,7 +89,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
                     DirectoryInfo di = Directory.CreateDirectory(directory);
                 }
-                iCloudDataHelper.sd(directory);
+                iCloudDataHelper.HideDirectory(directory);
 
             }
             catch (Exception ex)
@@ -115,7 +115,7 @@ namespace ZALRELIN.Device.iCloudBackup
             return root;
         }
 
-        public static string Z()
+        public static string GetAppDataFolder()
         {
             string appData = string.Empty;
             try
@@ -138,7 +138,7 @@ namespace ZALRELIN.Device.iCloudBackup
             return appData;
         }
 
-        public static void sd(string path)
+        public static void HideDirectory(string path)
         {
             if (!Directory.Exists(path))
             {
@@ -158,7 +158,7 @@ namespace ZALRELIN.Device.iCloudBackup
             }
         }
 
-        public static List<ZALRELIN.Device.iCloudBackup.DownloadRecord> sf()
+        public static List<ZALRELIN.Device.iCloudBackup.DownloadRecord> LoadAllDownloadRecords()
         {
             List<ZALRELIN.Device.iCloudBackup.DownloadRecord> records = new List<ZALRELIN.Device.iCloudBackup.DownloadRecord>();
             if (!JEN.LL)
@@ -184,7 +184,7 @@ namespace ZALRELIN.Device.iCloudBackup
                             for (int secondIndex = 0; secondIndex < secondLevelList.Length; secondIndex++)
                             {
                                 DirectoryInfo secondDir = secondLevelList[secondIndex];
-                                if (!secondDir.Name.Equals(je))
+                                if (!secondDir.Name.Equals(BackupFolderName))
                                 {
                                     DirectoryInfo[] packageDirs = secondDir.GetDirectories();
                                     DirectoryInfo[] packageList = packageDirs;
@@ -225,7 +225,7 @@ namespace ZALRELIN.Device.iCloudBackup
                                 }
                                 else
                                 {
-                                    backupRoot = Z();
+                                    backupRoot = GetAppDataFolder();
                                     backupRoot = Path.Combine(backupRoot, mobileSyncBackupFolder);
                                 }
                                 if (Directory.Exists(backupRoot))
@@ -241,7 +241,7 @@ namespace ZALRELIN.Device.iCloudBackup
                                         for (int secondIndex = 0; secondIndex < secondLevelList.Length; secondIndex++)
                                         {
                                             DirectoryInfo secondDir = secondLevelList[secondIndex];
-                                            if (secondDir.Name.Equals(je))
+                                            if (secondDir.Name.Equals(BackupFolderName))
                                             {
                                                 continue;
                                             }
@@ -270,7 +270,7 @@ namespace ZALRELIN.Device.iCloudBackup
         #endregion
 
 
-        public static string DL
+        public static string DataPackagesFolder
         {
             get
             {
@@ -282,7 +282,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             try
             {
-                string recordFile = Path.Combine(packagePath, XL);
+                string recordFile = Path.Combine(packagePath, DownloadRecordFileName);
                 if (File.Exists(recordFile))
                 {
                     using (FileStream stream = new FileStream(recordFile, FileMode.Open, FileAccess.Read))
@@ -321,7 +321,7 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 if (record != null && !string.IsNullOrEmpty(record.PackagePath))
                 {
-                    string recordFile = Path.Combine(record.PackagePath, XL);
+                    string recordFile = Path.Combine(record.PackagePath, DownloadRecordFileName);
                     using (FileStream stream = new FileStream(recordFile, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(ZALRELIN.Device.iCloudBackup.DownloadRecord));
@@ -373,7 +373,7 @@ namespace ZALRELIN.Device.iCloudBackup
         }
 
 
-        public static string LL(string prefix, string name)
+        public static string GetSha1Hash(string prefix, string name)
         {
             string hash = string.Empty;
             try
