@@ -60,14 +60,14 @@ namespace ZALRELIN.Device.iCloudBackup
             folder = Path.Combine(folder, "csv");
             if (!Directory.Exists(folder))
             {
-                var di = Directory.CreateDirectory(folder);
+                Directory.CreateDirectory(folder);
                 iCloudDataHelper.HideDirectory(folder);
             }
             folder = Path.Combine(folder, folderName);
             folder = Path.Combine(folder, date.ToString("yyyyMM"));
             if (!Directory.Exists(folder))
             {
-                var di = Directory.CreateDirectory(folder);
+                Directory.CreateDirectory(folder);
                 iCloudDataHelper.HideDirectory(folder);
             }
             System.Diagnostics.Trace.WriteLine("获取 CSV 路径 " + folder);
@@ -87,7 +87,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 if (!Directory.Exists(directory))
                 {
 
-                    DirectoryInfo di = Directory.CreateDirectory(directory);
+                    Directory.CreateDirectory(directory);
                 }
                 iCloudDataHelper.HideDirectory(directory);
 
@@ -175,22 +175,19 @@ namespace ZALRELIN.Device.iCloudBackup
                     {
                         DirectoryInfo rootInfo = new DirectoryInfo(root);
                         DirectoryInfo[] firstLevel = rootInfo.GetDirectories();
-                        DirectoryInfo[] firstLevelList = firstLevel;
-                        for (int firstIndex = 0; firstIndex < firstLevelList.Length; firstIndex++)
+                        for (int firstIndex = 0; firstIndex < firstLevel.Length; firstIndex++)
                         {
-                            DirectoryInfo firstDir = firstLevelList[firstIndex];
+                            DirectoryInfo firstDir = firstLevel[firstIndex];
                             DirectoryInfo[] secondLevel = firstDir.GetDirectories();
-                            DirectoryInfo[] secondLevelList = secondLevel;
-                            for (int secondIndex = 0; secondIndex < secondLevelList.Length; secondIndex++)
+                            for (int secondIndex = 0; secondIndex < secondLevel.Length; secondIndex++)
                             {
-                                DirectoryInfo secondDir = secondLevelList[secondIndex];
+                                DirectoryInfo secondDir = secondLevel[secondIndex];
                                 if (!secondDir.Name.Equals(BackupFolderName))
                                 {
                                     DirectoryInfo[] packageDirs = secondDir.GetDirectories();
-                                    DirectoryInfo[] packageList = packageDirs;
-                                    for (int packageIndex = 0; packageIndex < packageList.Length; packageIndex++)
+                                    for (int packageIndex = 0; packageIndex < packageDirs.Length; packageIndex++)
                                     {
-                                        DirectoryInfo packageDir = packageList[packageIndex];
+                                        DirectoryInfo packageDir = packageDirs[packageIndex];
                                         ZALRELIN.Device.iCloudBackup.DownloadRecord record = LoadDownloadRecord(packageDir.FullName);
                                         if (record != null)
                                         {
@@ -208,10 +205,9 @@ namespace ZALRELIN.Device.iCloudBackup
                 string systemRoot = Path.GetPathRoot(Environment.SystemDirectory);
                 DriveInfo[] drives = DriveInfo.GetDrives();
                 DriveInfo drive;
-                DriveInfo[] driveList = drives;
-                for (int driveIndex = 0; driveIndex < driveList.Length; driveIndex++)
+                for (int driveIndex = 0; driveIndex < drives.Length; driveIndex++)
                 {
-                    drive = driveList[driveIndex];
+                    drive = drives[driveIndex];
                     if (drive.IsReady)
                     {
                         if (drive.DriveType == DriveType.Fixed)
@@ -232,24 +228,21 @@ namespace ZALRELIN.Device.iCloudBackup
                                 {
                                     DirectoryInfo rootInfo = new DirectoryInfo(backupRoot);
                                     DirectoryInfo[] firstLevel = rootInfo.GetDirectories();
-                                    DirectoryInfo[] firstLevelList = firstLevel;
-                                    for (int firstIndex = 0; firstIndex < firstLevelList.Length; firstIndex++)
+                                    for (int firstIndex = 0; firstIndex < firstLevel.Length; firstIndex++)
                                     {
-                                        DirectoryInfo firstDir = firstLevelList[firstIndex];
+                                        DirectoryInfo firstDir = firstLevel[firstIndex];
                                         DirectoryInfo[] secondLevel = firstDir.GetDirectories();
-                                        DirectoryInfo[] secondLevelList = secondLevel;
-                                        for (int secondIndex = 0; secondIndex < secondLevelList.Length; secondIndex++)
+                                        for (int secondIndex = 0; secondIndex < secondLevel.Length; secondIndex++)
                                         {
-                                            DirectoryInfo secondDir = secondLevelList[secondIndex];
+                                            DirectoryInfo secondDir = secondLevel[secondIndex];
                                             if (secondDir.Name.Equals(BackupFolderName))
                                             {
                                                 continue;
                                             }
                                             DirectoryInfo[] packageDirs = secondDir.GetDirectories();
-                                            DirectoryInfo[] packageList = packageDirs;
-                                            for (int packageIndex = 0; packageIndex < packageList.Length; packageIndex++)
+                                            for (int packageIndex = 0; packageIndex < packageDirs.Length; packageIndex++)
                                             {
-                                                DirectoryInfo packageDir = packageList[packageIndex];
+                                                DirectoryInfo packageDir = packageDirs[packageIndex];
                                                 ZALRELIN.Device.iCloudBackup.DownloadRecord record = LoadDownloadRecord(packageDir.FullName);
                                                 if (record != null)
                                                 {
