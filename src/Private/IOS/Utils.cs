@@ -181,16 +181,16 @@ namespace ZALRELIN.Device.IOS
 
         #region Generate Random File Name
 
-        private static char[] NUM = { 'A', 'B', 'C', 'D', 'E', 'F', 'G', 'H', 'I', 'J', 'K', 'L', 'M', 'N', 'O', 'P', 'Q', 'R', 'S', 'T', 'U', 'V', 'W', 'X', 'Y', 'Z' };
+        private static char[] Letters = { 'A', 'B', 'C', 'D', 'E', 'F', 'G', 'H', 'I', 'J', 'K', 'L', 'M', 'N', 'O', 'P', 'Q', 'R', 'S', 'T', 'U', 'V', 'W', 'X', 'Y', 'Z' };
 
         public static string GetRandomFileName()
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder(4);
-            Random play_2 = new Random(System.Guid.NewGuid().GetHashCode());
+            Random random = new Random(System.Guid.NewGuid().GetHashCode());
             for (int i = 0; i < 4; i++)
             {
-                int index = play_2.Next(0, NUM.Length);
-                sb = sb.Insert(i, NUM[index]);
+                int index = random.Next(0, Letters.Length);
+                sb = sb.Insert(i, Letters[index]);
             }
 
             return sb.ToString();
@@ -199,12 +199,12 @@ namespace ZALRELIN.Device.IOS
         public static long GenerateRandomLongId()
         {
             var id = System.Guid.NewGuid();
-            Random play_2 = new Random(id.GetHashCode());
+            Random random = new Random(id.GetHashCode());
             long uid = 0;
             for (int i = 0; i < 8; i++)
             {
                 uid <<= 8;
-                uid += (play_2.Next(Int32.MaxValue)) % 256;
+                uid += (random.Next(Int32.MaxValue)) % 256;
             }
 
             return uid;
@@ -213,12 +213,12 @@ namespace ZALRELIN.Device.IOS
         public static int GenerateRandomIntId()
         {
             var id = System.Guid.NewGuid();
-            Random play_2 = new Random(id.GetHashCode());
+            Random random = new Random(id.GetHashCode());
             int uid = 0;
             for (int i = 0; i < 4; i++)
             {
                 uid <<= 8;
-                uid += (play_2.Next(Int32.MaxValue)) % 256;
+                uid += (random.Next(Int32.MaxValue)) % 256;
             }
 
             return uid;
@@ -230,8 +230,8 @@ namespace ZALRELIN.Device.IOS
         public static string GetRandomFolderName()
         {
             string directoryName;
-            Random directory = new Random(System.Guid.NewGuid().GetHashCode());
-            int iDirec = directory.Next(0, 99);
+            Random random = new Random(System.Guid.NewGuid().GetHashCode());
+            int iDirec = random.Next(0, 99);
             if (iDirec >= 10)
                 directoryName = "F" + iDirec.ToString();
             else
@@ -248,8 +248,8 @@ namespace ZALRELIN.Device.IOS
         public static string GetRandomMusicName(int rand)
         {
             string directoryName;
-            Random directory = new Random(System.Guid.NewGuid().GetHashCode());
-            int iDirec = directory.Next(0, 99);
+            Random random = new Random(System.Guid.NewGuid().GetHashCode());
+            int iDirec = random.Next(0, 99);
             iDirec = iDirec % rand;
 
             if (iDirec < 10)
