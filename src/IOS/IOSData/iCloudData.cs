@@ -23,7 +23,7 @@ namespace IOSData
         private string packagePath;
         private string dataLabel;
         private string deviceName;
-        private string backupType;
+        private string deviceType;
         private string iosVersion;
         private string udid;
         private ulong dataSize;
@@ -31,8 +31,8 @@ namespace IOSData
         private string downloadTypeList;
         private bool needUpdate;
 
-        //compoiste data
-        private bool bCompoisted;
+        //composite data
+        private bool composited;
 
         private List<iCloudData> deviceSortList;
         #endregion
@@ -47,7 +47,7 @@ namespace IOSData
             this.needUpdate = true;
             this.deviceName = record.DeviceName;
             this.iosVersion = record.OsVersion;
-            this.backupType = record.DeviceType;
+            this.deviceType = record.DeviceType;
             this.udid = record.UDID;
 
             DateTime time = DateTime.Now;
@@ -58,10 +58,10 @@ namespace IOSData
             this.localFolder = GetParentFolder(this.packagePath);
             this.dataSize = (ulong)record.PackageSize;
             this.appleID = record.AppleID;
-            this.dataLabel = this.deviceName + " (" + this.backupType + ")";
+            this.dataLabel = this.deviceName + " (" + this.deviceType + ")";
             this.downloadTypeList = record.DownloadTypeList;
             this.downloadState = iCloudDataHelper.GetDownloadState(record.DownloadTypeList, record.DownloadState);
-            this.bCompoisted = record.Composited;
+            this.composited = record.Composited;
             this.deviceSortList = list;
         }
 
@@ -119,7 +119,7 @@ namespace IOSData
             iCloudDataHelper.DeleteFolder(this.PackagePath);
             this.needUpdate = true;
             this.DownloadState = DownloadStatus.None;
-            this.bCompoisted = false;
+            this.composited = false;
         }
 
         #endregion
@@ -146,7 +146,7 @@ namespace IOSData
                 this.deviceName = this.backupInfo.DisplayName.Substring(0, index);
             }
 
-            this.backupType = this.deviceInfo.DeviceType;
+            this.deviceType = this.deviceInfo.DeviceType;
             this.dataSize = this.backupInfo.BackupSize;
             this.iosVersion = this.backupInfo.OSVersion;
             this.udid = this.deviceInfo.UDID;
@@ -222,8 +222,8 @@ namespace IOSData
 
         public string DeviceType
         {
-            get { return this.backupType; }
-            internal set { this.backupType = value; }
+            get { return this.deviceType; }
+            internal set { this.deviceType = value; }
         }
 
         public ulong BackupSize
@@ -269,8 +269,8 @@ namespace IOSData
 
         internal bool Composited
         {
-            get { return this.bCompoisted; }
-            set { this.bCompoisted = value; }
+            get { return this.composited; }
+            set { this.composited = value; }
         }
         #endregion
     }
