@@ -51,7 +51,7 @@ namespace IOSData
             this.udid = record.UDID;
 
             DateTime time = DateTime.Now;
-            bool parsed = DateTime.TryParse(record.BackupTime, out time);
+            DateTime.TryParse(record.BackupTime, out time);
             this.backupTime = time;
 
             this.PackagePath = record.PackagePath;
@@ -115,7 +115,7 @@ namespace IOSData
         /// </summary>
         public void RemoveData()
         {
-            bool removed = this.deviceSortList.Remove(this);
+            this.deviceSortList.Remove(this);
             iCloudDataHelper.DeleteFolder(this.PackagePath);
             this.needUpdate = true;
             this.DownloadState = DownloadStatus.None;
@@ -128,7 +128,7 @@ namespace IOSData
         private void Initialize()
         {
             DateTime time = DateTime.Now;
-            bool parsed = DateTime.TryParse(this.backupInfo.BackupTime, out time);
+            DateTime.TryParse(this.backupInfo.BackupTime, out time);
             this.backupTime = time;
 
             string packageName = string.Format("{0}_{1}_{2}", this.backupInfo.DeviceIndex, this.backupInfo.FileIndex, time.ToString("yyyyMMddHHmmss"));
