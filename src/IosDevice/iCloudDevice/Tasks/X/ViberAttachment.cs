@@ -44,7 +44,7 @@ namespace ZALRELIN.Device.iCloudBackup
             return null;
         }
 
-        public ViberMsgItem KikItem
+        public ViberMsgItem MsgItem
         {
             get { return owner; }
         }
