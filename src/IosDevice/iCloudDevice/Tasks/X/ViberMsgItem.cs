@@ -56,7 +56,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         internal AsyncTask GetSaveTask(SyncItemCompletedHandler completed, object userState)
         {
-            MultiAsyncTask task = new MultiAsyncTask((SyncCompletedHandler)null, null);
+            MultiAsyncTask task = new MultiAsyncTask(null, null);
 
             return task;
         }

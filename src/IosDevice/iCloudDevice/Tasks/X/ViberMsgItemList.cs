@@ -57,7 +57,7 @@ namespace ZALRELIN.Device.iCloudBackup
             MultiAsyncTask task = new MultiAsyncTask(allCompleted, userState);
             foreach (ViberMsgItem item in GetChanges())
             {
-                ((MultiAsyncTask)task).Add(item.GetSaveTask(itemCallback, userState));
+                task.Add(item.GetSaveTask(itemCallback, userState));
             }
             this.smsManager.AddTaskDelayCommit(task);
                 
