@@ -270,12 +270,12 @@ namespace ZALRELIN.Device.iCloudBackup
         #region IMsgThreadList 实现
         public IMsgThread Add(string[] numbers, DateTime lastTime)
         {
-            LineThread t = new LineThread(this.owner);
-            t.autoid = ++this.autoid;
-            t.Id = ++this.owner.maxThreadId;
-            t.Time = lastTime;
-            this.ListAdd(t);
-            return t;
+            LineThread thread = new LineThread(this.owner);
+            thread.autoid = ++this.autoid;
+            thread.Id = ++this.owner.maxThreadId;
+            thread.Time = lastTime;
+            this.ListAdd(thread);
+            return thread;
         }
 
         #endregion
@@ -557,9 +557,9 @@ namespace ZALRELIN.Device.iCloudBackup
     {
         private LineMsgItem owner;
 
-        public LineAttachment(LineMsgItem smsItem)
+        public LineAttachment(LineMsgItem owner)
         {
-            this.owner = smsItem;
+            this.owner = owner;
         }
 
         public LineAttachment(LineMsgItem owner, string title, string fileName, string mimeType, MediaType mediaType)
@@ -568,10 +568,10 @@ namespace ZALRELIN.Device.iCloudBackup
             this.Record.From(title, fileName, mimeType, mediaType);
         }
 
-        public LineAttachment(LineMsgItem smsItem, BaseLineAttachmentRecord newRecord)
+        public LineAttachment(LineMsgItem owner, BaseLineAttachmentRecord newRecord)
             : base(newRecord)
         {
-            this.owner = smsItem;
+            this.owner = owner;
         }
 
         public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
