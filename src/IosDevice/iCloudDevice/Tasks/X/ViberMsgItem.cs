@@ -56,9 +56,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         internal AsyncTask GetSaveTask(SyncItemCompletedHandler completed, object userState)
         {
-            MultiAsyncTask task = new MultiAsyncTask(null, null);
-
-            return task;
+            return new MultiAsyncTask(null, null);
         }
 
        

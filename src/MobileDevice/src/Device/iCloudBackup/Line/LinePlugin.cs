@@ -103,9 +103,7 @@ namespace ZALRELIN.Device.iCloudBackup
         private bool DoCommit(AsyncTask task, object userState)
         {
             this.threads.MarkStatDirtied();
-            bool retval = true;
-
-            return retval;
+            return true;
         }
         #endregion
 
@@ -522,8 +520,7 @@ namespace ZALRELIN.Device.iCloudBackup
         #region 内部方法实现
         internal AsyncTask GetSaveTask(SyncItemCompletedHandler completed, object userState)
         {
-            MultiAsyncTask composite = new MultiAsyncTask(null, null);
-            return composite;
+            return new MultiAsyncTask(null, null);
         }
 
         #endregion
@@ -684,9 +681,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public System.IO.Stream Open(FileStreamAccess mode, System.IO.FileOptions options)
         {
-            System.IO.FileMode fileMode = System.IO.FileMode.Open;
-
-            return System.IO.File.Open(this.Path, fileMode);
+            return System.IO.File.Open(this.Path, System.IO.FileMode.Open);
         }
 
         public IAsyncTask Get(IFileConsumer storage, SyncCompletedHandler completed, object userState)
