@@ -59,8 +59,8 @@ namespace ZALRELIN.Device.iCloudBackup
 
         private void InitDeviceInfo()
         {
-            bool sycned = (this.SyncState == SyncState.Synced);
-            if (!sycned)
+            bool synced = (this.SyncState == SyncState.Synced);
+            if (!synced)
             {
                 if (realInfo)
                 {

@@ -22,7 +22,7 @@ namespace ZALRELIN.Device.iCloudBackup
         /// <param name="folder">IOS文件夹</param>
         /// <param name="fullName">文件夹+文件名</param>
         /// <param name="category">分类</param>
-        public Video(VideoFolder folder, long id, string fullName, string fileNmae, MediaCategoryType category)
+        public Video(VideoFolder folder, long id, string fullName, string fileName, MediaCategoryType category)
             : base(fullName, category)
         {
             this.folder = folder;
@@ -30,9 +30,9 @@ namespace ZALRELIN.Device.iCloudBackup
             Record.AddedTime = new FileInfo(fullName).CreationTime;
             this.MediaType = MediaType.Video;
 
-            if (!string.IsNullOrEmpty(fileNmae))
+            if (!string.IsNullOrEmpty(fileName))
             {
-                Record.FileName = fileNmae;
+                Record.FileName = fileName;
             }
         }
      

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.iCloudBackup
         AppDocumentManager owner;
 
         private static readonly string appDomainPrefix = "AppDomain-";
-        private static readonly string appDomainGrouipPrefix = "AppDomainGroup-group";
+        private static readonly string appDomainGroupPrefix = "AppDomainGroup-group";
         private static readonly Dictionary<string, string> appDomainGroupDict = new Dictionary<string, string>
         {
             {"AppDomainGroup-group.net.whatsapp.WhatsApp.shared","net.whatsapp.WhatsApp"},
@@ -122,7 +122,7 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 appId = domain.Substring(appDomainPrefix.Length);
             }
-            else if (domain.StartsWith(appDomainGrouipPrefix, StringComparison.OrdinalIgnoreCase))
+            else if (domain.StartsWith(appDomainGroupPrefix, StringComparison.OrdinalIgnoreCase))
             {
                 string key;
                 if (appDomainGroupDict.TryGetValue(domain, out key))
@@ -131,7 +131,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 }
                 else
                 {
-                    appId = domain.Substring(appDomainGrouipPrefix.Length).TrimStart('.');
+                    appId = domain.Substring(appDomainGroupPrefix.Length).TrimStart('.');
                 }
             }
 

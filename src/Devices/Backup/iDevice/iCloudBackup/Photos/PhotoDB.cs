@@ -279,7 +279,7 @@ namespace ZALRELIN.Device.Base.Photos
         {
             if (Exists && primaryKeys == null)
             {
-                primaryKeys = GetPrimayKeys();
+                primaryKeys = GetPrimaryKeys();
                 
                 PrimaryKey pk = primaryKeys.Find(IsAlbumKey);
                 if (pk != null)
@@ -482,7 +482,7 @@ namespace ZALRELIN.Device.Base.Photos
 
         }
 
-        private List<PrimaryKey> GetPrimayKeys()
+        private List<PrimaryKey> GetPrimaryKeys()
         {
             return connection.ExecuteDataList<PrimaryKey>(selectPrimaryKeySql);
         }
