@@ -139,14 +139,14 @@ namespace ZALRELIN.Device.Base
         public IEnumerable<BaseBrowserHistoryRecord> GetItems()
         {
             List<BaseBrowserHistoryRecord> items = new List<BaseBrowserHistoryRecord>();
-            foreach (DBHistoryRecord db in helper.ExecuteDataList<DBHistoryRecord>(HistorySql))
+            foreach (DBHistoryRecord row in helper.ExecuteDataList<DBHistoryRecord>(HistorySql))
             {
                 BaseBrowserHistoryRecord record = new BaseBrowserHistoryRecord();
-                record.id = db.id;
-                record.title = db.title;
-                record.url = db.url;
-                record.visitcount = db.visitcount;
-                record.visittime = DateTimeUtils.DateTimeFrom2001(db.time);
+                record.id = row.id;
+                record.title = row.title;
+                record.url = row.url;
+                record.visitcount = row.visitcount;
+                record.visittime = DateTimeUtils.DateTimeFrom2001(row.time);
                 items.Add(record);
             }
             return items;

@@ -93,10 +93,10 @@ namespace ZALRELIN.Device.iCloudBackup
                     }
                     using (VoicemailDB voicemailDB = new VoicemailDB(fullPath, owner.Device.Version,false))
                     {
-                        IEnumerable<IOSVoicemailRecord> IOSVoicemailRecords = voicemailDB.GetItems();
-                        if (IOSVoicemailRecords != null)
+                        IEnumerable<IOSVoicemailRecord> records = voicemailDB.GetItems();
+                        if (records != null)
                         {
-                            foreach (IOSVoicemailRecord record in IOSVoicemailRecords)
+                            foreach (IOSVoicemailRecord record in records)
                             {
                                 Voicemail voicemail = new Voicemail(owner, record);
                                 this.ListAdd(voicemail);

@@ -70,17 +70,17 @@ namespace ZALRELIN.Device.iCloudBackup
                 return false;
             }
             //database fileid in IOS7,8,9,10,11
-            string strfilePath = string.Empty;
-            string[] alarmClockFileid = new string[] { "10d00bb4c9eddd89f462d1d19a1e0b352870d738", "38a7bc2f8af43c0fbe14088e46608261a45868c0", "d17178b36c7ed04b7da6802ac579c9bb5edc4892", "40f85bf64e662a9fad385d4ae4c56352a2355443" };
-            foreach (var alarmClockid in alarmClockFileid)
+            string dbPath = string.Empty;
+            string[] alarmClockFileIds = new string[] { "10d00bb4c9eddd89f462d1d19a1e0b352870d738", "38a7bc2f8af43c0fbe14088e46608261a45868c0", "d17178b36c7ed04b7da6802ac579c9bb5edc4892", "40f85bf64e662a9fad385d4ae4c56352a2355443" };
+            foreach (var alarmClockid in alarmClockFileIds)
             {
-                strfilePath = owner.Device.BackupDirectoryInfo.GetBackupFilePath(alarmClockid);
-                if (!string.IsNullOrEmpty(strfilePath))
+                dbPath = owner.Device.BackupDirectoryInfo.GetBackupFilePath(alarmClockid);
+                if (!string.IsNullOrEmpty(dbPath))
                 {
                     break;
                 }
             }
-            AlarmClockDB alarmClockdb = new AlarmClockDB(alarmClockPath, strfilePath, owner.Device.Version, false);
+            AlarmClockDB alarmClockdb = new AlarmClockDB(alarmClockPath, dbPath, owner.Device.Version, false);
             owner.DBSize = alarmClockdb.GetDBSize();
 
             foreach (BaseAlarmClockRecord record in alarmClockdb.GetItems())

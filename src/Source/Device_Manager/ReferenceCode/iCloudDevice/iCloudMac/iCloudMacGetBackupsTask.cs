@@ -53,7 +53,7 @@ namespace ZALRELIN.Device.iCloudBackup
             latestbackupInfoList.Clear();
             if (ibxBackupInfos != null)
             {
-                BackupFileInfo latestIBI = null;
+                BackupFileInfo latestBackupInfo = null;
                 foreach (IbxBackupInfo ibi in ibxBackupInfos.BackupInfos)
                 {
                     foreach (IbxDeviceInfo ibdi in ibi.DeviceInfos)
@@ -61,7 +61,7 @@ namespace ZALRELIN.Device.iCloudBackup
                         string UDID = ibdi.udid;
                         string type = ibdi.type;
 
-                        latestIBI = null;
+                        latestBackupInfo = null;
                         long size = 0;
                         foreach (IbxSnapshotInfo ibsi in ibdi.SnapshotInfos)
                         {
@@ -73,19 +73,19 @@ namespace ZALRELIN.Device.iCloudBackup
                             BackupFileInfo bi = BackupFileInfo.Create(iCloudBackupManager.LoginAccountId, downloadRootPath, UDID, type, ibsi.device_name,
                                ibsi.last_backup_time, ibsi.os_version, ibsi.size);                                                    
                             backupInfoList.Add(bi);
-                            if (latestIBI == null)
+                            if (latestBackupInfo == null)
                             {
-                                latestIBI = bi;
+                                latestBackupInfo = bi;
                             }
-                            else if (bi.CreationTime > latestIBI.CreationTime)
+                            else if (bi.CreationTime > latestBackupInfo.CreationTime)
                             {
-                                latestIBI = bi;
+                                latestBackupInfo = bi;
                             }
                         }
-                        if (latestIBI != null)
+                        if (latestBackupInfo != null)
                         {
-                            latestIBI.UpdateTotalSize(size);
-                            latestbackupInfoList.Add(latestIBI);
+                            latestBackupInfo.UpdateTotalSize(size);
+                            latestbackupInfoList.Add(latestBackupInfo);
                         }
                     }
                 }
