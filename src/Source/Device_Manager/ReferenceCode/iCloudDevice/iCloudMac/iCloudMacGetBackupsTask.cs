@@ -178,10 +178,10 @@ namespace ZALRELIN.Device.iCloudBackup
                     }
                     else if (String.Compare(operationPacket.message, "MT_GETINFO_NO_BACKUPS") == 0)
                     {
-                        ErrorCode = 1524;
+                        ErrorCode = (int)iCloudErrorCode.NoBackupFiles;
                         ErrorText = iCloudErrorCode.NoBackupFiles.ToString();
                     }
-                    else if (String.Compare(operationPacket.message, "MT_NETWORK_PROBLEM") == 0)
+                    else if (String.Compare(operationPacket.message, IbxMessage.MT_NETWORK_PROBLEM) == 0)
                     {
                         ErrorCode = RawError.NetWorkHangOn;
                         ErrorText = iCloudErrorCode.UrlNetworkProblem.ToString();
