@@ -92,7 +92,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     maxId = item.Id;
                 }
 
-                ((DataItem<BaseAlarmClockRecord>)item).AcceptChanges();
+                item.AcceptChanges();
             }
 
             IncVersion();
