@@ -19,8 +19,6 @@ namespace ZALRELIN.Device.iCloudBackup
 
         protected override bool OnWork(object workUserState)
         {
-            iCloudDevice device = owner.Device;
-
             IOSDBRecover.Scan<DRVoicemail>(owner.Device.BackupDirectoryInfo.FullName, OnScanItem, IOSDBRecover.ScanType.ScaningOnly, IOSDBRecover.ScanDBType.Voicemail);
 
             return true;

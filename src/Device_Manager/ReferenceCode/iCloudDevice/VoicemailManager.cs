@@ -76,8 +76,6 @@ namespace ZALRELIN.Device.iCloudBackup
             bool result = false;
             this.SyncState = SyncState.Changing;
 
-            iCloudDevice device = owner.Device;
-
             lock (this.SyncRoot)
             {
                 this.ListClear();
