@@ -43,9 +43,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public AsyncTask GetLoadTask(SyncCompletedHandler callback, Object userState)
         {
-            AsyncTask task = new AsyncTask(OnLoadWork, null, callback, userState);
-
-            return task;
+            return new AsyncTask(OnLoadWork, null, callback, userState);
         }
 
         private bool OnLoadWork(AsyncTask task, Object userState)
