@@ -25,7 +25,7 @@ namespace ZALRELIN.Device.Recovery
             get
             {
                 long date = GetInt64("date");
-                return IsIOS6 || GetInt64("is_madrid") != 0 ? DateTimeUtils.DateTimeFrom2001(date) : DateTimeUtils.DateTimeFrom1970((double)date);
+                return IsIOS6 || GetInt64("is_madrid") != 0 ? DateTimeUtils.DateTimeFrom2001(date) : DateTimeUtils.DateTimeFrom1970(date);
             }
         }
 

@@ -211,7 +211,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 mime_type = record.mimeType;
                 transfer_state = 5;
                 is_outgoing = 0;
-                total_bytes = (long)record.fileSize;
+                total_bytes = record.fileSize;
                 if (total_bytes == 0) total_bytes = attach.LocalFileSize;
             }
         }
@@ -336,7 +336,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     if (thread.Time != DateTime.MinValue)
                     {
                         NSDictionary dic = new NSDictionary();
-                        dic.Add("CKPlaceholderTimeSince1970Property", (double)DateTimeUtils.ToEpoch1970(thread.Time));
+                        dic.Add("CKPlaceholderTimeSince1970Property", DateTimeUtils.ToEpoch1970(thread.Time));
                         properties = PListHelper.ToPlist(dic);
                     }
                 }
@@ -351,14 +351,14 @@ namespace ZALRELIN.Device.iCloudBackup
                     NSDictionary importantDic = new NSDictionary();
                     NSDictionary perdic = new NSDictionary();
                     importantDic.Add("CKChatPreviousAccountsDictionaryKey", perdic);
-                    importantDic.Add("CKPlaceholderTimeSince1970Property", (double)DateTimeUtils.ToEpoch1970(thread.Time));
+                    importantDic.Add("CKPlaceholderTimeSince1970Property", DateTimeUtils.ToEpoch1970(thread.Time));
                     perdic.Add(service_name, account_id);
                     properties = PListHelper.ToPlist(importantDic);
                 }
                 else if (thread.Time != DateTime.MinValue)
                 {
                     NSDictionary importantDic = new NSDictionary();
-                    importantDic.Add("CKPlaceholderTimeSince1970Property", (double)DateTimeUtils.ToEpoch1970(thread.Time));
+                    importantDic.Add("CKPlaceholderTimeSince1970Property", DateTimeUtils.ToEpoch1970(thread.Time));
                     properties = PListHelper.ToPlist(importantDic);
                 }
             }

@@ -91,7 +91,7 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 for (int j = this.Count - 1; j >= 0; --j)
                 {
-                    Contact contact = (Contact)this[j];
+                    Contact contact = this[j];
                     foreach (IContactNormalProperty num in contact.PhoneNumbers)
                     {
                         if (ZALRELIN.Common.PhoneNumberUtils.compare(num.Value, number, false))
@@ -114,7 +114,7 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 for (int x = this.Count - 1; x >= 0; --x)
                 {
-                    Contact contact = (Contact)this[x];
+                    Contact contact = this[x];
 
                     foreach (IContactNormalProperty p in contact.Emails)
                     {
@@ -132,7 +132,7 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 for (int j = this.Count - 1; j >= 0; --j)
                 {
-                    Contact contact = (Contact)this[j];
+                    Contact contact = this[j];
                     foreach (IContactNormalProperty num in contact.PhoneNumbers)
                     {
                         if (ZALRELIN.Common.PhoneNumberUtils.compare(num.Value, number, false))
