@@ -872,28 +872,24 @@ namespace ZALRELIN.Device.iCloudBackup
         }
         IList<HandleTable> QueryHandle(String id, String service)
         {
-            var query = helper.ExecuteDataList<HandleTable>(SMSHandleQuerySql,
+            return helper.ExecuteDataList<HandleTable>(SMSHandleQuerySql,
                 new SQLiteParameter("@id", id),
                 new SQLiteParameter("@service", service));
-            return query;
         }
 
         object QueryChatByGuid(String guid)
         {
-            var query = helper.ExecuteScalar("select ROWID from chat where guid=@guid",
+            return helper.ExecuteScalar("select ROWID from chat where guid=@guid",
                 new SQLiteParameter("@guid", guid));
-            return query;
         }
         IList<DBThreadRecord> QueryThreads()
         {
-            var query = helper.ExecuteDataList<DBThreadRecord>(SMSThreadsQuerySql);
-            return query;
+            return helper.ExecuteDataList<DBThreadRecord>(SMSThreadsQuerySql);
         }
 
         IList<DBSmsRecord> QueryItems()
         {
-            var query = helper.ExecuteDataList<DBSmsRecord>(SMSItemsQuerySql);
-            return query;
+            return helper.ExecuteDataList<DBSmsRecord>(SMSItemsQuerySql);
         }
         IList<DBSmsRecord> QueryItems(int threadId)
         {
@@ -902,21 +898,18 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 sql = SMSThreadItemsQueryIOS8Sql;
             }
-            var query = helper.ExecuteDataList<DBSmsRecord>(sql,
+            return helper.ExecuteDataList<DBSmsRecord>(sql,
                 new SQLiteParameter("@chat_id", threadId));
-            return query;
         }
         IList<DBAttachmentRecord> QueryiOS7Attachments(int msgItemId)
         {
-            var query = helper.ExecuteDataList<DBAttachmentRecord>(SMSMessageAttachmentiOS7QuerySql,
+            return helper.ExecuteDataList<DBAttachmentRecord>(SMSMessageAttachmentiOS7QuerySql,
                 new SQLiteParameter("@msg_id", msgItemId));
-            return query;
         }
         IList<DBAttachmentRecord> QueryiOS6Attachments(int msgItemId)
         {
-            var query = helper.ExecuteDataList<DBAttachmentRecord>(SMSMessageAttachmentiOS6QuerySql,
+            return helper.ExecuteDataList<DBAttachmentRecord>(SMSMessageAttachmentiOS6QuerySql,
                 new SQLiteParameter("@msg_id", msgItemId));
-            return query;
         }
         int GetLastInsertRowId()
         {

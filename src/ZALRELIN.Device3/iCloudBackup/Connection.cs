@@ -46,7 +46,6 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             get
             {
-                double result = base.ReadTransferRate;
                 return 100 * 1024 * 1024;
             }
         }
