@@ -348,18 +348,18 @@ namespace ZALRELIN.Device.iCloudBackup
                     chat_identifier = cultureNum;
                     guid = $"{service_name};-;{cultureNum}";
 
-                    NSDictionary importantDic = new NSDictionary();
-                    NSDictionary perdic = new NSDictionary();
-                    importantDic.Add("CKChatPreviousAccountsDictionaryKey", perdic);
-                    importantDic.Add("CKPlaceholderTimeSince1970Property", DateTimeUtils.ToEpoch1970(thread.Time));
-                    perdic.Add(service_name, account_id);
-                    properties = PListHelper.ToPlist(importantDic);
+                    NSDictionary propertiesDic = new NSDictionary();
+                    NSDictionary previousAccounts = new NSDictionary();
+                    propertiesDic.Add("CKChatPreviousAccountsDictionaryKey", previousAccounts);
+                    propertiesDic.Add("CKPlaceholderTimeSince1970Property", DateTimeUtils.ToEpoch1970(thread.Time));
+                    previousAccounts.Add(service_name, account_id);
+                    properties = PListHelper.ToPlist(propertiesDic);
                 }
                 else if (thread.Time != DateTime.MinValue)
                 {
-                    NSDictionary importantDic = new NSDictionary();
-                    importantDic.Add("CKPlaceholderTimeSince1970Property", DateTimeUtils.ToEpoch1970(thread.Time));
-                    properties = PListHelper.ToPlist(importantDic);
+                    NSDictionary propertiesDic = new NSDictionary();
+                    propertiesDic.Add("CKPlaceholderTimeSince1970Property", DateTimeUtils.ToEpoch1970(thread.Time));
+                    properties = PListHelper.ToPlist(propertiesDic);
                 }
             }
         }
@@ -699,26 +699,26 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             var threads = new List<IOSThreadRecord>();
             IList<DBThreadRecord> dbThreads = QueryThreads();
-            Dictionary<string, IOSThreadRecord> dicTheards = new Dictionary<string, IOSThreadRecord>();
+            Dictionary<string, IOSThreadRecord> threadsByRoom = new Dictionary<string, IOSThreadRecord>();
             foreach (DBThreadRecord record in dbThreads)
             {
                 var mergeKey = record.room_name == null ? string.Empty : record.room_name;
                 IOSThreadRecord rec;
-                if (dicTheards.TryGetValue(mergeKey, out rec))
+                if (threadsByRoom.TryGetValue(mergeKey, out rec))
                 {
                     rec.Ids.Add(record.id);
                 }
                 else
                 {
-                    IOSThreadRecord _thread = new IOSThreadRecord();
-                    record.Fill(_thread);
-                    if (_thread.time != DateTime.MinValue)
+                    IOSThreadRecord thread = new IOSThreadRecord();
+                    record.Fill(thread);
+                    if (thread.time != DateTime.MinValue)
                     {
-                        threads.Add(_thread);
-                        _thread.Ids.Add(record.id);
-                        if (_thread.numbers != null && _thread.numbers.Length == 1)
+                        threads.Add(thread);
+                        thread.Ids.Add(record.id);
+                        if (thread.numbers != null && thread.numbers.Length == 1)
                         {
-                            dicTheards.Add(mergeKey, _thread);
+                            threadsByRoom.Add(mergeKey, thread);
                         }
                     }
                 }
@@ -731,9 +731,9 @@ namespace ZALRELIN.Device.iCloudBackup
             IList<DBSmsRecord> dbSMSs = QueryItems();
             foreach (DBSmsRecord record in dbSMSs)
             {
-                IOSSmsRecord _sms = new IOSSmsRecord();
-                record.Fill(_sms);
-                sms.Add(_sms);
+                IOSSmsRecord smsRecord = new IOSSmsRecord();
+                record.Fill(smsRecord);
+                sms.Add(smsRecord);
             }
             return sms;
         }
@@ -752,10 +752,10 @@ namespace ZALRELIN.Device.iCloudBackup
                 foreach (var record in dbSMSs)
                 {
 
-                    IOSSmsRecord _sms = new IOSSmsRecord();
-                    record.Fill(_sms);
-                    _sms.chat_id = thread.Id;
-                    sms.Add(_sms);
+                    IOSSmsRecord smsRecord = new IOSSmsRecord();
+                    record.Fill(smsRecord);
+                    smsRecord.chat_id = thread.Id;
+                    sms.Add(smsRecord);
                 }
             }
             if (thread.Record.Ids.Count > 1)
@@ -809,7 +809,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
             if (smsItem.Body != null && attachmentRecords != null && attachmentRecords.Count > 0)
             {
-                int num = 0;
+                int attachmentIndex = 0;
                 StringBuilder sbuilder = new StringBuilder();
                 foreach (char c in smsItem.Body)
                 {
@@ -818,21 +818,21 @@ namespace ZALRELIN.Device.iCloudBackup
                         if (sbuilder.Length > 0)
                         {
                             string otherString = sbuilder.ToString();
-                            IOSAttachmentRecord attachment_ = new IOSAttachmentRecord();
+                            IOSAttachmentRecord textAttachment = new IOSAttachmentRecord();
                             DBAttachmentRecord otherAttach = new DBAttachmentRecord(otherString);
-                            otherAttach.Fill(smsItem, attachment_, smsRootPath);
-                            attachments.Add(attachment_);
+                            otherAttach.Fill(smsItem, textAttachment, smsRootPath);
+                            attachments.Add(textAttachment);
 
                             sbuilder.Remove(0, sbuilder.Length);
                         }
-                        if (attachmentRecords != null && attachmentRecords.Count - 1 >= num)
+                        if (attachmentRecords != null && attachmentRecords.Count - 1 >= attachmentIndex)
                         {
-                            DBAttachmentRecord dbAttach = attachmentRecords[num];
+                            DBAttachmentRecord dbAttach = attachmentRecords[attachmentIndex];
                             IOSAttachmentRecord ios_attach = new IOSAttachmentRecord();
                             dbAttach.Fill(smsItem, ios_attach, smsRootPath);
                             attachments.Add(ios_attach);
                         }
-                        num++;
+                        attachmentIndex++;
                     }
                     else
                         sbuilder.Append(c);
