@@ -61,12 +61,12 @@ namespace ZALRELIN.Device.iCloudBackup
                     && calendarItem.title != null && !string.Equals(calendarItem.accountType, filter_accountType);
                 if (addOrNot)
                 {
-                    Calendar tempCal;
-                    tempCal = new Calendar(owner, calendarItem);
-                    owner.Calendars.ListAdd(tempCal);
-                    tempCal.AcceptChanges();
+                    Calendar calendar;
+                    calendar = new Calendar(owner, calendarItem);
+                    owner.Calendars.ListAdd(calendar);
+                    calendar.AcceptChanges();
 
-                    existCalendars[calendarItem.id] = tempCal;
+                    existCalendars[calendarItem.id] = calendar;
                 }
             }
 
@@ -102,9 +102,9 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             foreach (ZALRELIN.Device.Base.BaseReminderItemRecord reminderItem in dbHelper.GetEventReminders(eventItem.Id))
             {
-                CalendarReminderItem reminderif = new CalendarReminderItem(0 - reminderItem.minutes);
-                eventItem.Reminders.Add(reminderif);
-                reminderif.AcceptChanges();
+                CalendarReminderItem reminder = new CalendarReminderItem(0 - reminderItem.minutes);
+                eventItem.Reminders.Add(reminder);
+                reminder.AcceptChanges();
             }
             return true;
         }

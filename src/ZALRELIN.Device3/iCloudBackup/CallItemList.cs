@@ -116,9 +116,9 @@ namespace ZALRELIN.Device.iCloudBackup
 
                     if (!Find(record))
                     {
-                        CallItem itemEvent = new CallItem(owner, record);
-                        base.ListAdd(itemEvent);
-                        itemEvent.AcceptChanges();
+                        CallItem callItem = new CallItem(owner, record);
+                        base.ListAdd(callItem);
+                        callItem.AcceptChanges();
                     }
                 }
             }
@@ -131,9 +131,9 @@ namespace ZALRELIN.Device.iCloudBackup
                 IEnumerable<BaseCalllogRecord> callLogItems = dbhelper.GetItems();
                 foreach (BaseCalllogRecord record in callLogItems)
                 {
-                    CallItem itemEvent = new CallItem(owner, record);
-                    base.ListAdd(itemEvent);
-                    itemEvent.AcceptChanges();
+                    CallItem callItem = new CallItem(owner, record);
+                    base.ListAdd(callItem);
+                    callItem.AcceptChanges();
                 }
             }
             return true;

@@ -31,15 +31,15 @@ namespace ZALRELIN.Device.iCloudBackup
 
         protected override bool DoConnect(IAsyncTaskExecution task, DeviceConnectionToStatus toStatus, IntPtr wndOwner, ConnectionOptions options)
         {
-            bool bRet = task.ExecuteTask(this.device.DeviceInfo.GetLoadTask(null, null));
+            bool loaded = task.ExecuteTask(this.device.DeviceInfo.GetLoadTask(null, null));
 
-            if (bRet)
+            if (loaded)
             {
                 base.Status = ZALRELIN.Device.Connection.DeviceConnectionStatus.Connected;
                 this.OnConnected(EventArgs.Empty);
             }
 
-            return bRet;
+            return loaded;
         }
 
         public override double ReadTransferRate

@@ -17,7 +17,7 @@ namespace ZALRELIN.Device.iCloudBackup
         private ContactManager owner;
         private iCloudDevice device;
         internal SyncState syncState;
-        private static int rainid;
+        private static int randomId;
         #endregion
 
         /// <summary>
@@ -92,9 +92,9 @@ namespace ZALRELIN.Device.iCloudBackup
                 for (int j = this.Count - 1; j >= 0; --j)
                 {
                     Contact contact = this[j];
-                    foreach (IContactNormalProperty num in contact.PhoneNumbers)
+                    foreach (IContactNormalProperty phone in contact.PhoneNumbers)
                     {
-                        if (ZALRELIN.Common.PhoneNumberUtils.compare(num.Value, number, false))
+                        if (ZALRELIN.Common.PhoneNumberUtils.compare(phone.Value, number, false))
                         {
                             unListedContact = contact;
 
@@ -116,9 +116,9 @@ namespace ZALRELIN.Device.iCloudBackup
                 {
                     Contact contact = this[x];
 
-                    foreach (IContactNormalProperty p in contact.Emails)
+                    foreach (IContactNormalProperty email in contact.Emails)
                     {
-                        if (String.Equals(p.Value, number, StringComparison.InvariantCultureIgnoreCase))
+                        if (String.Equals(email.Value, number, StringComparison.InvariantCultureIgnoreCase))
                         {
                             unListedContact = contact;
 
@@ -133,9 +133,9 @@ namespace ZALRELIN.Device.iCloudBackup
                 for (int j = this.Count - 1; j >= 0; --j)
                 {
                     Contact contact = this[j];
-                    foreach (IContactNormalProperty num in contact.PhoneNumbers)
+                    foreach (IContactNormalProperty phone in contact.PhoneNumbers)
                     {
-                        if (ZALRELIN.Common.PhoneNumberUtils.compare(num.Value, number, false))
+                        if (ZALRELIN.Common.PhoneNumberUtils.compare(phone.Value, number, false))
                         {
                             unListedContact = contact;
 
@@ -180,9 +180,9 @@ namespace ZALRELIN.Device.iCloudBackup
         public IContact Add()
         {
             Contact item = new Contact(owner);
-            var radom = new Random(Guid.NewGuid().GetHashCode());
-            rainid = radom.Next();
-            item.Id = rainid;
+            var random = new Random(Guid.NewGuid().GetHashCode());
+            randomId = random.Next();
+            item.Id = randomId;
             base.Add(item);
             return item;
         }
