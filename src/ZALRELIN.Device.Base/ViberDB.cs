@@ -201,9 +201,9 @@ namespace ZALRELIN.Device.Base
                 record.id = db.id;
                 record.time = DateTimeUtils.DateTimeFrom2001(db.date);
                 record.snippet = db.snippet;
-                foreach (DBMessage number in helper.ExecuteDataList<DBMessage>("select distinct p.ZPHONE as number from ZVIBERMESSAGE v join ZPHONENUMBER p on v.ZPHONENUMINDEX = p.ZMEMBER where v.ZCONVERSATION = @id and p.ZPHONE is not null", new SQLiteParameter("@id", db.id)))
+                foreach (DBMessage row in helper.ExecuteDataList<DBMessage>("select distinct p.ZPHONE as number from ZVIBERMESSAGE v join ZPHONENUMBER p on v.ZPHONENUMINDEX = p.ZMEMBER where v.ZCONVERSATION = @id and p.ZPHONE is not null", new SQLiteParameter("@id", db.id)))
                 {
-                    record.numberInfos.CheckAdd(number.number);
+                    record.numberInfos.CheckAdd(row.number);
                 }
                 threads.Add(record);
             }

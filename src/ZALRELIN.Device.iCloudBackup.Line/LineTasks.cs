@@ -69,8 +69,8 @@ namespace ZALRELIN.Device.iCloudBackup.Line
     /// <summary>表示将Line会话保存回手机的异步任务。</summary>
     internal class SaveLineThreadTask : SyncLineAsyncTask
     {
-        public SaveLineThreadTask(LineThread owner, SyncItemCompletedHandler completed, object userstate)
-            : base(owner, completed, userstate)
+        public SaveLineThreadTask(LineThread thread, SyncItemCompletedHandler itemCompleted, object userState)
+            : base(thread, itemCompleted, userState)
         {
         }
 
