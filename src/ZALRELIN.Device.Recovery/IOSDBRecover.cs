@@ -205,21 +205,21 @@ namespace ZALRELIN.Device.Recovery
         }
     }
 
-    /// <summary>A message of sms.db; Fill is written with the messages family.</summary>
+    /// <summary>A message of sms.db; Fill is in DRMessage.cs.</summary>
     public partial class DRMessage : DREntity { }
 
-    /// <summary>A call of the call history; Fill is written with the call-log family.</summary>
+    /// <summary>A call of the call history; Fill is in DRCallHistory.cs.</summary>
     public partial class DRCallHistory : DREntity { }
 
-    /// <summary>An event of Calendar.sqlitedb; Fill is written with the calendar family.</summary>
+    /// <summary>An event of Calendar.sqlitedb; Fill is in DRCalendarEvent.cs.</summary>
     public partial class DRCalendarEvent : DREntity { }
 
-    /// <summary>A note; Fill is written with the notes family.</summary>
+    /// <summary>A note; Fill is in DRNoteItem.cs.</summary>
     public partial class DRNoteItem : DREntity { }
 
-    /// <summary>A Safari history item; Fill is written with the Safari family.</summary>
+    /// <summary>A Safari history item; Fill is in DRSafariItem.cs.</summary>
     public partial class DRSafariItem : DREntity { }
 
-    /// <summary>A voicemail; Fill is written with the voicemail family.</summary>
+    /// <summary>A voicemail; Fill is in DRVoicemail.cs.</summary>
     public partial class DRVoicemail : DREntity { }
 }

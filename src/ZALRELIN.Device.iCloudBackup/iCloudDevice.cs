@@ -36,7 +36,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public StorageSpaceInfos StorageInfos { get { return storageInfos ?? (storageInfos = new StorageSpaceInfos(this)); } }
 
-        // Managers of the families, created on first use:
+        // The data managers, created on first use:
 
         private NotesManager notesManager;
         public NotesManager NotesManager { get { return notesManager ?? (notesManager = new NotesManager(this)); } }
