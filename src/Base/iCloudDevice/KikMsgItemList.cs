@@ -5,7 +5,7 @@ namespace ZALRELIN.Device.iCloudBackup
 {
     internal class KikMsgItemList : Base.BaseMsgItemList<KikMsgItem, IKikMsgItem>, IKikMsgItemList
     {
-        private KikManager smsManager = null;
+        private KikManager kikManager = null;
         private KikThread owner = null;
         private int autoId = 0;
         private bool isLoadAll;
@@ -13,14 +13,14 @@ namespace ZALRELIN.Device.iCloudBackup
         internal KikMsgItemList(KikThread thread)
         {
             owner = thread;
-            smsManager = thread.Owner;
+            kikManager = thread.Owner;
             isLoadAll = false;
         }
 
-        internal KikMsgItemList(KikManager smsManager)
+        internal KikMsgItemList(KikManager kikManager)
         {
-            this.smsManager = smsManager;
-            owner = new KikThread(smsManager);
+            this.kikManager = kikManager;
+            owner = new KikThread(kikManager);
             isLoadAll = true;
         }
 
@@ -56,7 +56,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 mtask.Add(item.GetSaveTask(itemCallback, userState));
             }
 
-            smsManager.AddTaskDelayCommit(mtask);
+            kikManager.AddTaskDelayCommit(mtask);
 
             return mtask;
         }
@@ -65,7 +65,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             KikMsgItem item = new KikMsgItem(owner, number, body);
             item.autoid = ++autoId;
-            item.Id = ++smsManager.maxMsgId;
+            item.Id = ++kikManager.maxMsgId;
 
             // Add item.
             this.Add(item);

@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.iCloudBackup
 {
     class WeChatMsgItemList : Base.BaseMsgItemList<WeChatMsgItem, IWeChatMsgItem>, IWeChatMsgItemList
     {
-        private WeChatManager smsManager;
+        private WeChatManager weChatManager;
         private WeChatThread owner;
 
         private bool isLoadAll;
@@ -21,17 +21,17 @@ namespace ZALRELIN.Device.iCloudBackup
         internal WeChatMsgItemList(WeChatThread thread)
         {
             this.owner = thread;
-            this.smsManager = thread.Owner;
+            this.weChatManager = thread.Owner;
         }
 
         /// <summary>
         /// 短信管理器的短信消息列表，用于加载所有短信息
         /// </summary>
-        /// <param name="smsManager"></param>
-        internal WeChatMsgItemList(WeChatManager smsManager)
+        /// <param name="weChatManager"></param>
+        internal WeChatMsgItemList(WeChatManager weChatManager)
         {
-            this.smsManager = smsManager;
-            this.owner = new WeChatThread(smsManager);
+            this.weChatManager = weChatManager;
+            this.owner = new WeChatThread(weChatManager);
             this.isLoadAll = true;
         }
 
@@ -71,7 +71,7 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 task.Add(item.GetSaveTask(itemCallback, userState));
             }
-            this.smsManager.AddTaskDelayCommit(task);
+            this.weChatManager.AddTaskDelayCommit(task);
             return task;
         }
 

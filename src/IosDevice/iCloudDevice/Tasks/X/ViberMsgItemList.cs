@@ -11,7 +11,7 @@ namespace ZALRELIN.Device.iCloudBackup
     /// </summary>
     class ViberMsgItemList : BaseMsgItemList<ViberMsgItem, IViberMsgItem>, IViberMsgItemList
     {
-        private ViberManager smsManager;
+        private ViberManager viberManager;
         private ViberThread owner;
 
         private int autoId;
@@ -20,13 +20,13 @@ namespace ZALRELIN.Device.iCloudBackup
         internal ViberMsgItemList(ViberThread thread)
         {
             this.owner = thread;
-            this.smsManager = thread.Owner;
+            this.viberManager = thread.Owner;
             this.isLoadAll = false;
         }
 
-        internal ViberMsgItemList(ViberManager smsManager)
+        internal ViberMsgItemList(ViberManager viberManager)
         {
-            this.smsManager = smsManager;
+            this.viberManager = viberManager;
             this.isLoadAll = true;
         }
 
@@ -59,7 +59,7 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 task.Add(item.GetSaveTask(itemCallback, userState));
             }
-            this.smsManager.AddTaskDelayCommit(task);
+            this.viberManager.AddTaskDelayCommit(task);
                 
             return task;
         }
@@ -72,7 +72,7 @@ namespace ZALRELIN.Device.iCloudBackup
             item.Record.state = status;
          
             item.autoid = ++autoId;
-            item.Id = ++smsManager.maxMsgId;
+            item.Id = ++viberManager.maxMsgId;
 
             this.Add(item);
                
@@ -83,7 +83,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             ViberMsgItem item = new ViberMsgItem(this.owner, number, body);
             item.autoid = ++autoId;
-            item.Id = ++smsManager.maxMsgId;
+            item.Id = ++viberManager.maxMsgId;
             this.Add(item);
             return item;
         }

@@ -385,7 +385,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
     internal class LineMsgItemList : BaseMsgItemList<LineMsgItem, ILineMsgItem>, ILineMsgItemList
     {
-        private LineManager smsManager;
+        private LineManager lineManager;
         private LineThread owner;
         private int autoId;
         private bool isLoadAll;
@@ -394,14 +394,14 @@ namespace ZALRELIN.Device.iCloudBackup
         internal LineMsgItemList(LineThread thread)
         {
             this.owner = thread;
-            this.smsManager = thread.Owner;
+            this.lineManager = thread.Owner;
             this.isLoadAll = false;
         }
 
-        internal LineMsgItemList(LineManager smsManager)
+        internal LineMsgItemList(LineManager lineManager)
         {
-            this.smsManager = smsManager;
-            this.owner = new LineThread(smsManager);
+            this.lineManager = lineManager;
+            this.owner = new LineThread(lineManager);
             this.isLoadAll = true;
         }
 
@@ -438,7 +438,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 composite.Add(item.GetSaveTask(itemCallback, userState));
             }
 
-            this.smsManager.AddTaskDelayCommit(composite);
+            this.lineManager.AddTaskDelayCommit(composite);
 
             return composite;
         }
@@ -449,7 +449,7 @@ namespace ZALRELIN.Device.iCloudBackup
             LineMsgItem item = new LineMsgItem(this.owner, sender, msg);
             item.Record.time = modifytime;
             item.autoid = ++this.autoId;
-            item.Id = ++this.smsManager.maxMsgId;
+            item.Id = ++this.lineManager.maxMsgId;
             this.Add(item);
 
             return item;
@@ -471,7 +471,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             LineMsgItem newItem = new LineMsgItem(owner, number, body);
             newItem.autoid = ++autoId;
-            newItem.Id = ++smsManager.maxMsgId;
+            newItem.Id = ++lineManager.maxMsgId;
             this.Add(newItem);
 
             return newItem;
