@@ -17,7 +17,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             this.version = version;
             this.backupDirectoryInfo = new PackageDirectoryInfo(this, packagePath);
-            this.device = new DeviceInfo(this, version);
+            this.deviceInfo = new DeviceInfo(this, version);
             Model = string.Empty;
             Manufacturer = Lang.Get(8331);
             OSVersion = version.ToString();
@@ -30,7 +30,7 @@ namespace ZALRELIN.Device.iCloudBackup
         /// </summary>
         public Version Version { get { return version; } }
 
-        public DeviceInfo DeviceInfo { get { return device; } }
+        public DeviceInfo DeviceInfo { get { return deviceInfo; } }
 
         public FileManager FileManager { get { return fileManager ?? (fileManager = new FileManager(this)); } }
 

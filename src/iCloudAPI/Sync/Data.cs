@@ -428,7 +428,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
     partial class iCloudDevice : DeviceInfoField, IDevice, IDeviceInfo
     {
-        DeviceInfo device;
+        DeviceInfo deviceInfo;
         private MDeviceBatteryStatus m_BatteryStatus;
         private string encoding;
         private DeviceSyncState _SyncState;
@@ -438,7 +438,7 @@ namespace ZALRELIN.Device.iCloudBackup
         protected HardwareInfoCollection HardwareInfo = new HardwareInfoCollection();
         public iCloudDevice(DeviceInfo device, string osversion)
         {
-            this.device = device;
+            this.deviceInfo = device;
             Model = string.Empty;
             Manufacturer = Lang.Get(8331);
             OSVersion = osversion;
