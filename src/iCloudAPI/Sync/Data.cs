@@ -22,8 +22,8 @@ namespace ZALRELIN.Device.iCloudBackup
         string uniqueID;
         public RecordBase()
         {
-            Random rd = new Random(Guid.NewGuid().GetHashCode());
-            deviceRecordID = rd.Next();
+            Random random = new Random(Guid.NewGuid().GetHashCode());
+            deviceRecordID = random.Next();
             uniqueID = Guid.NewGuid().ToString(Lang.Get(7896));
         }
         [XmlIgnore]
@@ -60,9 +60,9 @@ namespace ZALRELIN.Device.iCloudBackup
         public SMSGroupRecord() { }
         public override void SetUniqueID(string value)
         {
-            string[] groupid = value.Split('/');
-            if (groupid.Length > 1)
-                Int32.TryParse(groupid[1], out deviceRecordID);
+            string[] parts = value.Split('/');
+            if (parts.Length > 1)
+                Int32.TryParse(parts[1], out deviceRecordID);
         }
         public override string GetUniqueID() { return string.Format(Lang.Get(7899), deviceRecordID); }
     }
@@ -430,11 +430,11 @@ namespace ZALRELIN.Device.iCloudBackup
     {
         DeviceInfo deviceInfo;
         private MDeviceBatteryStatus m_BatteryStatus;
-        private string encoding;
+        private string twoLetterRegionName;
         private DeviceSyncState _SyncState;
-        private int m_BackupVersion;
-        private SyncCompletedHandler SyncCompletedHandler;
-        private EventHandler DisplayNameChangedHandler;
+        private int syncVersion;
+        private SyncCompletedHandler syncCompletedHandler;
+        private EventHandler displayNameChangedHandler;
         protected HardwareInfoCollection HardwareInfo = new HardwareInfoCollection();
         public iCloudDevice(DeviceInfo device, string osversion)
         {
@@ -446,21 +446,21 @@ namespace ZALRELIN.Device.iCloudBackup
         public void Close(ObjectStatus status) { }
         public MDeviceBatteryStatus BatteryStatus { get { return m_BatteryStatus; } private set { m_BatteryStatus = value; } }
         public bool EnableWifiSync { get { return true; } }
-        public string TwoLetterRegionName { get { return encoding; } set { encoding = value; } }
+        public string TwoLetterRegionName { get { return twoLetterRegionName; } set { twoLetterRegionName = value; } }
         public IHardwareInfo HWInfo { get { return HardwareInfo; } }
         public DateTime ConnectedTime { get { return DateTime.Now; } }
         public SyncAsyncResult BeginSync(SyncCompletedHandler callback, object asyncState)
         {
-            SyncCompletedAsyncResult icar = CreateSync(callback, asyncState);
-            bool cacheresult = icar.Start();
-            return icar;
+            SyncCompletedAsyncResult asyncResult = CreateSync(callback, asyncState);
+            bool cacheresult = asyncResult.Start();
+            return asyncResult;
         }
         public SyncCompletedAsyncResult CreateSync(SyncCompletedHandler callback, object asyncState)
         {
-            SyncCompletedAsyncResult icar = new SyncCompletedAsyncResult(RunSync, null, callback, asyncState);
-            return icar;
+            SyncCompletedAsyncResult asyncResult = new SyncCompletedAsyncResult(RunSync, null, callback, asyncState);
+            return asyncResult;
         }
-        private bool RunSync(SyncCompletedAsyncResult result, object obj)
+        private bool RunSync(SyncCompletedAsyncResult result, object workState)
         {
             SyncInternal();
             OnSyncCompleted(result.CreateEventArgs(true));
@@ -488,18 +488,18 @@ namespace ZALRELIN.Device.iCloudBackup
         }
         private void OnSyncCompleted(SyncCompletedEventArgs e)
         {
-            SyncCompletedHandler h = SyncCompletedHandler;
+            SyncCompletedHandler h = syncCompletedHandler;
             if (h != null)
                 h(this, e);
         }
         private void OnDisplayNameChanged(EventArgs e)
         {
-            EventHandler h = DisplayNameChangedHandler;
+            EventHandler h = displayNameChangedHandler;
             if (h != null)
                 h(this, e);
         }
         public DeviceSyncState SyncState { get { return _SyncState; } private set { _SyncState = value; } }
-        public int SyncVersion { get { return m_BackupVersion; } private set { m_BackupVersion = value; } }
+        public int SyncVersion { get { return syncVersion; } private set { syncVersion = value; } }
         public DeviceOSType OsType { get { return DeviceOSType.ICloud; } set { } }
         public VersionType VersionType { get { return VersionType.Win32; } }
         public event SyncCompletedHandler SyncCompleted
@@ -509,18 +509,18 @@ namespace ZALRELIN.Device.iCloudBackup
                 SyncCompletedHandler oldHandler, newHandler;
                 do
                 {
-                    oldHandler = SyncCompletedHandler;
+                    oldHandler = syncCompletedHandler;
                     newHandler = (SyncCompletedHandler)Delegate.Combine(oldHandler, value);
-                } while (Interlocked.CompareExchange(ref SyncCompletedHandler, newHandler, oldHandler) != oldHandler);
+                } while (Interlocked.CompareExchange(ref syncCompletedHandler, newHandler, oldHandler) != oldHandler);
             }
             remove
             {
                 SyncCompletedHandler oldHandler, newHandler;
                 do
                 {
-                    oldHandler = SyncCompletedHandler;
+                    oldHandler = syncCompletedHandler;
                     newHandler = (SyncCompletedHandler)Delegate.Remove(oldHandler, value);
-                } while (Interlocked.CompareExchange(ref SyncCompletedHandler, newHandler, oldHandler) != oldHandler);
+                } while (Interlocked.CompareExchange(ref syncCompletedHandler, newHandler, oldHandler) != oldHandler);
             }
         }
         public event EventHandler DisplayNameChanged
@@ -530,18 +530,18 @@ namespace ZALRELIN.Device.iCloudBackup
                 EventHandler oldHandler, newHandler;
                 do
                 {
-                    oldHandler = DisplayNameChangedHandler;
+                    oldHandler = displayNameChangedHandler;
                     newHandler = (EventHandler)Delegate.Combine(oldHandler, value);
-                } while (Interlocked.CompareExchange(ref DisplayNameChangedHandler, newHandler, oldHandler) != oldHandler);
+                } while (Interlocked.CompareExchange(ref displayNameChangedHandler, newHandler, oldHandler) != oldHandler);
             }
             remove
             {
                 EventHandler oldHandler, newHandler;
                 do
                 {
-                    oldHandler = DisplayNameChangedHandler;
+                    oldHandler = displayNameChangedHandler;
                     newHandler = (EventHandler)Delegate.Remove(oldHandler, value);
-                } while (Interlocked.CompareExchange(ref DisplayNameChangedHandler, newHandler, oldHandler) != oldHandler);
+                } while (Interlocked.CompareExchange(ref displayNameChangedHandler, newHandler, oldHandler) != oldHandler);
             }
         }
         public event DeviceStatusChangedHandler StatusChanged { add { } remove { } }
