@@ -452,13 +452,12 @@ namespace ZALRELIN.Device.iCloudBackup
         public SyncAsyncResult BeginSync(SyncCompletedHandler callback, object asyncState)
         {
             SyncCompletedAsyncResult asyncResult = CreateSync(callback, asyncState);
-            bool cacheresult = asyncResult.Start();
+            asyncResult.Start();
             return asyncResult;
         }
         public SyncCompletedAsyncResult CreateSync(SyncCompletedHandler callback, object asyncState)
         {
-            SyncCompletedAsyncResult asyncResult = new SyncCompletedAsyncResult(RunSync, null, callback, asyncState);
-            return asyncResult;
+            return new SyncCompletedAsyncResult(RunSync, null, callback, asyncState);
         }
         private bool RunSync(SyncCompletedAsyncResult result, object workState)
         {
