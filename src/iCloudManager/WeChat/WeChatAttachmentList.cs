@@ -8,11 +8,11 @@ namespace ZALRELIN.Device.iCloudBackup
 {
     class WeChatAttachmentList : Base.BaseAttachmentList<WeChatAttachment, IWeChatAttachment>, IWeChatAttachmentList
     {
-        private WeChatMsgItem smsItem;
+        private WeChatMsgItem msgItem;
 
-        public WeChatAttachmentList(WeChatMsgItem smsItem)
+        public WeChatAttachmentList(WeChatMsgItem msgItem)
         {
-            this.smsItem = smsItem;
+            this.msgItem = msgItem;
         }
 
 
@@ -20,7 +20,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public IAttachment Add(string title, string fileName, string mimeType, MediaType mediaType)
         {
-            WeChatAttachment item = new WeChatAttachment(this.smsItem, title, fileName, mimeType, mediaType);
+            WeChatAttachment item = new WeChatAttachment(this.msgItem, title, fileName, mimeType, mediaType);
             this.Add(item);
             return item;
         }
@@ -40,7 +40,7 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 task.Add(item.GetSaveTask(itemCallback, userState));
             }
-            this.smsItem.Thread.Owner.AddTaskDelayCommit(task);
+            this.msgItem.Thread.Owner.AddTaskDelayCommit(task);
             return task;
         }
 
@@ -48,7 +48,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             get
             {
-                return this.smsItem;
+                return this.msgItem;
             }
         }
 

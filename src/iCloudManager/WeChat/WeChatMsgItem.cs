@@ -40,12 +40,12 @@ namespace ZALRELIN.Device.iCloudBackup
         public override void Assign(object source)
         {
             base.Assign(source);
-            IWeChatMsgItem txtsrc = source as IWeChatMsgItem;
-            if (txtsrc != null)
+            IWeChatMsgItem sourceItem = source as IWeChatMsgItem;
+            if (sourceItem != null)
             {
-                this.TableId = txtsrc.TableId;
-                this.ServerId = txtsrc.ServerId;
-                this.MsgType = txtsrc.MsgType;
+                this.TableId = sourceItem.TableId;
+                this.ServerId = sourceItem.ServerId;
+                this.MsgType = sourceItem.MsgType;
             }
         }
 

@@ -45,16 +45,16 @@ namespace ZALRELIN.Device.iCloudBackup
 
         #region IWeChatMsgItemList 成员
 
-        IWeChatMsgItem IWeChatMsgItemList.Find(Int64 servierid)
+        IWeChatMsgItem IWeChatMsgItemList.Find(Int64 serverId)
         {
-            return this.Find(servierid);
+            return this.Find(serverId);
         }
 
-        public WeChatMsgItem Find(Int64 servierid)
+        public WeChatMsgItem Find(Int64 serverId)
         {
             foreach (WeChatMsgItem item in this)
             {
-                if (item.ServerId == servierid)
+                if (item.ServerId == serverId)
                 {
                     return item;
                 }

@@ -52,14 +52,14 @@ namespace ZALRELIN.Device.iCloudBackup
         public override void Assign(object source)
         {
             base.Assign(source);
-            IWeChatThread chatsrc = source as IWeChatThread;
-            if (chatsrc != null)
+            IWeChatThread sourceThread = source as IWeChatThread;
+            if (sourceThread != null)
             {
-                this.Id = chatsrc.Id;
-                this.HeadImage = chatsrc.HeadImage;
-                this.Snippet = ((IMsgThread)chatsrc).Snippet;
+                this.Id = sourceThread.Id;
+                this.HeadImage = sourceThread.HeadImage;
+                this.Snippet = ((IMsgThread)sourceThread).Snippet;
 
-                this.UnReadCount = chatsrc.UnReadCount;
+                this.UnReadCount = sourceThread.UnReadCount;
             }
         }
 

@@ -95,9 +95,9 @@ namespace ZALRELIN.Device.iCloudBackup
 
         static bool ContainsNumber(string value, IEnumerable<string> list)
         {
-            foreach (string l in list)
+            foreach (string number in list)
             {
-                if (PhoneNumberUtils.compare(value, l, true))
+                if (PhoneNumberUtils.compare(value, number, true))
                 {
                     return true;
                 }
