@@ -25,7 +25,7 @@ namespace ZALRELIN.Device.iCloudBackup
         private int maxfolderId;
         private int maxphotoId;
         private string libraryUUID;
-        private List<IOSPhotoRecord> CameraList = new List<IOSPhotoRecord>();
+        private List<IOSPhotoRecord> cameraVideos = new List<IOSPhotoRecord>();
 
         internal PhotoManager(iCloudDevice device)
         {
@@ -307,7 +307,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 }
 
                 folderList.ListClear();
-                CameraList.Clear();
+                cameraVideos.Clear();
                 task.IncStep();
 
                 #endregion
@@ -357,7 +357,7 @@ namespace ZALRELIN.Device.iCloudBackup
                                         Photo photo;
                                         if (photoInfo.mediaType == MediaType.Photo) { photo = new Photo(folder, photoInfo); }
                                         else if (photoInfo.mediaType == MediaType.CamPhoto) { photo = new CamPhoto(folder, photoInfo); }
-                                        else { photo = null; if (folder.Category == MediaFolderCategory.Camera) CameraList.Add(photoInfo); }
+                                        else { photo = null; if (folder.Category == MediaFolderCategory.Camera) cameraVideos.Add(photoInfo); }
                                         if (photo != null)
                                         {
                                             photo.Path = dest;
@@ -427,7 +427,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             get
             {
-                return CameraList;
+                return cameraVideos;
             }
         }
         #endregion
@@ -988,8 +988,8 @@ namespace ZALRELIN.Device.iCloudBackup
             this.Record.order = order;
         }
 
-        public FavoriteItem( FavoriteFolder parent,string forderId, string photoId,bool isNewAdded)
-            : this(parent,forderId, photoId, 0,isNewAdded)
+        public FavoriteItem( FavoriteFolder parent,string folderId, string photoId,bool isNewAdded)
+            : this(parent,folderId, photoId, 0,isNewAdded)
         {
         }
 
@@ -1439,8 +1439,8 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public IPhoto Add(string destFileName)
         {
-            DateTime dtime = DateTime.Now;
-            return Add(destFileName,MediaType.Photo,dtime, dtime);
+            DateTime now = DateTime.Now;
+            return Add(destFileName,MediaType.Photo,now, now);
         }
 
         public IPhoto Add(string destFileName, MediaType mediaType,DateTime createTime, DateTime modifiedTime)
