@@ -271,8 +271,8 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             foreach (BaseIOSBookmarkRecord record in dbHelper.GetItems())
             {
-                IBookmark temp = this.owner.Bookmarks.Find(record.id);
-                if (temp == null)
+                IBookmark existing = this.owner.Bookmarks.Find(record.id);
+                if (existing == null)
                 {
                     Bookmark newBookmark = new Bookmark(this.owner, record);
                     this.owner.Bookmarks.ListAdd(newBookmark);

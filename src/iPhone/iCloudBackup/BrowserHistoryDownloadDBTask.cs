@@ -53,16 +53,16 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public static string GetLocalDBPath(iCloudDevice device)
         {
-            string localPath_iOS5;
+            string localPath;
             if (device.Version.Major >= 5)
             {
-                localPath_iOS5 = device.BackupDirectoryInfo.BrowserHistoryDBFullPath_iOS5;
+                localPath = device.BackupDirectoryInfo.BrowserHistoryDBFullPath_iOS5;
             }
             else
             {
-                localPath_iOS5 = device.BackupDirectoryInfo.BrowserHistoryDBFullPath;
+                localPath = device.BackupDirectoryInfo.BrowserHistoryDBFullPath;
             }
-            return localPath_iOS5;
+            return localPath;
         }
 
         public BrowserHistoryManager Owner

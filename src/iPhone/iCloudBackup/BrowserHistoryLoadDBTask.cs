@@ -16,15 +16,15 @@ namespace ZALRELIN.Device.iCloudBackup
         }
         protected override bool OnWork(object workUserState)
         {
-            BrowserHistoryDownloadDBTask downTask = new BrowserHistoryDownloadDBTask(this.owner, this.loadKind, this.ParentTaskStartTime, null, null);
-            bool result = this.ExecuteTask(downTask, 0.95);
+            BrowserHistoryDownloadDBTask downloadTask = new BrowserHistoryDownloadDBTask(this.owner, this.loadKind, this.ParentTaskStartTime, null, null);
+            bool result = this.ExecuteTask(downloadTask, 0.95);
             this.IncStep();
             if (result)
             {
-                result = this.ExecuteTask(new BrowserHistoryDBParseTask(this.owner, downTask.BrowserHistoryDBPath), 0.05);
+                result = this.ExecuteTask(new BrowserHistoryDBParseTask(this.owner, downloadTask.BrowserHistoryDBPath), 0.05);
                 if (loadWay.IsInclude(MobileResLoadWay.AndRecovery))
                 {
-                    this.ExecuteTask(new BrowserHistoryDBRecoveryTask(this.owner, downTask.BrowserHistoryDBPath), this.RemainWeight);
+                    this.ExecuteTask(new BrowserHistoryDBRecoveryTask(this.owner, downloadTask.BrowserHistoryDBPath), this.RemainWeight);
                 }
             }
             return result && base.OnWork(workUserState);

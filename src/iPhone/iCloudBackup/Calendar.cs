@@ -108,11 +108,11 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public ICalendar Find(int id)
         {
-            foreach (Calendar calenadar in this)
+            foreach (Calendar calendar in this)
             {
-                if (calenadar.Id == id)
+                if (calendar.Id == id)
                 {
-                    return calenadar;
+                    return calendar;
                 }
             }
             return null;
