@@ -63,10 +63,10 @@ namespace ZALRELIN.Device.iCloudBackup
 			if (!string.IsNullOrEmpty(localPath))
 			{
 
-				FileInfo info1 = new FileInfo(localPath);
-				if (info1.Exists)
+				FileInfo fileInfo = new FileInfo(localPath);
+				if (fileInfo.Exists)
 				{
-					this.Record.Size = info1.Length;
+					this.Record.Size = fileInfo.Length;
 				}
 			}
 
@@ -92,9 +92,9 @@ namespace ZALRELIN.Device.iCloudBackup
 				{
 					foreach (var ext in exts)
 					{
-						string onePath = string.Format("Previews/{0}.{1}", record.thumbname, ext);
+						string previewPath = string.Format("Previews/{0}.{1}", record.thumbname, ext);
 						string thumbFileName;
-						string fullPath = this.owner.Owner.Owner.Device.BackupDirectoryInfo.GetNoteAttachmentPath(onePath, out thumbFileName);
+						string fullPath = this.owner.Owner.Owner.Device.BackupDirectoryInfo.GetNoteAttachmentPath(previewPath, out thumbFileName);
 						if (!string.IsNullOrEmpty(fullPath))
 						{
 							FileInfo info = new FileInfo(fullPath);

@@ -94,8 +94,8 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 FileInfo fileInfo = new FileInfo(dbFile);
                 this.dbSize = fileInfo.Length;
-                NotesDBParseTask ndt = new NotesDBParseTask(this, dbFile);
-                result = task.ExecuteTask(ndt);
+                NotesDBParseTask parseTask = new NotesDBParseTask(this, dbFile);
+                result = task.ExecuteTask(parseTask);
                 if (MobileResLoadWayHelper.IsInclude(loadWay, MobileResLoadWay.Recover))
                 {
                     NotesDBRecoveryTask dbRecoveryTask = new NotesDBRecoveryTask(this, dbFile);
