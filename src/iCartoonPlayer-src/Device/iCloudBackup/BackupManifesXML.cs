@@ -100,14 +100,14 @@ namespace ZALRELIN.Device.iCloudBackup
                             {
                                 foreach (var item in manifestRoot.files)
                                 {
-                                    var item2 = new MBFileRecord();
-                                    item2.Key = item.hashName;
-                                    item2.Domain = item.domain;
-                                    item2.Path = item.relativePath;
-                                    item2.FileType = (MbdbFileType)((byte)item.type);
-                                    item2.FileLength = item.size;
+                                    var record = new MBFileRecord();
+                                    record.Key = item.hashName;
+                                    record.Domain = item.domain;
+                                    record.Path = item.relativePath;
+                                    record.FileType = (MbdbFileType)((byte)item.type);
+                                    record.FileLength = item.size;
 
-                                    files[item.hashName] = item2;
+                                    files[item.hashName] = record;
                                 }
                             }
                         }
