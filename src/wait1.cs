@@ -114,16 +114,16 @@ namespace ZALRELIN.Device.iCloudBackup {
                     string filePath;
                     IEnumerable<RingtoneInfo>
                         ringtoneInfos = RingtoneInfo.FromFile(device.BackupDirectoryInfo.RingtonesPlistFullPath),
-                        purchasRingtoneInfos = RingtoneInfo.FromFile(device.BackupDirectoryInfo.PurchasesRingtonesPlistFullPath);
+                        purchaseRingtoneInfos = RingtoneInfo.FromFile(device.BackupDirectoryInfo.PurchasesRingtonesPlistFullPath);
 
                     //enume { with extension "m4r" }
-                    foreach (MBFileRecord microFile in db.SearchItems(new BackupSearchRole(
+                    foreach (MBFileRecord fileRecord in db.SearchItems(new BackupSearchRole(
                         tonesDomain,
                         BackupPathMatchType.KindExtension,
                         new [] {"m4r"}))) {
-                        filePath = device.BackupDirectoryInfo.GetBackupFilePath(microFile.FileId);
+                        filePath = device.BackupDirectoryInfo.GetBackupFilePath(fileRecord.FileId);
                         if (File.Exists(filePath)) {
-                            string fileName = UnixPath.GetFileName(microFile.Path);
+                            string fileName = UnixPath.GetFileName(fileRecord.Path);
                             var ringtoneType = RingtoneType.Default;
                             string toneGuid = string.Empty;
                             string name = UnixPath.GetFileNameWithoutExtension(fileName);
@@ -138,7 +138,7 @@ namespace ZALRELIN.Device.iCloudBackup {
 
                             ringtoneType = GetRingtoneType(toneGuid);
                             if (ringtoneType == RingtoneType.Default) {
-                                foreach (RingtoneInfo purchaseRingtoneInfo in purchasRingtoneInfos) {
+                                foreach (RingtoneInfo purchaseRingtoneInfo in purchaseRingtoneInfos) {
                                     if (0 == string.Compare(purchaseRingtoneInfo.FileName, fileName)) {
                                         name = purchaseRingtoneInfo.Name;
                                         toneGuid = purchaseRingtoneInfo.GUID;

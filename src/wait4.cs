@@ -9,7 +9,7 @@ using ZALRELIN.Device.IOS.Protocols;
 namespace ZALRELIN.Device.iCloudBackup {
     internal class SMSManager : ISmsManager {
         private iCloudDevice device;
-        private SmsCapacitabilities capacitities = SmsCapacitabilities.Read | SmsCapacitabilities.Delete;
+        private SmsCapacitabilities capacitabilities = SmsCapacitabilities.Read | SmsCapacitabilities.Delete;
 
         private SmsThreadList threads;
         private SmsItemList allSms;
@@ -89,7 +89,7 @@ namespace ZALRELIN.Device.iCloudBackup {
         }
 
         public SmsCapacitabilities Capacitabilities {
-            get { return capacitities; }
+            get { return capacitabilities; }
         }
 
         public string[] SupportFileExtensions {

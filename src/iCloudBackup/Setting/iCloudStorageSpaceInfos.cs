@@ -19,7 +19,7 @@ namespace ZALRELIN.Device.iCloudBackup {
             externalCard = new StorageSpaceInfo(StoreMedium.ExternalCard, "ExternalCard");
         }
 
-        private void OnMousetedChanged(){
+        private void OnMountedChanged(){
             EventHandler handler = MountedChanged;
             if (handler != null)
             {
