@@ -296,7 +296,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     Dictionary<string, Photo> all_old_photos_folder = new Dictionary<string, Photo>();
                     for (int i = folder.Items.Count - 1; i >= 0; i--)
                     {
-                        Photo photo = (Photo)folder.Items[i];
+                        Photo photo = folder.Items[i];
                         if ((photo.Attributes & MediaAttributes.NewAdded) == MediaAttributes.NewAdded || (photo.Attributes & MediaAttributes.ItemAdded) == MediaAttributes.ItemAdded)
                         {
                             all_old_photos_folder.Add(photo.UID, photo);
@@ -392,7 +392,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     task.IncStep();
                     SyncState = SyncState.Success;
 
-                    ((DataItemListInternal)folderList).IncVersion();
+                    folderList.IncVersion();
                     return true;
                 }
                 catch ( Exception exc )
@@ -414,7 +414,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 Loger.Error("<iCloud_Photo> db Path not Exists:" + device.BackupDirectoryInfo.PhotoDBFullPath);
             }
             SyncState = SyncState.Failed;
-            ((DataItemListInternal)folderList).IncVersion();
+            folderList.IncVersion();
             return false;
         }
 
@@ -477,7 +477,7 @@ namespace ZALRELIN.Device.iCloudBackup
             Dictionary<string, FavoriteFolder> library = new Dictionary<string, FavoriteFolder>();
             for ( int i = this.Count - 1; i >= 0; i-- )
             {
-                FavoriteFolder folder = (FavoriteFolder)this[i];
+                FavoriteFolder folder = this[i];
                 if ( ( folder.Attributes & MediaAttributes.NewAdded ) == MediaAttributes.NewAdded )
                 {
                     favoritesOnPhone.Add( folder );
@@ -956,7 +956,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             get
             {
-                return (FavoriteItem)base[index];
+                return base[index];
             }
             set
             {
@@ -1199,7 +1199,7 @@ namespace ZALRELIN.Device.iCloudBackup
             this.owner = owner;
             this.photos = new PhotoList(this);
             this.attrs = MediaAttributes.NewAdded | MediaAttributes.SupportEditing | MediaAttributes.SupportRenaming | MediaAttributes.OnPhone;
-            ((DataItemListInternal)photos).ItemChanged += new DataItemChangeEventHandler(photos_ItemChanged);
+            photos.ItemChanged += new DataItemChangeEventHandler(photos_ItemChanged);
             this.Record = new IOSPhotoFolderRecord(id, Guid.NewGuid().ToString(), title, category,AlbumType.NormalAlbum);
         }
 
@@ -1207,7 +1207,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             this.owner = owner;
             this.photos = new PhotoList(this);
-            ((DataItemListInternal)this.photos).ItemChanged += new DataItemChangeEventHandler(photos_ItemChanged);
+            this.photos.ItemChanged += new DataItemChangeEventHandler(photos_ItemChanged);
             this.attrs = MediaAttributes.None;
 
             MediaFolderCategory category = albumInfo.category;
@@ -1417,7 +1417,7 @@ namespace ZALRELIN.Device.iCloudBackup
         protected override void OnItemCommited(DataItemCommitEventArgs e)
         {
             base.OnItemCommited(e);
-            ((DataItemListInternal)folder.Owner.Folders).IncVersion();
+            folder.Owner.Folders.IncVersion();
         }
 
         IPhoto IPhotoList.Find(object id)
