@@ -123,7 +123,7 @@ namespace ZALRELIN.Device.iCloudBackup {
         }
 
         public IAsyncTask Save(SyncCompletedHandler callback, object userStat) {
-            return Save(callback, (SyncItemCompletedHandler)null, null);
+            return Save(callback, null, null);
         }
 
         public IAsyncTask Save(SyncCompletedHandler completed, SyncItemCompletedHandler itemCallback, object userState) {

@@ -68,7 +68,7 @@ namespace ZALRELIN.Device.iCloudBackup {
 
         IMsgThread IMobileList<IMsgThread>.this[int index] {
             get {
-                return (IMsgThread)base[index];
+                return base[index];
             }
         }
 

@@ -99,7 +99,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public IAsyncTask Commit()
         {
-            return this.Commit(-1, null, (object)null);
+            return this.Commit(-1, null, null);
         }
 
         public IAsyncTask Commit(SyncCompletedHandler callback, object userState)

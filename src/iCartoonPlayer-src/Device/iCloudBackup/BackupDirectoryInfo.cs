@@ -455,7 +455,7 @@ namespace ZALRELIN.Device.iCloudBackup
                         var manifestXmlFile = dir.GetFile("Manifest.xml");
                         if (manifestXmlFile.Exists)
                         {
-                            var temp = new BackupManifesXML((IFileProvider)manifestXmlFile, false);
+                            var temp = new BackupManifesXML(manifestXmlFile, false);
                             if (manifestDB != null)
                             {
                                 manifestDB.UpdateItems(temp.GetItems());
@@ -470,7 +470,7 @@ namespace ZALRELIN.Device.iCloudBackup
                         var manifestDBFile = dir.GetFile("Manifest.db");
                         if (manifestDBFile.Exists)
                         {
-                            IBackupManifestDB temp = BackupManifestDB.Create((IFileProvider)manifestDBFile, false);
+                            IBackupManifestDB temp = BackupManifestDB.Create(manifestDBFile, false);
                             if (manifestDB != null)
                             {
                                 manifestDB.UpdateItems(temp.GetItems());

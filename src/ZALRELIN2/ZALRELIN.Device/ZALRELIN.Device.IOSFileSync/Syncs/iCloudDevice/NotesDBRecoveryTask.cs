@@ -64,7 +64,7 @@ namespace ZALRELIN.Device.iCloudBackup
 				}
 				else if(owner.Folders.Count>0)
 				{
-					folder = (NoteFolder)owner.Folders[0];
+					folder = owner.Folders[0];
 				}
 				if (folder == null)
 				{
