@@ -218,8 +218,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             get
             {
-                var iOS12_RecordingDBPath = GetBackupFilePath("d772584b01fa324f5e88f2775869130f56a46e02");
-                return iOS12_RecordingDBPath;
+                return GetBackupFilePath("d772584b01fa324f5e88f2775869130f56a46e02");
             }
         }
 
@@ -278,8 +277,7 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             get
             {
-                var path = GetBackupFilePath("7e827c94bd01f970a963078e2f9d6f5182c2d31e");
-                return path;
+                return GetBackupFilePath("7e827c94bd01f970a963078e2f9d6f5182c2d31e");
             }
         }
 
@@ -412,32 +410,28 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             string filepath = "CameraRollDomain-Media/" + path;
             hashName = HashHelper.ComputeSHA1(filepath, Encoding.UTF8, false);
-            var file = GetBackupFilePath(hashName);
-            return file;
+            return GetBackupFilePath(hashName);
         }
 
         internal string GetRecordingPath(string path, out string hashName)
         {
             var filepath = "MediaDomain-Media/Recordings/" + path;
             hashName = HashHelper.ComputeSHA1(filepath, Encoding.UTF8, false);
-            var file = GetBackupFilePath(hashName);
-            return file;
+            return GetBackupFilePath(hashName);
         }
 
 		internal string GetNoteAttachmentPath(string path, out string hashName)
         {
             var filepath = "AppDomainGroup-group.com.apple.notes-" + path;
             hashName = HashHelper.ComputeSHA1(filepath, Encoding.UTF8, false);
-            var file = GetBackupFilePath(hashName);
-            return file;
+            return GetBackupFilePath(hashName);
         }
 
         internal string GetVoicemailPath(string name, out string hashName)
         {
             string filepath = "HomeDomain-Library/Voicemail/" + name;
             hashName = HashHelper.ComputeSHA1(filepath, Encoding.UTF8, false);
-            var file = GetBackupFilePath(hashName);
-            return file;
+            return GetBackupFilePath(hashName);
         }
 
         #region ManifestDB

@@ -125,7 +125,6 @@ namespace ZALRELIN.Device.iCloudBackup
                 {
                     Load();
                 }
-                var consumer = source as IFileConsumer;
             }
         }
         #endregion
