@@ -39,8 +39,7 @@ namespace ZALRELIN.Device.iCloudBackup
             if (syncState == ZALRELIN.Device.Base.SyncState.Unknown)
             {
                 AsyncTask task = GetLoadTask(SyncLoadKind.All, MobileResLoadWay.NormalRes, null, null);
-                bool DoRet = parentTask.ExecuteTask(task);
-                return DoRet;
+                return parentTask.ExecuteTask(task);
             }
             return true;
         }

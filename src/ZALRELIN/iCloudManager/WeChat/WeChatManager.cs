@@ -140,9 +140,8 @@ namespace ZALRELIN.Device.iCloudBackup
         private bool DoCommit(AsyncTask task, object userState)
         {
             if (this.threads != null) this.threads.MarkStatDirtied();
-            bool result = true;
 
-            return result;
+            return true;
         }
 
         public IAsyncTask ClearAll(bool needLoad, SyncCompletedHandler completed,  object userState)
