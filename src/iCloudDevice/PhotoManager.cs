@@ -542,17 +542,7 @@ namespace ZALRELIN.Device.iCloudBackup
                     }
                 }
 
-                foreach (FavoriteFolder folder in library.Values)
-                {
-                    this.ListAdd(folder);
-                }
-                foreach (FavoriteFolder folder in favoritesOnPhone)
-                {
-                    if (!library.ContainsKey(folder.UID))
-                    {
-                        this.ListAdd(folder);
-                    }
-                }
+                AddKeptFolders(library, favoritesOnPhone);
 
                 this.IncVersion();
                 syncState = SyncState.Success;
@@ -560,23 +550,28 @@ namespace ZALRELIN.Device.iCloudBackup
             }
             catch
             {
-                foreach (FavoriteFolder folder in library.Values)
-                {
-                    this.ListAdd(folder);
-                }
-                foreach (FavoriteFolder folder in favoritesOnPhone)
-                {
-                    if (!library.ContainsKey(folder.UID))
-                    {
-                        this.ListAdd(folder);
-                    }
-                }
+                AddKeptFolders(library, favoritesOnPhone);
                 syncState = SyncState.Failed;
                 throw;
             }
             finally
             {
                 owner.EndRead();
+            }
+        }
+
+        private void AddKeptFolders(Dictionary<string, FavoriteFolder> library, List<FavoriteFolder> favoritesOnPhone)
+        {
+            foreach (FavoriteFolder folder in library.Values)
+            {
+                this.ListAdd(folder);
+            }
+            foreach (FavoriteFolder folder in favoritesOnPhone)
+            {
+                if (!library.ContainsKey(folder.UID))
+                {
+                    this.ListAdd(folder);
+                }
             }
         }
         #endregion
