@@ -130,7 +130,6 @@ namespace ZALRELIN.Device.IOS
                 using (System.IO.FileStream fs1 = new System.IO.FileStream(Filepath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                 {
                     fs1.Read(Filebuff, 0, (int)fi.Length);
-                    fs1.Close();
                 }
             }
             catch (System.Exception e)
