@@ -77,6 +77,10 @@ namespace ZALRELIN.Device.iCloudBackup.Tests
                 Assert.True(Run(device.RingtoneManager.Load(null, null)));
                 Assert.Equal(new[] { "My Song ABCD.m4r 3 6", "Other Other.m4r 0 2" },
                     ((RingtoneList)device.RingtoneManager.Ringtones).Select(r => r.Title + " " + r.FileName + " " + (int)r.Type + " " + r.Size).OrderBy(r => r).ToArray());
+                Ringtone song = ((RingtoneList)device.RingtoneManager.Ringtones).Single(r => r.Title == "My Song");
+                using (Stream playing = song.Open(FileStreamAccess.Read, FileOptions.None))
+                using (Stream exporting = song.Open(FileStreamAccess.Read, FileOptions.None))
+                    Assert.Equal(new[] { 6L, 6L }, new[] { playing.Length, exporting.Length });
                 SoundSettingManager sound = device.Settings.SoundSetting;
                 Assert.Equal(new object[] { "itunes:5E9B0F06B7A1B5C3", "system:Ding", "", false, true },
                     new object[] { sound.CallRingtone, sound.NewmailRingtone, sound.VoicemailRingtone, sound.SilentVibrate, sound.RingVibrate });

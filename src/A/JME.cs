@@ -25,7 +25,7 @@ namespace A
 
         public Stream EB(string path, ZIL mode, FileOptions options)
         {
-            return File.Open(path, FileMode.Open);
+            return new ZALRELIN.Device.FileMediaHelper(path).Open((ZALRELIN.Device.FileStreamAccess)mode, options);
         }
     }
 }

@@ -482,7 +482,7 @@ namespace A
 		}
 
 		public Stream EB(ZIL mode, FileOptions options) {
-			return File.Open(this.LB, FileMode.Open);
+			return new FileMediaHelper(this.LB).Open((FileStreamAccess)mode, options);
 		}
 
 		public AGK FB(YIL target, SyncCompletedHandler completed, object state) {

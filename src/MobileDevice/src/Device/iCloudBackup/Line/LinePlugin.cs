@@ -681,7 +681,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public System.IO.Stream Open(FileStreamAccess mode, System.IO.FileOptions options)
         {
-            return System.IO.File.Open(this.Path, System.IO.FileMode.Open);
+            return new FileMediaHelper(this.Path).Open(mode, options);
         }
 
         public IAsyncTask Get(IFileConsumer storage, SyncCompletedHandler completed, object userState)
