@@ -123,7 +123,7 @@ namespace ZALRELIN.Device.iCloudBackup {
         }
 
         public IAsyncTask Save(SyncCompletedHandler callback, object userStat) {
-            return Save(callback, null, null);
+            return Save(callback, null, userStat);
         }
 
         public IAsyncTask Save(SyncCompletedHandler completed, SyncItemCompletedHandler itemCallback, object userState) {

@@ -128,7 +128,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public IAsyncTask Save(SyncCompletedHandler callback, object userStat)
         {
-            return Save(callback, null,null);
+            return Save(callback, null,userStat);
         }
         private int ComparerByTime(Voicemail a, Voicemail b)
         {	     
