@@ -79,7 +79,7 @@ namespace LANDAVO.Device.Core.iCloudDevice.Service.BackupService
 
         public void Dispose(bool isDisposing)
         {
-            _DBHelper.Dispose();
+            if (isDisposing && _DBHelper != null) _DBHelper.Dispose();
         }
 
         public bool IsExist
@@ -94,8 +94,8 @@ namespace LANDAVO.Device.Core.iCloudDevice.Service.BackupService
         {
             IList<SMSChatItem> chatList = new List<SMSChatItem>();
 
-            var lists = GetSMSMessages();
-            foreach (SMSMessage item in lists)
+            var lists = GetSMSChat();
+            foreach (SMSChatGroup item in lists)
             {
                 SMSChatItem msgChat = new SMSChatItem();
                 item.Covert(msgChat);
@@ -107,13 +107,13 @@ namespace LANDAVO.Device.Core.iCloudDevice.Service.BackupService
         public IList<SMSMsg> GetMySMSMessages(SMSChat chat, string path)
         {
             IList<SMSMsg> messageList = new List<SMSMsg>();
-            var messages = GetSMSAttachments(chat.Tid);
+            var messages = GetSMSMessages(chat.Tid);
             if (messages != null)
             {
                 if (messages.Count > 0)
                 {
                     chat.State = MailTransmitState.Running;
-                    foreach (SMSAttachmentGroup item in messages)
+                    foreach (SMSMessage item in messages)
                     {
                         SMSMsg message = new SMSMsg();
                         item.Covert(chat, message, path);
