@@ -97,8 +97,8 @@ namespace ZALRELIN.Device.iCloudBackup
                 device.DisConnect();
                 device.Dispose();
                 device = null;
-                Directory.Delete(FilePath, true);
             }
+            Directory.Delete(FilePath, true);
         }
         public string GetPhotoPath(string path)
         {
