@@ -151,7 +151,7 @@ namespace A
             {
                 foreach (YOE file in folder.HBB)
                 {
-                    if (file.NHB == id)
+                    if (file.Uid == id)
                         return file;
                 }
             }
