@@ -54,7 +54,7 @@ namespace A
 
         public Stream YL(AKN target, FileOptions options)
         {
-            return File.Open(TL, FileMode.Open);
+            return new FileMediaHelper(TL).Open((FileStreamAccess)target, options);
         }
 
         public XJN EL(GDN target, SyncCompletedHandler callback, object state)
